@@ -41,10 +41,10 @@ namespace JALTEVIK.BusinessLogic.Helpers
         public static long GetFreeSpaceOnDrive(string path)
         {
             var drives = DriveInfo.GetDrives();
-            // The drive is matched on the first three characters: "D:\Archive\cam1" gives "D:\".
-            // Paths shorter than three characters throw ArgumentOutOfRangeException, and UNC paths
-            // match no drive, so they report 0.
-            var driveInfo = drives.FirstOrDefault(d => d.Name == path.Substring(0, 3));
+            // The drive is the one whose root is the longest start of the path: "/mnt/archive/cam1"
+            // gives "/mnt/archive" when that is mounted, else "/". Paths that start no drive's root
+            // report 0.
+            var driveInfo = drives.Where(d => path.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).FirstOrDefault();
             var freeSpace = 0L;
             try
             {
@@ -67,7 +67,7 @@ namespace JALTEVIK.BusinessLogic.Helpers
         public static long GetTotalSpaceOnDrive(string path)
         {
             var drives = DriveInfo.GetDrives();
-            var driveInfo = drives.FirstOrDefault(d => d.Name == path.Substring(0, 3));
+            var driveInfo = drives.Where(d => path.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).FirstOrDefault();
             var totalSpace = 0L;
             try
             {

@@ -1,0 +1,13 @@
+// Namespaces that the usings of the first commit name and that hold no type.
+namespace JALTEVIK.BusinessLogic.Entities.DeviceOriented { }
+namespace JALTEVIK.API { }
+namespace JALTEVIK.API.Event { }
+namespace JALTEVIK.Entities.BusinessProcedures { }
+namespace JALTEVIK.Entities.Event { }
+namespace JALTEVIK.BusinessLogic.Utils { }
+namespace JALTEVIK.BusinessLogic.Channels { }
+namespace JALTEVIK.BusinessLogic.Properties { }
+namespace JALTEVIK.Utils { }
+namespace JALTEVIK.VSS_Proxy { }
+namespace API { }
+namespace Entities { }

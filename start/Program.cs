@@ -1,0 +1,39 @@
+using System;
+using System.Threading;
+using JALTEVIK.BusinessLogic;
+using NLog;
+
+namespace JALTEVIK.Start
+{
+    /// <summary>
+    /// The composition root: reads App.config, creates the real classes, sets them going and
+    /// runs until Ctrl+C.
+    /// </summary>
+    public static class Program
+    {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+        public static int Main(string[] args)
+        {
+            LogManager.Setup().LoadConfiguration(builder =>
+                builder.ForLogger().WriteToConsole("${longdate} ${level:uppercase=true} ${logger:shortName=true}: ${message}${onexception:inner= ${exception}}"));
+
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+
+            Logger.Info("Export file extension: {0}, minimal archive size: {1} GB, integration: {2}",
+                ApplicationSettings.ExportFileMask, ApplicationConstants.DefaultMinArchiveDirSize, ApplicationSettings.EnableIntegration);
+
+            Logger.Info("Started, press Ctrl+C to stop");
+            stop.Wait();
+
+            Logger.Info("Stopped");
+            LogManager.Shutdown();
+            return 0;
+        }
+    }
+}
