@@ -6,6 +6,8 @@ namespace JALTEVIK.Entities.BusinessProcedures { }
 namespace JALTEVIK.Entities.Event { }
 namespace JALTEVIK.BusinessLogic.Utils { }
 namespace JALTEVIK.BusinessLogic.Channels { }
+namespace JALTEVIK.BusinessLogic.Archive.ViewModel { }
+namespace JALTEVIK.Data.Interactors { }
 namespace JALTEVIK.BusinessLogic.Properties { }
 namespace JALTEVIK.Utils { }
 namespace JALTEVIK.VSS_Proxy { }

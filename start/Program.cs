@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using JALTEVIK.BusinessLogic;
+using JALTEVIK.Data;
 using NLog;
 
 namespace JALTEVIK.Start
@@ -27,6 +28,9 @@ namespace JALTEVIK.Start
 
             Logger.Info("Export file extension: {0}, minimal archive size: {1} GB, integration: {2}",
                 ApplicationSettings.ExportFileMask, ApplicationConstants.DefaultMinArchiveDirSize, ApplicationSettings.EnableIntegration);
+
+            JalteVikEntities.CreateDatabaseIfNew();
+            Logger.Info("Database ready");
 
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();

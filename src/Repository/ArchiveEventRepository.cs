@@ -142,8 +142,8 @@ namespace JALTEVIK.BusinessLogic.Repository
 						jalteVikEntities.events.Where(
 							ev =>
 								ev.channel_id == channelId &&
-								Math.Min(Math.Max(fromDt.Ticks, toDt.Ticks), Math.Max(ev.start_time.Ticks, ev.stop_time.GetValueOrDefault(emptyStopDate).Ticks)) >=
-								Math.Max(Math.Min(fromDt.Ticks, toDt.Ticks), Math.Min(ev.start_time.Ticks, ev.stop_time.GetValueOrDefault(emptyStopDate).Ticks))).ToList();
+								Math.Min(Math.Max(fromDt.Ticks, toDt.Ticks), Math.Max(ev.start_time.Ticks, (ev.stop_time ?? emptyStopDate).Ticks)) >=
+								Math.Max(Math.Min(fromDt.Ticks, toDt.Ticks), Math.Min(ev.start_time.Ticks, (ev.stop_time ?? emptyStopDate).Ticks))).ToList();
 
 					var archiveEvents = events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
 
@@ -167,7 +167,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 						: jalteVikEntities.events.Where(evt => evt.channel_id == channelId && evt.event_type_id == (Int64)(int)recordEventType);
 					List<@event> events = evts.BelongsToTheInterval(
 								evt => evt.start_time,
-								evt => evt.stop_time,
+								evt => evt.stop_time ?? emptyStopDate,
 								earlerDateTime,
 								latestDateTime)
 							  .ToList();
@@ -179,7 +179,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 						// leave an event with no records.
 						ev.record_file = ev.record_file.AsQueryable().BelongsToTheInterval(
 										rf => rf.start_record,
-										rf => rf.stop_record,
+										rf => rf.stop_record ?? emptyStopDate,
 										fromDt,
 										toDt)
 								  .ToList();
@@ -325,6 +325,15 @@ namespace JALTEVIK.BusinessLogic.Repository
 		private static DateTime GetLatestDateTime(DateTime fromDt, DateTime toDt)
 		{
 			return DateTime.Compare(fromDt, toDt) >= 0 ? fromDt : toDt;
+		}
+
+		public IArchiveEvent GetById(long id)
+		{
+			using (var jalteVikEntities = new JalteVikEntities())
+			{
+				var dbEvent = jalteVikEntities.events.Find(id);
+				return dbEvent == null ? null : new ArchiveEvent(dbEvent);
+			}
 		}
 
 		public IArchiveEvent GetByExtGuid(Guid extGuid)

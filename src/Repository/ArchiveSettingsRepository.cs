@@ -8,6 +8,7 @@ using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
 using JALTEVIK.Data;
+using Microsoft.EntityFrameworkCore;
 
 namespace JALTEVIK.BusinessLogic.Repository
 {
@@ -29,22 +30,29 @@ namespace JALTEVIK.BusinessLogic.Repository
         }
 
 
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// Registers the AutoMapper maps once, before the repository is first used. The
-        /// Project().To&lt;RecordFolder&gt;() call when loading relies on the record_folder to
+        /// ProjectTo&lt;RecordFolder&gt;() call when loading relies on the record_folder to
         /// RecordFolder map.
         /// </summary>
         static ArchiveSettingsRepository()
         {
-            Mapper.CreateMap<record_folder, RecordFolder>()
-                  .ForMember(rf => rf.Id, conf => conf.MapFrom(efrf => efrf.id))
-                  .ForMember(rf => rf.Path, conf => conf.MapFrom(efrl => efrl.path))
-                  .ForMember(rf => rf.MaxSize, conf => conf.MapFrom(efrl => efrl.max_size));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<record_folder, RecordFolder>()
+                      .ForMember(rf => rf.Id, conf => conf.MapFrom(efrf => efrf.id))
+                      .ForMember(rf => rf.Path, conf => conf.MapFrom(efrl => efrl.path))
+                      .ForMember(rf => rf.MaxSize, conf => conf.MapFrom(efrl => efrl.max_size));
 
-            Mapper.CreateMap<RecordFolder, record_folder>()
-                  .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
-                  .ForMember(efrf => efrf.path, conf => conf.MapFrom(rl => rl.Path))
-                  .ForMember(efrf => efrf.max_size, conf => conf.MapFrom(rl => rl.MaxSize));
+                cfg.CreateMap<RecordFolder, record_folder>()
+                      .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
+                      .ForMember(efrf => efrf.path, conf => conf.MapFrom(rl => rl.Path))
+                      .ForMember(efrf => efrf.max_size, conf => conf.MapFrom(rl => rl.MaxSize));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
 
@@ -108,7 +116,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 
                         // All folders are loaded for each settings row, not only the folders
                         // linked to it.
-                        archiveSettings.RecordFolders = new ObservableCollection<IRecordFolder>(db.record_folder.Project().To<RecordFolder>().ToList());
+                        archiveSettings.RecordFolders = new ObservableCollection<IRecordFolder>(db.record_folder.ProjectTo<RecordFolder>(Configuration).ToList());
 
                         // First throws InvalidOperationException if default_record_folder_id
                         // matches none of the loaded folders.
@@ -347,9 +355,9 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             using (var db = new JalteVikEntities())
             {
-                // ExecuteSqlCommand sends {0} as a SQL parameter and runs the statement at once,
+                // ExecuteSqlRaw sends {0} as a SQL parameter and runs the statement at once,
                 // so no SaveChanges is needed.
-                db.Database.ExecuteSqlCommand("DELETE FROM channel_record_folder_correspondence WHERE channel_id = {0}", channelId);
+                db.Database.ExecuteSqlRaw("DELETE FROM channel_record_folder_correspondence WHERE channel_id = {0}", channelId);
             }
         }
     }

@@ -7,23 +7,30 @@ using JALTEVIK.Data;
 namespace JALTEVIK.BusinessLogic.Repository {
     public class AutorunSettingsRepository : IAutorunSettingsRepository {
         #region Mapper StaticConstructor
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// The static constructor registers both mappings once, before this repository is first
         /// used.
         /// </summary>
         static AutorunSettingsRepository()
         {
-            Mapper.CreateMap<autorun_preferences, AutorunRecord>()
-                  .ForMember(ar => ar.Id, conf => conf.MapFrom(ear => ear.id))
-                  .ForMember(ar => ar.IsAutorunChecked, conf => conf.MapFrom(ear => Convert.ToBoolean(ear.is_autorun_checked)))
-                  .ForMember(ar => ar.IsAutoLoginChecked, conf => conf.MapFrom(ear => Convert.ToBoolean(ear.is_autologin_checked)))
-                  .ForMember(ar => ar.User, conf => conf.MapFrom(ear => ear.user));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<autorun_preferences, AutorunRecord>()
+                      .ForMember(ar => ar.Id, conf => conf.MapFrom(ear => ear.id))
+                      .ForMember(ar => ar.IsAutorunChecked, conf => conf.MapFrom(ear => Convert.ToBoolean(ear.is_autorun_checked)))
+                      .ForMember(ar => ar.IsAutoLoginChecked, conf => conf.MapFrom(ear => Convert.ToBoolean(ear.is_autologin_checked)))
+                      .ForMember(ar => ar.User, conf => conf.MapFrom(ear => ear.user));
             
-            Mapper.CreateMap<AutorunRecord, autorun_preferences>()
-                .ForMember(ear => ear.id, conf => conf.MapFrom(ar => ar.Id))
-                .ForMember(ear => ear.is_autorun_checked, conf => conf.MapFrom(ar => Convert.ToInt16(ar.IsAutorunChecked)))
-                .ForMember(ear => ear.is_autologin_checked, conf => conf.MapFrom(ar => Convert.ToInt16(ar.IsAutoLoginChecked)))
-                .ForMember(ear => ear.user, conf => conf.MapFrom(ar => ar.User));
+                cfg.CreateMap<AutorunRecord, autorun_preferences>()
+                    .ForMember(ear => ear.id, conf => conf.MapFrom(ar => ar.Id))
+                    .ForMember(ear => ear.is_autorun_checked, conf => conf.MapFrom(ar => Convert.ToInt16(ar.IsAutorunChecked)))
+                    .ForMember(ear => ear.is_autologin_checked, conf => conf.MapFrom(ar => Convert.ToInt16(ar.IsAutoLoginChecked)))
+                    .ForMember(ear => ear.user, conf => conf.MapFrom(ar => ar.User));
+            });
+            Mapper = Configuration.CreateMapper();
         }
         #endregion
 

@@ -18,29 +18,36 @@ namespace JALTEVIK.BusinessLogic.Repository
     {
         private readonly object _lock = new object();
 
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         static RecordFileRepository()
         {
             // Maps are registered once per AppDomain in the static constructor, before any Project
             // or Map call in this class.
-            Mapper.CreateMap<record_file, Archive.RecordFile>()
-                  .ForMember(rf => rf.Id, conf => conf.MapFrom(erf => erf.id))
-                  .ForMember(rf => rf.FilePath, conf => conf.MapFrom(erf => erf.path))
-                  .ForMember(rf => rf.StartRecord, conf => conf.MapFrom(erf => erf.start_record))
-                  .ForMember(rf => rf.StopRecord, conf => conf.MapFrom(erf => erf.stop_record))
-                  .ForMember(rf => rf.ChannelId, conf => conf.MapFrom(erf => erf.channel_id))
-                  .ForMember(rf => rf.Fps, conf => conf.MapFrom(erf => (byte) erf.fps))
-                  .ForMember(rf => rf.EncodeMode, conf => conf.MapFrom(erf => (EncodeModes) erf.encode_mode))
-                  .ForMember(rf => rf.VendorId, conf => conf.MapFrom(erf => erf.vendor));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<record_file, Archive.RecordFile>()
+                      .ForMember(rf => rf.Id, conf => conf.MapFrom(erf => erf.id))
+                      .ForMember(rf => rf.FilePath, conf => conf.MapFrom(erf => erf.path))
+                      .ForMember(rf => rf.StartRecord, conf => conf.MapFrom(erf => erf.start_record))
+                      .ForMember(rf => rf.StopRecord, conf => conf.MapFrom(erf => erf.stop_record))
+                      .ForMember(rf => rf.ChannelId, conf => conf.MapFrom(erf => erf.channel_id))
+                      .ForMember(rf => rf.Fps, conf => conf.MapFrom(erf => (byte) erf.fps))
+                      .ForMember(rf => rf.EncodeMode, conf => conf.MapFrom(erf => (EncodeModes) erf.encode_mode))
+                      .ForMember(rf => rf.VendorId, conf => conf.MapFrom(erf => erf.vendor));
 
-            Mapper.CreateMap<Archive.RecordFile, record_file>()
-                  .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
-                  .ForMember(efrf => efrf.path, conf => conf.MapFrom(rf => rf.FilePath))
-                  .ForMember(efrf => efrf.channel_id, conf => conf.MapFrom(rf => rf.ChannelId))
-                  .ForMember(efrf => efrf.start_record, conf => conf.MapFrom(rf => rf.StartRecord))
-                  .ForMember(efrf => efrf.stop_record, conf => conf.MapFrom(rf => rf.StopRecord))
-                  .ForMember(efrf => efrf.encode_mode, conf => conf.MapFrom(rf => Convert.ToInt64(rf.EncodeMode)))
-                  .ForMember(efrf => efrf.fps, conf => conf.MapFrom(rf => Convert.ToInt64(rf.Fps)))
-                  .ForMember(efrf => efrf.vendor, conf => conf.MapFrom(rf => rf.Vendor.Id));
+                cfg.CreateMap<Archive.RecordFile, record_file>()
+                      .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
+                      .ForMember(efrf => efrf.path, conf => conf.MapFrom(rf => rf.FilePath))
+                      .ForMember(efrf => efrf.channel_id, conf => conf.MapFrom(rf => rf.ChannelId))
+                      .ForMember(efrf => efrf.start_record, conf => conf.MapFrom(rf => rf.StartRecord))
+                      .ForMember(efrf => efrf.stop_record, conf => conf.MapFrom(rf => rf.StopRecord))
+                      .ForMember(efrf => efrf.encode_mode, conf => conf.MapFrom(rf => Convert.ToInt64(rf.EncodeMode)))
+                      .ForMember(efrf => efrf.fps, conf => conf.MapFrom(rf => Convert.ToInt64(rf.Fps)))
+                      .ForMember(efrf => efrf.vendor, conf => conf.MapFrom(rf => rf.Vendor.Id));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         #region IRecordFileRepository Members
@@ -55,7 +62,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                 // IQueryable is in memory, so later filters run in the process, not in the
                 // database.
                 using (var context = new JalteVikEntities())
-                    return context.record_file.Project().To<Archive.RecordFile>().ToList().AsQueryable();
+                    return context.record_file.ProjectTo<Archive.RecordFile>(Configuration).ToList().AsQueryable();
             }
         }
 
@@ -149,7 +156,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 
                 // ToList runs the query while the context is alive; returning the deferred
                 // projection would fail once the using block disposes it.
-                return entries.Project().To<Archive.RecordFile>().ToList().AsQueryable();
+                return entries.ProjectTo<Archive.RecordFile>(Configuration).ToList().AsQueryable();
             }
         }
 

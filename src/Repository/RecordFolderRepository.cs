@@ -19,21 +19,28 @@ namespace JALTEVIK.BusinessLogic.Repository
     /// </summary>
     public class RecordFolderRepository : IRepository<IRecordFolder>
     {
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// The maps are registered on the static Mapper once, before the first use of this type, so
         /// they live for the whole process and are shared with all other Mapper users.
         /// </summary>
         static RecordFolderRepository()
         {
-            Mapper.CreateMap<record_folder, RecordFolder>()
-                .ForMember(rf => rf.Id, conf => conf.MapFrom(efrf => efrf.id))
-                .ForMember(rf => rf.Path, conf => conf.MapFrom(efrl => efrl.path))
-                .ForMember(rf => rf.MaxSize, conf => conf.MapFrom(efrl => efrl.max_size));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<record_folder, RecordFolder>()
+                    .ForMember(rf => rf.Id, conf => conf.MapFrom(efrf => efrf.id))
+                    .ForMember(rf => rf.Path, conf => conf.MapFrom(efrl => efrl.path))
+                    .ForMember(rf => rf.MaxSize, conf => conf.MapFrom(efrl => efrl.max_size));
 
-            Mapper.CreateMap<RecordFolder, record_folder>()
-                .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
-                .ForMember(efrf => efrf.path, conf => conf.MapFrom(rl => rl.Path))
-                .ForMember(efrf => efrf.max_size, conf => conf.MapFrom(rl => rl.MaxSize));
+                cfg.CreateMap<RecordFolder, record_folder>()
+                    .ForMember(efrf => efrf.id, conf => conf.MapFrom(rf => rf.Id))
+                    .ForMember(efrf => efrf.path, conf => conf.MapFrom(rl => rl.Path))
+                    .ForMember(efrf => efrf.max_size, conf => conf.MapFrom(rl => rl.MaxSize));
+            });
+            Mapper = Configuration.CreateMapper();
         }
         /// <summary>
         /// The rows are projected and copied into a list before the context is disposed; returning
@@ -45,7 +52,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 using (var context = new JalteVikEntities())
                 {
-                    return context.record_folder.Project().To<RecordFolder>().ToList().AsQueryable();
+                    return context.record_folder.ProjectTo<RecordFolder>(Configuration).ToList().AsQueryable();
                 }
             }
         }

@@ -13,18 +13,25 @@ namespace JALTEVIK.BusinessLogic.Repository
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// Both maps are registered once, before first use: Create needs Role to role, and the
         /// finders and GetRoles' projection need role to Role.
         /// </summary>
         static RoleRepository()
         {
-            Mapper.CreateMap<role, Role>()
-                .ForMember(rl => rl.Id, conf => conf.MapFrom(efrl => efrl.id))
-                .ForMember(rl => rl.Name, conf => conf.MapFrom(efrl => efrl.name));
-            Mapper.CreateMap<Role, role>()             
-                .ForMember(efrl => efrl.id, conf => conf.MapFrom(rl => rl.Id))
-                .ForMember(efrl => efrl.name, conf => conf.MapFrom(rl => rl.Name));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<role, Role>()
+                    .ForMember(rl => rl.Id, conf => conf.MapFrom(efrl => efrl.id))
+                    .ForMember(rl => rl.Name, conf => conf.MapFrom(efrl => efrl.name));
+                cfg.CreateMap<Role, role>()             
+                    .ForMember(efrl => efrl.id, conf => conf.MapFrom(rl => rl.Id))
+                    .ForMember(efrl => efrl.name, conf => conf.MapFrom(rl => rl.Name));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         public void Create(IRole role)
@@ -99,7 +106,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 // ToList loads the rows before the context is disposed, so the result can be
                 // enumerated later.
-                return ctx.roles.Project().To<Role>().ToList().AsQueryable();
+                return ctx.roles.ProjectTo<Role>(Configuration).ToList().AsQueryable();
             }
         }
 

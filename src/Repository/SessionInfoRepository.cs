@@ -11,6 +11,9 @@ namespace JALTEVIK.BusinessLogic.Repository
 {
     public class SessionInfoRepository : IRepository<ISessionInfo>
     {
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// Static constructor, so both maps are registered once, before the first use of this
         /// repository.
@@ -19,16 +22,20 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             // Maps the stored snake_case columns onto the program's property names, and back
             // below.
-            Mapper.CreateMap<session_info, SessionInfo>()
-                .ForMember(si => si.Id, conf => conf.MapFrom(efsi => efsi.id))
-                .ForMember(si => si.StartTime, conf => conf.MapFrom(efsi => efsi.start_time))
-                .ForMember(si => si.StopTime, conf => conf.MapFrom(efsi => efsi.stop_time))
-                .ForMember(si => si.LastLogTime, conf => conf.MapFrom(efsi => efsi.last_log_time));
-            Mapper.CreateMap<SessionInfo, session_info>()
-                .ForMember(efsi => efsi.id, conf => conf.MapFrom(si => si.Id))
-                .ForMember(efsi => efsi.start_time, conf => conf.MapFrom(si => si.StartTime))
-                .ForMember(efsi => efsi.stop_time, conf => conf.MapFrom(si => si.StopTime))
-                .ForMember(efsi => efsi.last_log_time, conf => conf.MapFrom(si => si.LastLogTime));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<session_info, SessionInfo>()
+                    .ForMember(si => si.Id, conf => conf.MapFrom(efsi => efsi.id))
+                    .ForMember(si => si.StartTime, conf => conf.MapFrom(efsi => efsi.start_time))
+                    .ForMember(si => si.StopTime, conf => conf.MapFrom(efsi => efsi.stop_time))
+                    .ForMember(si => si.LastLogTime, conf => conf.MapFrom(efsi => efsi.last_log_time));
+                cfg.CreateMap<SessionInfo, session_info>()
+                    .ForMember(efsi => efsi.id, conf => conf.MapFrom(si => si.Id))
+                    .ForMember(efsi => efsi.start_time, conf => conf.MapFrom(si => si.StartTime))
+                    .ForMember(efsi => efsi.stop_time, conf => conf.MapFrom(si => si.StopTime))
+                    .ForMember(efsi => efsi.last_log_time, conf => conf.MapFrom(si => si.LastLogTime));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         public IQueryable<ISessionInfo> Entities
@@ -41,7 +48,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                     // projection alone would leave a query bound to a disposed context that fails
                     // when enumerated. Callers get an in-memory copy, so later filters run on the
                     // client.
-                    return db.session_info.Project().To<SessionInfo>().ToList().AsQueryable();
+                    return db.session_info.ProjectTo<SessionInfo>(Configuration).ToList().AsQueryable();
                 }
             }
         }

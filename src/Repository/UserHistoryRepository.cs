@@ -14,21 +14,28 @@ namespace JALTEVIK.BusinessLogic.Repository
     /// </summary>
     public class UserHistoryRepository : IUserHistoryRepository
     {
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// AutoMapper's static configuration is registered once per app domain, before any member
         /// of this class runs, so Add can map without further setup.
         /// </summary>
         static UserHistoryRepository()
         {
-            Mapper.CreateMap<user_history, UserHistoryRecord>()
-                .ForMember(uh => uh.Id, conf => conf.MapFrom(euh => euh.id))
-                .ForMember(uh => uh.UserId, conf => conf.MapFrom(euh => euh.user_id))
-                .ForMember(uh => uh.LastLoggedTime, conf => conf.MapFrom(euh => euh.last_logged));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<user_history, UserHistoryRecord>()
+                    .ForMember(uh => uh.Id, conf => conf.MapFrom(euh => euh.id))
+                    .ForMember(uh => uh.UserId, conf => conf.MapFrom(euh => euh.user_id))
+                    .ForMember(uh => uh.LastLoggedTime, conf => conf.MapFrom(euh => euh.last_logged));
 
-            Mapper.CreateMap<UserHistoryRecord, user_history>()
-                .ForMember(us => us.id, conf => conf.MapFrom(us => us.Id))
-                .ForMember(us => us.user_id, conf => conf.MapFrom(us => us.UserId))
-                .ForMember(us => us.last_logged, conf => conf.MapFrom(us => us.LastLoggedTime));
+                cfg.CreateMap<UserHistoryRecord, user_history>()
+                    .ForMember(us => us.id, conf => conf.MapFrom(us => us.Id))
+                    .ForMember(us => us.user_id, conf => conf.MapFrom(us => us.UserId))
+                    .ForMember(us => us.last_logged, conf => conf.MapFrom(us => us.LastLoggedTime));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         public void Add(IUserHistoryRecord userHistoryRecord)
@@ -89,7 +96,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                     join userItem in context.users on userHistoryItem.user_id equals userItem.id
                     select new { userHistoryItem, userItem }
                     ).Where(h => String.Equals(h.userHistoryItem.user.roles.FirstOrDefault().name, 
-                                        Properties.Resources.AdminRoleName)).OrderByDescending(h => h.userHistoryItem.last_logged)
+                                        Resources.AdminRoleName)).OrderByDescending(h => h.userHistoryItem.last_logged)
                                                 .Select(h => h.userItem).FirstOrDefault();
                 // Returns null when no administrator login has been recorded.
                 return item == null ? null : item.username;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
@@ -17,21 +17,28 @@ namespace JALTEVIK.BusinessLogic.Repository
     /// </summary>
     public class UserRepository : IUserRepository<IUser>
     {
+        private static MapperConfiguration Configuration;
+        private static IMapper Mapper;
+
         static void ConfigureMapping()
         {
-            Mapper.CreateMap<user, User>()
-                .ForMember(us => us.Id, conf => conf.MapFrom(eus => eus.id))
-                .ForMember(us => us.PasswordHash, conf => conf.MapFrom(eus => eus.password_hash))
-                .ForMember(us => us.CreationDate, conf => conf.MapFrom(eus => eus.creation_date))
-                .ForMember(us => us.Username, conf => conf.MapFrom(eus => eus.username))
-                .ForMember(us => us.Comment, conf => conf.MapFrom(eus => eus.comment));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<user, User>()
+                    .ForMember(us => us.Id, conf => conf.MapFrom(eus => eus.id))
+                    .ForMember(us => us.PasswordHash, conf => conf.MapFrom(eus => eus.password_hash))
+                    .ForMember(us => us.CreationDate, conf => conf.MapFrom(eus => eus.creation_date))
+                    .ForMember(us => us.Username, conf => conf.MapFrom(eus => eus.username))
+                    .ForMember(us => us.Comment, conf => conf.MapFrom(eus => eus.comment));
 
-            Mapper.CreateMap<User, user>()
-                .ForMember(eus => eus.id, conf => conf.MapFrom(us => us.Id))
-                .ForMember(eus => eus.password_hash, conf => conf.MapFrom(us => us.PasswordHash))
-                .ForMember(eus => eus.creation_date, conf => conf.MapFrom(us => us.CreationDate))
-                .ForMember(eus => eus.username, conf => conf.MapFrom(us => us.Username))
-                .ForMember(eus => eus.comment, conf => conf.MapFrom(us => us.Comment));
+                cfg.CreateMap<User, user>()
+                    .ForMember(eus => eus.id, conf => conf.MapFrom(us => us.Id))
+                    .ForMember(eus => eus.password_hash, conf => conf.MapFrom(us => us.PasswordHash))
+                    .ForMember(eus => eus.creation_date, conf => conf.MapFrom(us => us.CreationDate))
+                    .ForMember(eus => eus.username, conf => conf.MapFrom(us => us.Username))
+                    .ForMember(eus => eus.comment, conf => conf.MapFrom(us => us.Comment));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         public UserRepository()
@@ -42,7 +49,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 
         static UserRepository()
         {
-            // Mapper.CreateMap registers maps globally. Running it from the static constructor
+            // ConfigureMapping builds the class's mapper. Running it from the static constructor
             // does this once, before any instance method maps.
             ConfigureMapping();
         }
@@ -120,7 +127,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 // ToList runs the query while the context is still open. Returning the bare
                 // projection would defer it until after disposal.
-                return context.users.Project().To<User>().ToList();
+                return context.users.ProjectTo<User>(Configuration).ToList();
             }
         }
 

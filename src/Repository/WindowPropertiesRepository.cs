@@ -6,7 +6,7 @@ using JALTEVIK.BusinessLogic.SystemMaintenance.Interfaces;
 using JALTEVIK.BusinessLogic.SystemMaintenance;
 using JALTEVIK.BusinessLogic.SystemMaintenance.Enums;
 using JALTEVIK.Data;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 
@@ -16,6 +16,9 @@ namespace JALTEVIK.BusinessLogic.Repository
 {
     public class WindowPropertiesRepository : IWindowPropertiesRepository
     {
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         /// <summary>
         /// The static constructor registers both maps once, before any instance uses them.
         /// WindowType and WindowState travel as their underlying numbers, so enum values must stay
@@ -24,26 +27,30 @@ namespace JALTEVIK.BusinessLogic.Repository
         static WindowPropertiesRepository()
         {
             // EntityFramework --> BusinessLogic
-            Mapper.CreateMap<EFWindowProperties, WindowProperties>()
-                .ForMember(wp => wp.Id, conf => conf.MapFrom(efwp => efwp.id))
-                .ForMember(wp => wp.Left, conf => conf.MapFrom(efwp => efwp.left))
-                .ForMember(wp => wp.Top, conf => conf.MapFrom(efwp => efwp.top))
-                .ForMember(wp => wp.Height, conf => conf.MapFrom(efwp => efwp.height))
-                .ForMember(wp => wp.Width, conf => conf.MapFrom(efwp => efwp.width))
-                .ForMember(wp => wp.WindowType, conf => conf.MapFrom(efwp => (WindowType)efwp.window_type_id))
-                .ForMember(wp => wp.SurveillanceGridId, conf => conf.MapFrom(efwp => efwp.surv_grid_id))
-                .ForMember(wp => wp.WindowState, conf => conf.MapFrom(efwp => (System.Windows.WindowState)efwp.window_state));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<EFWindowProperties, WindowProperties>()
+                    .ForMember(wp => wp.Id, conf => conf.MapFrom(efwp => efwp.id))
+                    .ForMember(wp => wp.Left, conf => conf.MapFrom(efwp => efwp.left))
+                    .ForMember(wp => wp.Top, conf => conf.MapFrom(efwp => efwp.top))
+                    .ForMember(wp => wp.Height, conf => conf.MapFrom(efwp => efwp.height))
+                    .ForMember(wp => wp.Width, conf => conf.MapFrom(efwp => efwp.width))
+                    .ForMember(wp => wp.WindowType, conf => conf.MapFrom(efwp => (WindowType)efwp.window_type_id))
+                    .ForMember(wp => wp.SurveillanceGridId, conf => conf.MapFrom(efwp => efwp.surv_grid_id))
+                    .ForMember(wp => wp.WindowState, conf => conf.MapFrom(efwp => (System.Windows.WindowState)efwp.window_state));
 
-            // BusinessLogic --> EntityFramework
-            Mapper.CreateMap<WindowProperties, EFWindowProperties>()
-                .ForMember(efwp => efwp.id, conf => conf.MapFrom(wp => wp.Id))
-                .ForMember(efwp => efwp.left, conf => conf.MapFrom(wp => wp.Left))
-                .ForMember(efwp => efwp.top, conf => conf.MapFrom(wp => wp.Top))
-                .ForMember(efwp => efwp.height, conf => conf.MapFrom(wp => wp.Height))
-                .ForMember(efwp => efwp.width, conf => conf.MapFrom(wp => wp.Width))
-                .ForMember(efwp => efwp.window_type_id, conf => conf.MapFrom(wp => (long)wp.WindowType))
-                .ForMember(efwp => efwp.surv_grid_id, conf => conf.MapFrom(wp => wp.SurveillanceGridId))
-                .ForMember(efwp => efwp.window_state, conf => conf.MapFrom(wp => (long)wp.WindowState));
+                // BusinessLogic --> EntityFramework
+                cfg.CreateMap<WindowProperties, EFWindowProperties>()
+                    .ForMember(efwp => efwp.id, conf => conf.MapFrom(wp => wp.Id))
+                    .ForMember(efwp => efwp.left, conf => conf.MapFrom(wp => wp.Left))
+                    .ForMember(efwp => efwp.top, conf => conf.MapFrom(wp => wp.Top))
+                    .ForMember(efwp => efwp.height, conf => conf.MapFrom(wp => wp.Height))
+                    .ForMember(efwp => efwp.width, conf => conf.MapFrom(wp => wp.Width))
+                    .ForMember(efwp => efwp.window_type_id, conf => conf.MapFrom(wp => (long)wp.WindowType))
+                    .ForMember(efwp => efwp.surv_grid_id, conf => conf.MapFrom(wp => wp.SurveillanceGridId))
+                    .ForMember(efwp => efwp.window_state, conf => conf.MapFrom(wp => (long)wp.WindowState));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         private JalteVikEntities CreateContext()
@@ -62,7 +69,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                     // ToList runs the query before the context is disposed; returning the
                     // projection alone would be enumerated after disposal and fail. Callers get an
                     // in-memory snapshot, so filters on the result run in memory, not in SQL.
-                    return context.window_properties.Project().To<WindowProperties>().ToList().AsQueryable();
+                    return context.window_properties.ProjectTo<WindowProperties>(Configuration).ToList().AsQueryable();
                 }
             }
         }
@@ -109,7 +116,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 // Raw SQL removes all rows without loading them, bypassing the context's change
                 // tracking.
-                context.Database.ExecuteSqlCommand("DELETE FROM window_properties");
+                context.Database.ExecuteSqlRaw("DELETE FROM window_properties");
             }
         }
 

@@ -9,16 +9,23 @@ namespace JALTEVIK.BusinessLogic.Security
 {
     public class PasswordsForAuthenticationRepositoryRepository : IPasswordsForAuthenticationRepository
     {
+        private static readonly MapperConfiguration Configuration;
+        private static readonly IMapper Mapper;
+
         static PasswordsForAuthenticationRepositoryRepository()
         {
-            Mapper.CreateMap<passwords_for_authentication, PasswordsRecord>()
-                .ForMember(us => us.Id, conf => conf.MapFrom(eus => eus.id))
-                .ForMember(us => us.Login, conf => conf.MapFrom(eus => eus.login))
-                .ForMember(us => us.Password, conf => conf.MapFrom(eus => eus.password));
-            Mapper.CreateMap<PasswordsRecord, passwords_for_authentication>()
-                .ForMember(eus => eus.id, conf => conf.MapFrom(us => us.Id))
-                .ForMember(eus => eus.login, conf => conf.MapFrom(us => us.Login))
-                .ForMember(eus => eus.password, conf => conf.MapFrom(us => us.Password));
+            Configuration = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<passwords_for_authentication, PasswordsRecord>()
+                    .ForMember(us => us.Id, conf => conf.MapFrom(eus => eus.id))
+                    .ForMember(us => us.Login, conf => conf.MapFrom(eus => eus.login))
+                    .ForMember(us => us.Password, conf => conf.MapFrom(eus => eus.password));
+                cfg.CreateMap<PasswordsRecord, passwords_for_authentication>()
+                    .ForMember(eus => eus.id, conf => conf.MapFrom(us => us.Id))
+                    .ForMember(eus => eus.login, conf => conf.MapFrom(us => us.Login))
+                    .ForMember(eus => eus.password, conf => conf.MapFrom(us => us.Password));
+            });
+            Mapper = Configuration.CreateMapper();
         }
 
         public void Create(Interfaces.IPasswordsRecord entity)
@@ -74,7 +81,7 @@ namespace JALTEVIK.BusinessLogic.Security
         {
             using (var context = new JalteVikEntities())
             {
-                return context.passwords_for_authentication.Project().To<PasswordsRecord>().ToList();
+                return context.passwords_for_authentication.ProjectTo<PasswordsRecord>(Configuration).ToList();
             }
         }
     }

@@ -1,0 +1,11 @@
+using System;
+
+namespace JALTEVIK.BusinessLogic.Entities.DeviceOriented
+{
+    /// <summary>
+    /// Data of ISystemLog.LogEvent.
+    /// </summary>
+    public class LogIssueEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace JALTEVIK.BusinessLogic.Security
+{
+    /// <summary>
+    /// Result of an account operation.
+    /// </summary>
+    public class IdentityResult
+    {
+    }
+}
