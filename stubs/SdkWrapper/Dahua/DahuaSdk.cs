@@ -1,0 +1,81 @@
+// Stands in for the Dahua device SDK's configuration calls CLIENT_GetDevConfig/CLIENT_SetDevConfig
+// with DH_DEV_NETCFG, DH_DEV_DNS_CFG and DH_DEV_RTSP_CFG. Instead of a login handle the calls take
+// the device they talk to; each device keeps an in-memory copy of its structures, holding factory
+// defaults until they are set.
+using System.Collections.Generic;
+
+namespace SdkWrapper.Dahua
+{
+    public static class DahuaSdk
+    {
+        private static readonly Dictionary<object, DhdevNetCfg> NetCfgs = new Dictionary<object, DhdevNetCfg>();
+        private static readonly Dictionary<object, DhdevDnsCfg> DnsCfgs = new Dictionary<object, DhdevDnsCfg>();
+        private static readonly Dictionary<object, DhdevRtspCfg> RtspCfgs = new Dictionary<object, DhdevRtspCfg>();
+
+        public static DhdevNetCfg GetNetCfg(object device)
+        {
+            lock (NetCfgs)
+            {
+                DhdevNetCfg cfg;
+                return Copy(NetCfgs.TryGetValue(device, out cfg) ? cfg : DefaultNetCfg());
+            }
+        }
+
+        public static void SetNetCfg(object device, DhdevNetCfg cfg)
+        {
+            lock (NetCfgs)
+                NetCfgs[device] = Copy(cfg);
+        }
+
+        public static DhdevDnsCfg GetDnsCfg(object device)
+        {
+            lock (DnsCfgs)
+            {
+                DhdevDnsCfg cfg;
+                return DnsCfgs.TryGetValue(device, out cfg) ? cfg : new DhdevDnsCfg { PrimaryIp = "8.8.8.8", SecondaryIp = "8.8.4.4" };
+            }
+        }
+
+        public static void SetDnsCfg(object device, DhdevDnsCfg cfg)
+        {
+            lock (DnsCfgs)
+                DnsCfgs[device] = cfg;
+        }
+
+        public static DhdevRtspCfg GetRtspCfg(object device)
+        {
+            lock (RtspCfgs)
+            {
+                DhdevRtspCfg cfg;
+                return RtspCfgs.TryGetValue(device, out cfg) ? cfg : new DhdevRtspCfg { Port = 554 };
+            }
+        }
+
+        public static void SetRtspCfg(object device, DhdevRtspCfg cfg)
+        {
+            lock (RtspCfgs)
+                RtspCfgs[device] = cfg;
+        }
+
+        // The native call copies the structure in and out; the array is copied so that no caller
+        // shares it with the device.
+        private static DhdevNetCfg Copy(DhdevNetCfg cfg)
+        {
+            cfg.EtherNet = (DhEthernet[])cfg.EtherNet.Clone();
+            return cfg;
+        }
+
+        private static DhdevNetCfg DefaultNetCfg()
+        {
+            var cfg = new DhdevNetCfg { EtherNet = new DhEthernet[2], TcpMaxConnectNum = 10, TcpPort = 37777, HttpPort = 80 };
+            cfg.EtherNet[0] = new DhEthernet
+                {
+                    Valid = 0x01,
+                    DevIPAddr = "192.168.1.108",
+                    DevIPMask = "255.255.255.0",
+                    GatewayIP = "192.168.1.1"
+                };
+            return cfg;
+        }
+    }
+}

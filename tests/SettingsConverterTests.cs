@@ -1,0 +1,137 @@
+using System;
+using JALTEVIK.BusinessLogic.Settings.Converter.Dahua;
+using JALTEVIK.BusinessLogic.Settings.Converter.Hik;
+using JALTEVIK.BusinessLogic.Settings.Converter.Sunell;
+using JALTEVIK.BusinessLogic.Settings.Enums;
+using JALTEVIK.BusinessLogic.Settings.MarshalObjects;
+using SdkWrapper.Dahua;
+using SdkWrapper.Hik;
+using SdkWrapper.Sunell;
+using Xunit;
+
+namespace JALTEVIK.BusinessLogic.Tests
+{
+    public class SettingsConverterTests
+    {
+        private static MarshalDeviceSettingSingle<T> Single<T>(MarshalDeviceSettingCollection c, Enum field)
+        {
+            return (MarshalDeviceSettingSingle<T>)c.Get(DeviceSettingsType.Network, field);
+        }
+
+        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettingCollection c, ConnectionFieldType field)
+        {
+            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)c.Get(DeviceSettingsType.Connections, field);
+        }
+
+        // Edits the IP version (read-only), DHCP, IP and HTTP port, and checks that an out-of-range port is refused.
+        private static void Edit(MarshalDeviceSettingCollection c)
+        {
+            var ipVer = Single<string>(c, NetworkFieldType.IpVer);
+            Assert.True(ipVer.IsReadOnly);
+            ipVer.Value = "IPv6";
+            Single<bool>(c, NetworkFieldType.Dhcp).Value = true;
+            Single<string>(c, NetworkFieldType.Ip).Value = "10.0.0.9";
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.HttpPort).SelectedValue = 0);
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.TcpPort).SelectedValue = 1024);
+            Port(c, ConnectionFieldType.HttpPort).SelectedValue = 8080;
+        }
+
+        private static void AssertEdited(MarshalDeviceSettingCollection c)
+        {
+            Assert.Equal("IPv4", Single<string>(c, NetworkFieldType.IpVer).Value);
+            Assert.True(Single<bool>(c, NetworkFieldType.Dhcp).Value);
+            Assert.Equal("10.0.0.9", Single<string>(c, NetworkFieldType.Ip).Value);
+            Assert.Equal(8080, Port(c, ConnectionFieldType.HttpPort).SelectedValue);
+        }
+
+        [Fact]
+        public void HikConvertToThenUpdate()
+        {
+            var net = new NetDvrNetCfgV30 { EtherNet = new NetDvrEthernetV30[2], HttpPortNo = 80 };
+            net.EtherNet[0].DVRIP.IpV4 = "10.0.0.5";
+            net.EtherNet[0].DVRPort = 8000;
+            net.DnsServer2IpAddr.IpV4 = "1.1.1.1";
+            var rtsp = new NetDvrRtspCfg { Port = 554 };
+
+            var c = net.ConvertTo();
+            c.AddRange(rtsp.ConvertTo());
+            Assert.Equal("10.0.0.5", Single<string>(c, NetworkFieldType.Ip).Value);
+            Assert.Equal("1.1.1.1", Single<string>(c, NetworkFieldType.SecondaryDns).Value);
+            Assert.Equal(new ushort[] { 8000, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 80, 1, 65535 }, Range(c, ConnectionFieldType.HttpPort));
+            Assert.Equal(new ushort[] { 554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554);
+            Edit(c);
+            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 5554;
+
+            net = c.Update(net);
+            rtsp = c.Update(rtsp);
+            Assert.Equal(1, net.UseDhcp);
+            var again = net.ConvertTo();
+            again.AddRange(rtsp.ConvertTo());
+            AssertEdited(again);
+            Assert.Equal(5554, Port(again, ConnectionFieldType.RtspPort).SelectedValue);
+        }
+
+        [Fact]
+        public void DahuaConvertToThenUpdate()
+        {
+            var net = new DhdevNetCfg { EtherNet = new DhEthernet[2], TcpMaxConnectNum = 10, TcpPort = 37777, HttpPort = 80 };
+            net.EtherNet[0] = new DhEthernet { Valid = 0x01, DevIPAddr = "10.0.0.5", GatewayIP = "10.0.0.1" };
+            var dns = new DhdevDnsCfg { PrimaryIp = "8.8.8.8" };
+            var rtsp = new DhdevRtspCfg { Port = 1554 };
+
+            var c = net.ConvertTo();
+            c.AddRange(dns.ConvertTo());
+            c.AddRange(rtsp.ConvertTo());
+            Assert.False(Single<bool>(c, NetworkFieldType.Dhcp).Value);
+            Assert.Equal("8.8.8.8", Single<string>(c, NetworkFieldType.PrimaryDns).Value);
+            Assert.Equal(new ushort[] { 10, 0, 0 }, Range(c, ConnectionFieldType.MaxConnections));
+            Assert.Equal(new ushort[] { 37777, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 1554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Edit(c);
+            Port(c, ConnectionFieldType.MaxConnections).SelectedValue = 500;
+            Single<string>(c, NetworkFieldType.PrimaryDns).Value = "9.9.9.9";
+
+            net = c.Update(net);
+            Assert.Equal(0x03, net.EtherNet[0].Valid);
+            var again = net.ConvertTo();
+            again.AddRange(c.Update(dns).ConvertTo());
+            AssertEdited(again);
+            Assert.Equal(500, Port(again, ConnectionFieldType.MaxConnections).SelectedValue);
+            Assert.Equal("9.9.9.9", Single<string>(again, NetworkFieldType.PrimaryDns).Value);
+
+            Single<bool>(c, NetworkFieldType.Dhcp).Value = false;
+            Assert.Equal(0x01, c.Update(net).EtherNet[0].Valid);
+        }
+
+        [Fact]
+        public void SunellConvertToThenUpdate()
+        {
+            var network = new HostNetworkParam { AutoGetIpFlag = 0, LocalIp = "10.0.0.5", LocalSubnetMask = "255.0.0.0" };
+            var ports = new DevicePortParam { ControlPort = 30001, HttpPort = 80, RTSPPort = 554 };
+
+            var c = network.ConvertTo();
+            c.AddRange(ports.ConvertTo());
+            Assert.Equal("255.0.0.0", Single<string>(c, NetworkFieldType.SubnetMask).Value);
+            Assert.Equal(new ushort[] { 30001, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Edit(c);
+            Port(c, ConnectionFieldType.TcpPort).SelectedValue = 30002;
+
+            network = c.Update(network);
+            ports = c.Update(ports);
+            Assert.Equal(1, network.AutoGetIpFlag);
+            Assert.Equal(30002, ports.ControlPort);
+            var again = network.ConvertTo();
+            again.AddRange(ports.ConvertTo());
+            AssertEdited(again);
+        }
+
+        private static ushort[] Range(MarshalDeviceSettingCollection c, ConnectionFieldType field)
+        {
+            var port = Port(c, field);
+            return new[] { port.SelectedValue, port.MinAllowedValue, port.MaxAllowedValue };
+        }
+    }
+}
