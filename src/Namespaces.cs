@@ -1,6 +1,4 @@
 // Namespaces that the usings of the first commit name and that hold no type.
-namespace JALTEVIK.BusinessLogic.Entities.DeviceOriented { }
-namespace JALTEVIK.API { }
 namespace JALTEVIK.API.Event { }
 namespace JALTEVIK.Entities.BusinessProcedures { }
 namespace JALTEVIK.Entities.Event { }

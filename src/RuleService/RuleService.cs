@@ -10,7 +10,7 @@ using JALTEVIK.BusinessLogic.Properties;
 using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.Data;
-using AlarmService = API.RecordEventType;
+using AlarmService = JALTEVIK.API.RecordEventType;
 using Channel = Entities.DeviceOriented.Channel;
 
 namespace JALTEVIK.BusinessLogic.RuleService

@@ -1,0 +1,13 @@
+namespace Entities.DeviceOriented
+{
+    /// <summary>
+    /// Kind of an alarm event.
+    /// </summary>
+    public enum AlarmEventType
+    {
+        ChannelAlarm,
+        DeviceAlarm,
+        DeviceAlarmInput,
+        ExternalAlarm
+    }
+}

@@ -1,0 +1,10 @@
+namespace Entities.DeviceOriented
+{
+    /// <summary>
+    /// Kind of a channel alarm.
+    /// </summary>
+    public enum ChannelAlarmTypes
+    {
+        VideoMotion
+    }
+}

@@ -1,0 +1,12 @@
+namespace JALTEVIK.Entities.DeviceOriented
+{
+    /// <summary>
+    /// Whether a channel may be shown.
+    /// </summary>
+    public enum ChannelStatuses
+    {
+        InUse,
+        AccessDisabled,
+        NotInUse
+    }
+}

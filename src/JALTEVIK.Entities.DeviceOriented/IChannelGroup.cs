@@ -1,0 +1,11 @@
+using JALTEVIK.BusinessLogic;
+
+namespace JALTEVIK.Entities.DeviceOriented
+{
+    /// <summary>
+    /// A named group of channels in the channel tree.
+    /// </summary>
+    public interface IChannelGroup : IChannelTreeItem
+    {
+    }
+}
