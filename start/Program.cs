@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
 using System.Threading;
 using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Archive.Interfaces;
+using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Data;
 using NLog;
 
@@ -31,6 +34,10 @@ namespace JALTEVIK.Start
 
             JalteVikEntities.CreateDatabaseIfNew();
             Logger.Info("Database ready");
+
+            var repositoryManager = new RepositoryManager();
+            IArchiveSettings archiveSettings = repositoryManager.ArchiveSettingsRepository.Entities.First();
+            Logger.Info("Default record folder: {0}", archiveSettings.DefaultRecordFolder.Path);
 
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();

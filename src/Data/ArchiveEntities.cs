@@ -77,6 +77,15 @@ namespace JALTEVIK.Data
         public virtual record_folder record_folder { get; set; }
     }
 
+    /// <summary>
+    /// The recording schedule of a channel.
+    /// </summary>
+    public class channel_schedule_correspondence
+    {
+        public long channel_id { get; set; }
+        public long schedule_id { get; set; }
+    }
+
     public class schedule
     {
         public schedule()

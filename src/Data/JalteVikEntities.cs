@@ -30,6 +30,7 @@ namespace JALTEVIK.Data
         public virtual DbSet<system_log> system_log { get; set; }
         public virtual DbSet<setting> settings { get; set; }
         public virtual DbSet<schedule> schedules { get; set; }
+        public virtual DbSet<channel_schedule_correspondence> channel_schedule_correspondence { get; set; }
         public virtual DbSet<daily_schedule> daily_schedule { get; set; }
         public virtual DbSet<schedule_interval> schedule_interval { get; set; }
         public virtual DbSet<holiday_date> holiday_date { get; set; }
@@ -78,6 +79,12 @@ namespace JALTEVIK.Data
                 .HasOne(c => c.device).WithMany().HasForeignKey(c => c.device_id).OnDelete(DeleteBehavior.Cascade);
 
             modelBuilder.Entity<setting>().Property(s => s.id).ValueGeneratedNever();
+            modelBuilder.Entity<channel_schedule_correspondence>().HasKey(c => c.channel_id);
+            modelBuilder.Entity<channel_schedule_correspondence>().Property(c => c.channel_id).ValueGeneratedNever();
+            modelBuilder.Entity<channel_schedule_correspondence>()
+                .HasOne<channel>().WithMany().HasForeignKey(c => c.channel_id).OnDelete(DeleteBehavior.Cascade);
+            modelBuilder.Entity<channel_schedule_correspondence>()
+                .HasOne<schedule>().WithMany().HasForeignKey(c => c.schedule_id).OnDelete(DeleteBehavior.Cascade);
             modelBuilder.Entity<schedule>()
                 .HasMany(s => s.daily_schedule).WithOne().HasForeignKey(d => d.schedule_id).OnDelete(DeleteBehavior.Cascade);
             modelBuilder.Entity<schedule>()

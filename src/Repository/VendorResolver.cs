@@ -9,9 +9,9 @@ namespace JALTEVIK.BusinessLogic.Repository
     /// Maps a stored numeric vendor identifier onto the vendor enumeration during AutoMapper
     /// mapping.
     /// </summary>
-    public class VendorResolver : ValueResolver<long, VendorType>
+    public class VendorResolver : IValueResolver<long, object, VendorType>
     {
-        protected override VendorType ResolveCore(long source)
+        public VendorType Resolve(long source, object destination, VendorType destMember, ResolutionContext context)
         {
             // Plain numeric cast with no range check, so a stored number that matches no named
             // vendor still passes through as an unnamed enum value.

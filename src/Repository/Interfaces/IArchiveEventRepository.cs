@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
+using ArchivePackBuilder = JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder;
 
 namespace JALTEVIK.BusinessLogic.Repository.Interfaces
 {
