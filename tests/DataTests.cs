@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Repository.Interfaces;
 using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.BusinessLogic.SystemMaintenance;
@@ -12,20 +13,20 @@ using Xunit;
 namespace JALTEVIK.BusinessLogic.Tests
 {
     /// <summary>
-    /// The stores on a fresh SQLite file. RepositoryManager waits for the device types, so the
-    /// repositories are made directly.
+    /// The stores on a fresh SQLite file, through RepositoryManager where it hands them out.
     /// </summary>
     [Collection("Database")]
     public class DataTests : IDisposable
     {
         private readonly TestDatabase _db = new TestDatabase();
+        private readonly RepositoryManager _manager = new RepositoryManager();
 
         public void Dispose()
         {
             _db.Dispose();
         }
 
-        private static User CreateUser(UserRepository users, string name)
+        private static User CreateUser(IUserRepository<IUser> users, string name)
         {
             var user = new User { Username = name, PasswordHash = "h0", CreationDate = DateTime.Now };
             users.Create(user);
@@ -35,7 +36,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void UsersAndRoles()
         {
-            var users = new UserRepository();
+            var users = _manager.UserRepository;
             var user = CreateUser(users, "ann");
             users.AddToRole(users.FindByName("ann"), "Administrator");
             users.SetPasswordHash(user, "h1");
@@ -53,7 +54,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void LoginHistoryGivesLastUserAndLastAdmin()
         {
-            var users = new UserRepository();
+            var users = _manager.UserRepository;
             var admin = CreateUser(users, "admin");
             var operatorUser = CreateUser(users, "op");
             users.AddToRole(admin, "Administrator");
@@ -69,7 +70,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void AutorunPreferenceKeepsFlagsAndUser()
         {
-            var user = CreateUser(new UserRepository(), "auto");
+            var user = CreateUser(_manager.UserRepository, "auto");
             var autorun = new AutorunSettingsRepository();
             var record = autorun.GetAutorunSettings();
             record.IsAutoLoginChecked = true;
@@ -99,7 +100,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void WindowPropertiesSaveLoadClear()
         {
-            var windows = new WindowPropertiesRepository();
+            var windows = _manager.WindowPropertiesRepository;
             windows.SaveFromSource(new[]
             {
                 new WindowProperties { Left = 10, Width = 800, WindowType = WindowType.MainWindow, WindowState = System.Windows.WindowState.Maximized },
@@ -117,7 +118,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void SessionInfo()
         {
-            var sessions = new SessionInfoRepository();
+            var sessions = _manager.SessionInfoRepository;
             var session = new SessionInfo { StartTime = DateTime.Now, LastLogTime = DateTime.Now };
             sessions.Create(session);
             session.StopTime = session.StartTime.AddHours(1);
@@ -140,14 +141,14 @@ namespace JALTEVIK.BusinessLogic.Tests
             using (var context = new JalteVikEntities())
                 Assert.Single(context.system_log);
 
-            var systemLogSettings = new SystemLogSettingRepository();
+            var systemLogSettings = _manager.SystemLogSettingRepository;
             Assert.Equal(30, systemLogSettings.Load().KeepingDay);
             var setting = systemLogSettings.Load();
             setting.KeepingDay = 7;
             systemLogSettings.Save(setting);
-            Assert.Equal(7, new SystemLogSettingRepository().Load().KeepingDay);
+            Assert.Equal(7, _manager.SystemLogSettingRepository.Load().KeepingDay);
 
-            var sessionLogSettings = new SessionLogSettingRepository();
+            var sessionLogSettings = _manager.SessionLogSettingRepository;
             var sessionSetting = sessionLogSettings.Load();
             sessionSetting.SelectedTypeIDCollection.Add(6);
             sessionLogSettings.Save(sessionSetting);
@@ -157,7 +158,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void AlarmWindowSettings()
         {
-            var repository = new AlarmWindowSettingsRepository();
+            var repository = _manager.AlarmWindowSettingsRepository;
             Assert.True(repository.Load().IsCreated);
             var settings = repository.Load();
             settings.StatusOnNewEvents = AlarmWindowStatusOnNewEvents.NotShow;
@@ -173,7 +174,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void RecordFolders()
         {
-            var folders = (Repository.Interfaces.IRepository<Archive.Interfaces.IRecordFolder>)new RecordFolderRepository();
+            var folders = _manager.RecordFolderRepository;
             var folder = new RecordFolder { Path = _db.Folder, MaxSize = 5 };
             folders.Create(folder);
             folder.MaxSize = 6;
@@ -187,7 +188,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void SchedulesWithDailyIntervalsAndHolidays()
         {
-            var schedules = new ScheduleRepository();
+            var schedules = _manager.ScheduleRepository;
             var schedule = new Schedule { Name = "work" };
             var monday = new DailySchedule();
             monday.Add(new ScheduleInterval(TimeSpan.FromHours(8), TimeSpan.FromHours(17)));
