@@ -1,6 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading;
 using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.SystemLog;
+using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
 using NLog;
 
@@ -32,8 +36,15 @@ namespace JALTEVIK.Start
             JalteVikEntities.CreateDatabaseIfNew();
             Logger.Info("Database ready");
 
+            var systemLog = new SystemLog(new SystemLogRepository());
+            var systemPerimeter = new SystemPerimeter(new DeviceRepository(), new ChannelRepository());
+            systemPerimeter.Load();
+            Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
+
+            systemPerimeter.CloseAllConnections();
 
             Logger.Info("Stopped");
             LogManager.Shutdown();

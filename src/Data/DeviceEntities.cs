@@ -13,6 +13,16 @@ namespace JALTEVIK.Data
         /// 0 while the device is present; a removed device stays hidden until the restart.
         /// </summary>
         public long is_removed { get; set; }
+
+        /// <summary>
+        /// The device Guid as text, as channel.guid holds the channel's.
+        /// </summary>
+        public string guid { get; set; }
+
+        /// <summary>
+        /// The Vendor id, as record_file.vendor holds it.
+        /// </summary>
+        public long vendor { get; set; }
     }
 
     public class channel

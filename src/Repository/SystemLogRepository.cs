@@ -43,5 +43,25 @@ namespace JALTEVIK.BusinessLogic.Repository
                 return success;
             }
         }
+
+        public void Add(system_log record)
+        {
+            using (var context = new JalteVikEntities())
+            {
+                context.system_log.Add(record);
+                context.SaveChanges();
+            }
+        }
+
+        public IEnumerable<system_log> Find(DateTime startDateTime, DateTime endDateTime)
+        {
+            using (var context = new JalteVikEntities())
+            {
+                return context.system_log
+                    .Where(systemLogRecord => systemLogRecord.datetime >= startDateTime && systemLogRecord.datetime <= endDateTime)
+                    .OrderBy(systemLogRecord => systemLogRecord.datetime)
+                    .ToList();
+            }
+        }
     }
 }

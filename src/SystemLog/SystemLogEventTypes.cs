@@ -71,5 +71,13 @@ namespace JALTEVIK.BusinessLogic.SystemLog
         /// This is the highest value; the next unused number above it is 55.
         /// </summary>
         ArchiveCleanByRecycleRule = 54,
+        /// <summary>
+        /// The names the rules log under: the same events, and numbers, as AlarmInputStart/Stop
+        /// and MotionDetectionStart/Stop.
+        /// </summary>
+        AlarmInputSignal = AlarmInputStart,
+        AlarmInputSignalEnd = AlarmInputStop,
+        VideoMotionBegin = MotionDetectionStart,
+        VideoMotionEnd = MotionDetectionStop,
     }
 }

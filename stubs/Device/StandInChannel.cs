@@ -68,6 +68,14 @@ namespace StandIn.Device
             }
         }
 
+        /// <summary>
+        /// Takes the key the channel row got when stored.
+        /// </summary>
+        public void SetId(long id)
+        {
+            Id = id;
+        }
+
         internal void SetInitialized(bool isInitialized)
         {
             IsInitialized = isInitialized;

@@ -68,6 +68,14 @@ namespace StandIn.Device
         public event EventHandler<DeviceStatusChangedEventArgs> DeviceStatusChanged;
 
         /// <summary>
+        /// Takes the key the device row got when stored.
+        /// </summary>
+        public void SetId(long id)
+        {
+            Id = id;
+        }
+
+        /// <summary>
         /// Connects at once: the channels are initialised and the status becomes Ready.
         /// </summary>
         public void Connect()
