@@ -3,6 +3,9 @@ using System.Linq;
 using System.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Settings.Builder;
+using JALTEVIK.BusinessLogic.Settings.Facade;
+using JALTEVIK.BusinessLogic.Settings.Manager;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
@@ -40,6 +43,9 @@ namespace JALTEVIK.Start
             var systemPerimeter = new SystemPerimeter(new DeviceRepository(), new ChannelRepository());
             systemPerimeter.Load();
             Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
+            var deviceSettingsFacade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(systemPerimeter),
+                new DeviceSettingsBuilderHelper(systemPerimeter));
 
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using JALTEVIK.API;
+using JALTEVIK.BusinessLogic.Settings.Builder;
+using JALTEVIK.BusinessLogic.Settings.Enums;
+using JALTEVIK.BusinessLogic.Settings.Facade;
+using JALTEVIK.BusinessLogic.Settings.Manager;
+using JALTEVIK.BusinessLogic.Settings.MarshalObjects;
+using Xunit;
+
+namespace JALTEVIK.BusinessLogic.Tests
+{
+    /// <summary>
+    /// Device settings through the facade, on devices added through the system perimeter.
+    /// </summary>
+    [Collection("Database")]
+    public class DeviceSettingsFacadeTests : IDisposable
+    {
+        private static readonly HashSet<DeviceSettingsType> Types =
+            new HashSet<DeviceSettingsType> { DeviceSettingsType.Network, DeviceSettingsType.Connections };
+
+        private readonly TestDatabase _db = new TestDatabase();
+        private readonly Guid _deviceGuid = Guid.NewGuid();
+        private DeviceSettingsFacade _facade;
+
+        public void Dispose()
+        {
+            _db.Dispose();
+        }
+
+        private void AddDevice(long vendorId)
+        {
+            var perimeter = SystemPerimeterTests.NewPerimeter();
+            SystemPerimeterTests.Add(perimeter, SystemPerimeterTests.NewDevice(_deviceGuid, (Vendor)vendorId));
+            _facade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(perimeter), new DeviceSettingsBuilderHelper(perimeter));
+        }
+
+        private static MarshalDeviceSettingSingle<string> Text(MarshalDeviceSettings s, NetworkFieldType field)
+        {
+            return (MarshalDeviceSettingSingle<string>)s.Settings.Get(DeviceSettingsType.Network, field);
+        }
+
+        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettings s, ConnectionFieldType field)
+        {
+            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)s.Settings.Get(DeviceSettingsType.Connections, field);
+        }
+
+        [Theory]
+        [InlineData(1, "192.168.1.64", 8000)]
+        [InlineData(2, "192.168.1.108", 37777)]
+        [InlineData(3, "192.168.1.100", 30001)]
+        public void ReadDeviceSettings(long vendorId, string ip, int tcpPort)
+        {
+            AddDevice(vendorId);
+            var settings = _facade.GetForDevice(_deviceGuid, Types);
+
+            Assert.Equal(ip, Text(settings, NetworkFieldType.Ip).Value);
+            var tcp = Port(settings, ConnectionFieldType.TcpPort);
+            Assert.Equal(new[] { tcpPort, 1025, 65535 }, new int[] { tcp.SelectedValue, tcp.MinAllowedValue, tcp.MaxAllowedValue });
+            var http = Port(settings, ConnectionFieldType.HttpPort);
+            Assert.Equal(new[] { 80, 1, 65535 }, new int[] { http.SelectedValue, http.MinAllowedValue, http.MaxAllowedValue });
+            Assert.Equal(554, Port(settings, ConnectionFieldType.RtspPort).SelectedValue);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void ChangeIpAndHttpPortSaveAndReadAgain(long vendorId)
+        {
+            AddDevice(vendorId);
+            var settings = _facade.GetForDevice(_deviceGuid, Types);
+            Text(settings, NetworkFieldType.Ip).Value = "10.0.0.9";
+            Port(settings, ConnectionFieldType.HttpPort).SelectedValue = 8080;
+            _facade.SaveForDevice(_deviceGuid, settings);
+
+            var again = _facade.GetForDevice(_deviceGuid, Types);
+            Assert.Equal("10.0.0.9", Text(again, NetworkFieldType.Ip).Value);
+            Assert.Equal(8080, Port(again, ConnectionFieldType.HttpPort).SelectedValue);
+        }
+
+        [Fact]
+        public void PortOutOfRangeAndReadOnlyFieldAreRefused()
+        {
+            AddDevice(Vendor.Hik.Id);
+            var settings = _facade.GetForDevice(_deviceGuid, Types);
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(settings, ConnectionFieldType.TcpPort).SelectedValue = 1024);
+            var ipVer = Text(settings, NetworkFieldType.IpVer);
+            Assert.True(ipVer.IsReadOnly);
+            ipVer.Value = "IPv6";
+            _facade.SaveForDevice(_deviceGuid, settings);
+
+            var again = _facade.GetForDevice(_deviceGuid, Types);
+            Assert.Equal("IPv4", Text(again, NetworkFieldType.IpVer).Value);
+            Assert.Equal(8000, Port(again, ConnectionFieldType.TcpPort).SelectedValue);
+        }
+    }
+}
