@@ -4,6 +4,11 @@ using System.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Settings.Builder;
+using JALTEVIK.BusinessLogic.Settings.Facade;
+using JALTEVIK.BusinessLogic.Settings.Manager;
+using JALTEVIK.BusinessLogic.SystemLog;
+using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
 using NLog;
 
@@ -36,11 +41,21 @@ namespace JALTEVIK.Start
             Logger.Info("Database ready");
 
             var repositoryManager = new RepositoryManager();
+            var systemLog = new SystemLog(new SystemLogRepository());
+            var systemPerimeter = new SystemPerimeter(repositoryManager.DeviceRepository, repositoryManager.ChannelRepository);
+            systemPerimeter.Load();
+            Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
             IArchiveSettings archiveSettings = repositoryManager.ArchiveSettingsRepository.Entities.First();
             Logger.Info("Default record folder: {0}", archiveSettings.DefaultRecordFolder.Path);
 
+            var deviceSettingsFacade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(systemPerimeter),
+                new DeviceSettingsBuilderHelper(systemPerimeter));
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
+
+            systemPerimeter.CloseAllConnections();
 
             Logger.Info("Stopped");
             LogManager.Shutdown();
