@@ -1,7 +1,6 @@
-// Stands in for the Dahua device SDK's configuration calls CLIENT_GetDevConfig/CLIENT_SetDevConfig
-// with DH_DEV_NETCFG, DH_DEV_DNS_CFG and DH_DEV_RTSP_CFG. Instead of a login handle the calls take
-// the device they talk to; each device keeps an in-memory copy of its structures, holding factory
-// defaults until they are set.
+// Stands in for the Dahua device SDK's calls that get and set a device's network, DNS and RTSP
+// configuration. Instead of a login handle the calls take the device they talk to; each device keeps
+// an in-memory copy of its structures, holding factory defaults until they are set.
 using System.Collections.Generic;
 
 namespace SdkWrapper.Dahua

@@ -1,7 +1,6 @@
-// Stands in for the Hik device SDK's configuration calls NET_DVR_GetDVRConfig/NET_DVR_SetDVRConfig
-// (NET_DVR_GET_NETCFG_V30/NET_DVR_SET_NETCFG_V30) and NET_DVR_GetRtspConfig/NET_DVR_SetRtspConfig.
-// Instead of a login handle the calls take the device they talk to; each device keeps an in-memory
-// copy of its structures, holding factory defaults until they are set.
+// Stands in for the Hik device SDK's calls that get and set a device's network and RTSP
+// configuration. Instead of a login handle the calls take the device they talk to; each device keeps
+// an in-memory copy of its structures, holding factory defaults until they are set.
 using System.Collections.Generic;
 
 namespace SdkWrapper.Hik
