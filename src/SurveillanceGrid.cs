@@ -161,7 +161,7 @@ namespace JALTEVIK.BusinessLogic
             }
 
             // Проверка корректности позиции ячейки
-            if (position > this.GridScheme.CellList.Count())
+            if (position >= this.GridScheme.CellList.Count())
             {
                 throw new ArgumentOutOfRangeException(string.Format("Невозможно назначить канал ячейке. Статус канала : {0}!", channel.Status.ToString()), "position");
             }
@@ -219,12 +219,12 @@ namespace JALTEVIK.BusinessLogic
 
 
         /// <summary>
-        /// Rejects negative or duplicate positions and positions above the scheme's cell count.
+        /// Rejects negative or duplicate positions and positions from the scheme's cell count up.
         /// Unlike the channel overload, it leaves IsChanged untouched.
         /// </summary>
         public void AddCell(ISurveillanceCell cell)
         {
-            if (cell.GridPosition < 0 || cell.GridPosition > this.GridScheme.CellList.Count() || _surveillanceCellCollection.Any(c => c.GridPosition == cell.GridPosition))
+            if (cell.GridPosition < 0 || cell.GridPosition >= this.GridScheme.CellList.Count() || _surveillanceCellCollection.Any(c => c.GridPosition == cell.GridPosition))
             {
                 throw new ArgumentOutOfRangeException(string.Format("Невозможно назначить канал ячейке. Ячейка с указанной позицией уже существует!"), "position");
             }

@@ -133,6 +133,7 @@ namespace JALTEVIK.BusinessLogic
                 // If no scheme has this id, scheme is null and the grid loses its scheme link.
                 var scheme = db.grid_scheme.FirstOrDefault(gs => gs.id == entity.GridScheme.Id);
                 grid.grid_scheme = scheme;
+                grid.name = entity.Name;
 
                 db.SaveChanges();
             }

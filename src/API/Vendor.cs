@@ -1,9 +1,13 @@
+using System;
+using System.Runtime.Serialization;
+
 namespace JALTEVIK.API
 {
     /// <summary>
     /// Maker of a device. There is one instance per known vendor, so vendors compare by reference.
     /// </summary>
-    public sealed class Vendor
+    [Serializable]
+    public sealed class Vendor : IObjectReference
     {
         public static readonly Vendor Hik = new Vendor(1, "hik");
         public static readonly Vendor Dahua = new Vendor(2, "dahua");
@@ -44,6 +48,15 @@ namespace JALTEVIK.API
                 return Sunell;
             }
             return new Vendor(id, "file");
+        }
+
+        /// <summary>
+        /// A vendor read back by BinaryFormatter (the device of a cloned layout's channel) becomes
+        /// the known instance again.
+        /// </summary>
+        public object GetRealObject(StreamingContext context)
+        {
+            return (Vendor)Id;
         }
     }
 }

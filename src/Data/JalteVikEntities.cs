@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Text;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 
@@ -110,7 +111,8 @@ namespace JALTEVIK.Data
         /// Makes the schema from the model when the database does not exist yet, with the rows the
         /// code assumes: autorun row 1, the default record folder (a folder "records" beside the
         /// database file, created on disk) and the archive settings, the constant schedule (id 1)
-        /// and the stop schedule (id 2), the roles Administrator and Operator.
+        /// and the stop schedule (id 2), the roles Administrator and Operator, the grid schemes of 1,
+        /// 4 (the default scheme), 6 and 13 cells.
         /// </summary>
         public static void CreateDatabaseIfNew()
         {
@@ -135,8 +137,36 @@ namespace JALTEVIK.Data
                 db.schedules.Add(PermanentSchedule(2, "Stop", false));
                 db.roles.Add(new role { id = Guid.NewGuid().ToString(), name = BusinessLogic.Resources.AdminRoleName });
                 db.roles.Add(new role { id = Guid.NewGuid().ToString(), name = BusinessLogic.Resources.OperatorRoleName });
+                db.grid_scheme.Add(GridSchemeRow(1, "1 ячейка",
+                    "<GridScheme><Row Height=\"1\" /><Column Width=\"1\" /><Cell Row=\"0\" Column=\"0\" /></GridScheme>"));
+                db.grid_scheme.Add(GridSchemeRow(BusinessLogic.DefaultGridScheme.FourCellSchemeId,
+                    BusinessLogic.DefaultGridScheme.FourCellSchemeName, BusinessLogic.DefaultGridScheme.FourCellSchemeXml));
+                // A large cell over two rows and columns, five small ones to its right and below.
+                db.grid_scheme.Add(GridSchemeRow(3, "6 ячеек",
+                    "<GridScheme><Row Height=\"1\" /><Row Height=\"1\" /><Row Height=\"1\" />" +
+                    "<Column Width=\"1\" /><Column Width=\"1\" /><Column Width=\"1\" />" +
+                    "<Cell Row=\"0\" Column=\"0\" RowSpan=\"2\" ColumnSpan=\"2\" /><Cell Row=\"0\" Column=\"2\" />" +
+                    "<Cell Row=\"1\" Column=\"2\" /><Cell Row=\"2\" Column=\"0\" /><Cell Row=\"2\" Column=\"1\" />" +
+                    "<Cell Row=\"2\" Column=\"2\" /></GridScheme>"));
+                // A large cell over the middle two rows and columns, twelve small ones around it.
+                db.grid_scheme.Add(GridSchemeRow(4, "13 ячеек",
+                    "<GridScheme><Row Height=\"1\" /><Row Height=\"1\" /><Row Height=\"1\" /><Row Height=\"1\" />" +
+                    "<Column Width=\"1\" /><Column Width=\"1\" /><Column Width=\"1\" /><Column Width=\"1\" />" +
+                    "<Cell Row=\"0\" Column=\"0\" /><Cell Row=\"0\" Column=\"1\" /><Cell Row=\"0\" Column=\"2\" />" +
+                    "<Cell Row=\"0\" Column=\"3\" /><Cell Row=\"1\" Column=\"0\" />" +
+                    "<Cell Row=\"1\" Column=\"1\" RowSpan=\"2\" ColumnSpan=\"2\" /><Cell Row=\"1\" Column=\"3\" />" +
+                    "<Cell Row=\"2\" Column=\"0\" /><Cell Row=\"2\" Column=\"3\" /><Cell Row=\"3\" Column=\"0\" />" +
+                    "<Cell Row=\"3\" Column=\"1\" /><Cell Row=\"3\" Column=\"2\" /><Cell Row=\"3\" Column=\"3\" /></GridScheme>"));
                 db.SaveChanges();
             }
+        }
+
+        /// <summary>
+        /// A grid_scheme row holding the scheme XML as UTF-8 bytes.
+        /// </summary>
+        private static grid_scheme GridSchemeRow(long id, string name, string xml)
+        {
+            return new grid_scheme { id = id, name = name, scheme = Encoding.UTF8.GetBytes(xml) };
         }
 
         /// <summary>

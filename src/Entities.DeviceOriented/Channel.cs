@@ -9,6 +9,7 @@ namespace Entities.DeviceOriented
     /// Base of the device channels. Timed stops of alarm recordings act only on channels derived
     /// from it.
     /// </summary>
+    [Serializable]
     public abstract class Channel : IChannel
     {
         public long Id { get; protected set; }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity.Validation;
+using Microsoft.EntityFrameworkCore;
 using System.Diagnostics;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
@@ -79,17 +79,14 @@ namespace JALTEVIK.BusinessLogic.Repository
                     db.SaveChanges();
                 }
             }
-            catch (DbEntityValidationException ex)
+            catch (DbUpdateException ex)
             {
-                // Validation errors are only traced and then swallowed, so the caller gets no
+                // Save errors are only traced and then swallowed, so the caller gets no
                 // exception, and a failure on the second save can leave the grid row stored
                 // without its cells.
-                foreach (DbEntityValidationResult validationError in ex.EntityValidationErrors)
+                foreach (var entry in ex.Entries)
                 {
-                    foreach (DbValidationError err in validationError.ValidationErrors)
-                    {
-                        Trace.TraceInformation("Property: {0} Error: {1}", err.PropertyName, err.ErrorMessage);
-                    }
+                    Trace.TraceInformation("Entity: {0} Error: {1}", entry.Metadata.Name, ex.GetBaseException().Message);
                 }
             }
         }
@@ -110,6 +107,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                     throw new ArgumentOutOfRangeException("entity", "Раскладка с указанным id не найдена");
                 }
                 // Коллекция сохраняется, создавая новые строки.
+                db.grid_channel_corespondance.RemoveRange(db.grid_channel_corespondance.Where(item => item.grid_id == entity.Id));
                 SaveCellCollection(entity, db);
                 db.SaveChanges();
             }

@@ -9,6 +9,7 @@ using JALTEVIK.Entities.DeviceOriented;
 
 namespace StandIn.Device
 {
+    [Serializable]
     public class StandInChannel : Channel
     {
         private readonly List<StandInStream> _streams = new List<StandInStream>();

@@ -11,6 +11,7 @@ using JALTEVIK.Entities.DeviceOriented;
 
 namespace StandIn.Device
 {
+    [Serializable]
     public class StandInDevice : IDevice
     {
         private readonly List<StandInChannel> _channels;
@@ -65,6 +66,7 @@ namespace StandIn.Device
 
         public DeviceStatuses Status { get; private set; }
 
+        [field: NonSerialized]
         public event EventHandler<DeviceStatusChangedEventArgs> DeviceStatusChanged;
 
         /// <summary>

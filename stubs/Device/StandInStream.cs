@@ -8,10 +8,13 @@ using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
 
 namespace StandIn.Device
 {
+    [Serializable]
     public class StandInStream : IStream
     {
         private readonly object _lock = new object();
+        [NonSerialized]
         private EventHandler<FrameDataEventArgs> _newFrameData;
+        [NonSerialized]
         private ManualResetEvent _stopFrames;
 
         public StandInStream(StreamTypes streamType)

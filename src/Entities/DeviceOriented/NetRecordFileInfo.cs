@@ -5,6 +5,7 @@ namespace JALTEVIK.BusinessLogic.Entities.DeviceOriented
     /// <summary>
     /// Time span of a record held by a device.
     /// </summary>
+    [Serializable]
     public class NetRecordFileInfo
     {
         public NetRecordFileInfo(DateTime startTime, DateTime endTime)
