@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.Data;
@@ -31,6 +32,7 @@ namespace JALTEVIK.Start
 
             JalteVikEntities.CreateDatabaseIfNew();
             Logger.Info("Database ready");
+            Logger.Info("Grid schemes: {0}", new GridSchemeRepository().Entities.Count());
 
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();

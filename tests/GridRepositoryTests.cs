@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
+using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Security.Interfaces;
+using Xunit;
+
+namespace JALTEVIK.BusinessLogic.Tests
+{
+    /// <summary>
+    /// The user layouts and the windows' layouts on a fresh SQLite file, with the channels of a
+    /// stand-in device added to the perimeter.
+    /// </summary>
+    [Collection("Database")]
+    public class GridRepositoryTests : IDisposable
+    {
+        private readonly TestDatabase _db = new TestDatabase();
+        private readonly ISystemPerimeter _perimeter;
+        private readonly List<IChannel> _channels;
+        private readonly GridSchemeRepository _schemes = new GridSchemeRepository();
+
+        public GridRepositoryTests()
+        {
+            _perimeter = new JALTEVIK.BusinessLogic.SystemPerimeter.SystemPerimeter(new DeviceRepository(), new ChannelRepository());
+            var added = new ManualResetEventSlim();
+            _perimeter.AddCompletedEvent += (sender, e) => added.Set();
+            _perimeter.StartAddDevice(GridTests.Device(1, 3), new IPasswordsRecord[0], CancellationToken.None);
+            Assert.True(added.Wait(TimeSpan.FromSeconds(10)));
+            _channels = _perimeter.DeviceCollection.Single().Channels.Select(c => _perimeter.GetChannelById(c.Id)).ToList();
+        }
+
+        public void Dispose()
+        {
+            _perimeter.CloseAllConnections();
+            _db.Dispose();
+        }
+
+        private SurveillanceGrid Grid(string name, int cellCount)
+        {
+            var grid = new SurveillanceGrid(_schemes.GetById(DefaultGridScheme.FourCellSchemeId), name);
+            for (int i = 0; i < cellCount; i++)
+            {
+                grid.AddCell(_channels[i]).SelectedStreamType = StreamTypes.Sub;
+            }
+            return grid;
+        }
+
+        [Fact]
+        public void UserLayoutSavedLoadedRenamedDeleted()
+        {
+            var repository = new SurveillanceGridRepository(_schemes, _perimeter);
+            var grid = Grid("Layout", 2);
+            grid.SurveillanceCellCollection[0].IsSoundSwitchOn = true;
+
+            repository.Create(grid);
+            var loaded = repository.GetById(grid.Id);
+            Assert.True(grid.IsEqual(loaded));
+            Assert.Same(_channels[1], loaded.SurveillanceCellCollection.Single(c => c.GridPosition == 1).Channel);
+
+            loaded.Name = "Renamed";
+            ((SurveillanceGrid)loaded).AddCell(_channels[2]);
+            repository.Update(loaded);
+            var updated = repository.Entities.Single();
+            Assert.Equal("Renamed", updated.Name);
+            Assert.True(loaded.IsEqual(updated));
+
+            Assert.Throws<ArgumentException>(() => repository.Create(Grid("Renamed", 0)));
+            repository.Delete(updated);
+            Assert.Null(repository.GetById(grid.Id));
+        }
+
+        [Fact]
+        public void CellOfGoneChannelDroppedOnLoad()
+        {
+            var repository = new SurveillanceGridRepository(_schemes, _perimeter);
+            var grid = Grid("Layout", 1);
+            grid.AddCell(GridTests.Device(100, 1).Channels.Single());
+
+            repository.Create(grid);
+
+            Assert.Equal(new long[] { 0 }, repository.GetById(grid.Id).SurveillanceCellCollection.Select(c => c.GridPosition).ToArray());
+        }
+
+        [Fact]
+        public void WindowGridSavedUpdatedLoaded()
+        {
+            var repository = new SurveillanceSystemGridRepository(_perimeter, _schemes);
+            var grid = Grid("Window", 2);
+
+            repository.Create(grid);
+            grid.AddCell(_channels[2]);
+            grid.SurveillanceCellCollection[0].SelectedStreamType = StreamTypes.Main;
+            repository.Update(grid);
+
+            Assert.True(grid.IsEqual(repository.Entities.Single()));
+            Assert.Empty(new SurveillanceGridRepository(_schemes, _perimeter).Entities);
+        }
+    }
+}
