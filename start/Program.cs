@@ -39,6 +39,7 @@ namespace JALTEVIK.Start
 
             JalteVikEntities.CreateDatabaseIfNew();
             Logger.Info("Database ready");
+            Logger.Info("Grid schemes: {0}", new GridSchemeRepository().Entities.Count());
 
             var repositoryManager = new RepositoryManager();
             var systemLog = new SystemLog(new SystemLogRepository());
