@@ -11,3 +11,4 @@ namespace JALTEVIK.Utils { }
 namespace JALTEVIK.VSS_Proxy { }
 namespace API { }
 namespace Entities { }
+namespace JALTEVIK.BusinessLogic.SystemPerimeter { }

@@ -26,9 +26,12 @@ namespace StandIn.Device
             get { return EncodeModes.Mjpeg; }
         }
 
+        /// <summary>
+        /// 25, the rate at which ffmpeg reads raw MJPEG, so recorded and downloaded frames keep their time.
+        /// </summary>
         public byte FrameRate
         {
-            get { return 10; }
+            get { return 25; }
         }
 
         /// <summary>

@@ -19,7 +19,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         /// </summary>
         protected const string DateTimePattern = "dd.MM.yyyy_HH-mm-ss";
         protected const string TimeSpanPattern = "HH_mm_ss";
-        private const string TemporaryFileFormat = ".mpeg";
+        /// <summary>
+        /// Raw MJPEG: it carries the recorded MJPEG, which MPEG-PS cannot, and joins byte by byte
+        /// through the concat protocol.
+        /// </summary>
+        private const string TemporaryFileFormat = ".mjpeg";
         protected PackInfoBase packInfo;
         public EventHandler<DownloadProgressUpdatedEventArgs> OnDownloadedProgress;
 
@@ -71,7 +75,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         protected string GetTempFileName()
         {
             // A GUID name keeps temporary files from colliding.
-            return string.Format("{0}\\{1}{2}", GetTempDirectory(), Guid.NewGuid(), TemporaryFileFormat);
+            return Path.Combine(GetTempDirectory(), Guid.NewGuid() + TemporaryFileFormat);
         }
 
         protected string GetFormatFile(string path)
@@ -124,12 +128,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         protected string GetFileName(string path, IChannel channel, DateTime start, DateTime end)
         {
             // The name joins the device name, channel name, start and end with underscores.
-            var result = string.Format("{0}\\{1}_{2}_{3}_{4}",
-                                   path,
+            var result = Path.Combine(path, string.Format("{0}_{1}_{2}_{3}",
                                    channel.CoupledDevice.Name,
                                    channel.Name,
                                    start.ToString(DateTimePattern),
-                                   end.ToString(DateTimePattern));
+                                   end.ToString(DateTimePattern)));
             // Path.Combine returns result unchanged when path is absolute. OutputDirectory is
             // prefixed only to a relative path.
             return CreateNewFileIfExist(Path.Combine(OutputDirectory, GetFormatFile(result)));

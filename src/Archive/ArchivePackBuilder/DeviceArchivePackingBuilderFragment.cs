@@ -252,7 +252,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             var sb = new StringBuilder();
             foreach (var pathfile in paths)
             {
-                sb.AppendFormat("\"{0}\"|", pathfile);
+                sb.AppendFormat("{0}|", pathfile);
             }
 
             // Drops the trailing separator; paths always holds at least one entry here, so the
@@ -260,7 +260,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             sb.Remove(sb.Length - 1, 1);
             // Uses the tool's concat protocol with stream copy, so inputs must share codec
             // parameters to join without re-encoding.
-            var arg = String.Format("-i concat:\"{0}\" -codec copy {1}", sb, pathResult);
+            var arg = String.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
 
             return new MmpegArgument(arg, pathResult);
         }

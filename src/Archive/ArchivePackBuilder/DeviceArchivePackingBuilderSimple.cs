@@ -20,7 +20,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 		private readonly List<PlayBackDeviceRecord> _records;
 		private readonly List<string> _tempFiles = new List<string>();
 
-		public PackInfo PackInfo => packInfo;
+		public PackInfo PackInfo => (PackInfo)packInfo;
 
 		public DeviceArchivePackingBuilderSimple(
 			PackInfo packInfo,
@@ -73,6 +73,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 		public override int GetCountFragments()
 		{
 			return _records.Count;
+		}
+
+		public override List<PackFragment> GetFragments()
+		{
+			throw new NotSupportedException();
 		}
 
 		public override List<string> GetTempFiles()

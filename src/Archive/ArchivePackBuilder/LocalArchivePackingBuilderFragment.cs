@@ -90,9 +90,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // Отсюда начинается чтение записи
             foreach (var channel in _channels)
             {
-                // Each pass replaces recordFiles, so only the last channel's records reach the
-                // fragment count below.
-                recordFiles = GetRecordFiles(channel.Id, PackInfo.PackFragments);
+                // Records from all channels are pooled, so a fragment is listed once even if several
+                // channels cover it.
+                recordFiles.AddRange(GetRecordFiles(channel.Id, PackInfo.PackFragments));
             }
             return GetCountFragmentForRecords(recordFiles, PackInfo.PackFragments);
         }
@@ -268,14 +268,14 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             var sb = new StringBuilder();
             foreach (var pathResult1 in paths)
             {
-                sb.AppendFormat("\"{0}\"|", pathResult1);
+                sb.AppendFormat("{0}|", pathResult1);
             }
 
             // This drops the trailing '|' separator. Both callers pass two paths, so the builder
             // is never empty here.
             sb.Remove(sb.Length - 1, 1);
 
-            var generateStrArgs = string.Format("-i concat:\"{0}\" -codec copy {1}", sb, pathResult);
+            var generateStrArgs = string.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
             var result = new MmpegArgument(generateStrArgs, pathResult);
             return result;
         }

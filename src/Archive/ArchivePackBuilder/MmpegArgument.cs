@@ -33,7 +33,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             }
         }
 
-        public MmpegArgument(string args, string tempFile, string file,bool isNeedExports = false)
+        /// <summary>
+        /// isDeleteInputFile is accepted for the callers that name it; the runner deletes the
+        /// temporary files at the end in any case.
+        /// </summary>
+        public MmpegArgument(string args, string tempFile, string file,bool isNeedExports = false, bool isDeleteInputFile = false)
             : this(args, tempFile, file, null)
         {
             IsNeedExports = isNeedExports;

@@ -60,7 +60,16 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 			};
 
 			_exeProcess.Exited += exeProcess_Exited;
-			_exeProcess.Start();
+			try
+			{
+				_exeProcess.Start();
+			}
+			catch (Exception ex)
+			{
+				// A process that cannot start never exits, so Start is released here.
+				_taskCompletionSource.TrySetException(ex);
+				return;
+			}
 
 			// Busy-polls cancellation while the process runs; this loop is the only place the
 			// cancellation tokens are observed.
@@ -124,7 +133,8 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
 		private void exeProcess_Exited(object sender, EventArgs e)
 		{
-			_taskCompletionSource.TrySetResult(!_isStop);
+			// Success only for a zero exit code of a process that was not stopped.
+			_taskCompletionSource.TrySetResult(!_isStop && _exeProcess.ExitCode == 0);
 		}
 		#endregion
 	}
