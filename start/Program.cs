@@ -4,6 +4,8 @@ using System.Threading;
 using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.SystemLog;
+using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
 using NLog;
 
@@ -39,8 +41,15 @@ namespace JALTEVIK.Start
             IArchiveSettings archiveSettings = repositoryManager.ArchiveSettingsRepository.Entities.First();
             Logger.Info("Default record folder: {0}", archiveSettings.DefaultRecordFolder.Path);
 
+            var systemLog = new SystemLog(new SystemLogRepository());
+            var systemPerimeter = new SystemPerimeter(new DeviceRepository(), new ChannelRepository());
+            systemPerimeter.Load();
+            Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
+
+            systemPerimeter.CloseAllConnections();
 
             Logger.Info("Stopped");
             LogManager.Shutdown();
