@@ -11,4 +11,3 @@ namespace JALTEVIK.Utils { }
 namespace JALTEVIK.VSS_Proxy { }
 namespace API { }
 namespace Entities { }
-namespace JALTEVIK.BusinessLogic.SystemPerimeter { }
