@@ -5,6 +5,8 @@ namespace JALTEVIK.Entities.Event { }
 namespace JALTEVIK.BusinessLogic.Utils { }
 namespace JALTEVIK.BusinessLogic.Channels { }
 namespace JALTEVIK.BusinessLogic.Archive.ViewModel { }
+namespace JALTEVIK.BusinessLogic.Archive.ChannelManagers { }
+namespace JALTEVIK.BusinessLogic.Archive.RecordThreads { }
 namespace JALTEVIK.Data.Interactors { }
 namespace JALTEVIK.BusinessLogic.Properties { }
 namespace JALTEVIK.Utils { }

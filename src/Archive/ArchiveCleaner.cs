@@ -91,7 +91,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // Защита от дурака
                 size = size > ArchiveSettings.DefaultRecordFolder.MaxSize ? ArchiveSettings.DefaultRecordFolder.MaxSize : size;
 
-                ThrowIfDirectoryNotExist();
+                ThrowIfDirectoryNotExist(ArchiveSettings.DefaultRecordFolder.Path);
 
                 // The dummy's bytes count as free, since the dummy only holds quota that
                 // recordings may take.
@@ -145,7 +145,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // Защита от дурака
                 size = size > recordFolder.MaxSize ? recordFolder.MaxSize : size;
 
-                ThrowIfDirectoryNotExist();
+                ThrowIfDirectoryNotExist(recordFolder.Path);
 
                 long initialFreeSpace = GetFreeSpace(recordFolder);
 
@@ -375,13 +375,13 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <summary>
         /// Проверить существует ли директория
         /// </summary>
-        private void ThrowIfDirectoryNotExist()
+        private void ThrowIfDirectoryNotExist(string path)
         {
-            // Only the default record folder is checked.
-            if (!Directory.Exists(ArchiveSettings.DefaultRecordFolder.Path))
+            // The folder being cleaned is checked.
+            if (!Directory.Exists(path))
             {
-                Logger.Error(Resources.DirectoryNotFound + ArchiveSettings.DefaultRecordFolder.Path);
-                throw new DirectoryNotFoundException(Resources.DirectoryNotFound + ArchiveSettings.DefaultRecordFolder.Path);
+                Logger.Error(Resources.DirectoryNotFound + path);
+                throw new DirectoryNotFoundException(Resources.DirectoryNotFound + path);
             }
         }
 
@@ -406,8 +406,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <returns></returns>
         private static string GetPathToDummyFile(string pathToDirectory)
         {
-            // Parts are joined with a backslash, so Windows separators are assumed.
-            return string.Format(@"{0}\{1}", pathToDirectory, DUMMY_FILE_NAME);
+            return Path.Combine(pathToDirectory, DUMMY_FILE_NAME);
         }
 
         /// <summary>
@@ -603,14 +602,14 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <param name="size">Размер резервируемого места</param>
         private static void CreateDummyIfNotExist(string directory, long size)
         {
-            var driveName = Path.GetPathRoot(directory);
+            var driveName = Path.GetFullPath(directory);
             // The existing dummy's bytes count as available because the dummy is resized in place.
             // Example: 20 GB free on the drive and a 10 GB dummy allow a dummy of just under 30
             // GB.
             long sizeToBeFree = TotalFreeSpaceOnDrive(driveName) + GetDummySize(directory);
             if (sizeToBeFree > size)
             {
-                var pathToDummyFile = string.Format(@"{0}\{1}", directory, DUMMY_FILE_NAME);
+                var pathToDummyFile = Path.Combine(directory, DUMMY_FILE_NAME);
                 // Despite the method name, an existing dummy is resized to size, whether that
                 // grows or shrinks it.
                 using (var fileStream = File.Exists(pathToDummyFile)
@@ -648,9 +647,8 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <returns>Общее количество свободных байтов на диске</returns>
         private static long TotalFreeSpaceOnDrive(string driveName)
         {
-            // Single throws InvalidOperationException when no drive name matches the path root,
-            // for example for a relative path, whose root is empty.
-            var drive = DriveInfo.GetDrives().Single(d => string.Compare(d.Name, driveName, StringComparison.OrdinalIgnoreCase) == 0);
+            // The drive is the one whose root is the longest start of the path.
+            var drive = DriveInfo.GetDrives().Where(d => driveName.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).First();
             return drive.TotalFreeSpace;
         }
         #endregion

@@ -15,6 +15,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             EventType = (API.RecordEventType) eventParam.event_type_id;
             StartTime = eventParam.start_time;
             StopTime = eventParam.stop_time;
+            ExternalEvent = string.IsNullOrEmpty(eventParam.external_event) ? Guid.Empty : Guid.Parse(eventParam.external_event);
 
             // Every stored record_file row is wrapped, including unflushed and removed ones.
             // Filtering is left to the consumers.

@@ -236,10 +236,10 @@ namespace JALTEVIK.BusinessLogic.Archive
 					continue;
 				}
 				var oldFilePath = interruptedFile.FilePath;
-				// The expected name comes from the start time, e.g. a file in "D:\arc" gets
-				// "D:\arc\" plus the generated name.
-				var fileName = System.IO.Path.GetDirectoryName(interruptedFile.FilePath) + "\\" +
-								FileNamingHelper.GenerateFileName(interruptedFile.StartRecord);
+				// The expected name comes from the start time, e.g. a file in "/arc" gets "/arc/"
+				// plus the generated name.
+				var fileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(interruptedFile.FilePath),
+								FileNamingHelper.GenerateFileName(interruptedFile.StartRecord));
 
 				var fileInfo = new System.IO.FileInfo(oldFilePath);
 				// The last write time is the best available end of an interrupted record.

@@ -1,6 +1,7 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Quartz;
 using System;
+using System.Threading.Tasks;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 
 namespace JALTEVIK.BusinessLogic.Archive
@@ -12,7 +13,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         private readonly IArchiveCleaner _archiveCleaner = ServiceLocator.Current.GetInstance<IArchiveCleaner>();
 
 
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             // "currentDate" must be set in the job data as a DateTime, or the cast throws.
             DateTime currentDate = (DateTime)context.JobDetail.JobDataMap["currentDate"];
@@ -27,6 +28,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             //устанавливаем новый план
             _recordPlanner.InitializeDailySchedule(nextDate);
+            return Task.CompletedTask;
         }
     }
 }

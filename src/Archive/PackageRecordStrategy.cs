@@ -428,7 +428,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// </summary>
         private static string GenerateFullPathToFile(string deviceId, int channelNumber, DateTime startDate, string rootDirectory)
         {
-            return string.Format("{0}\\{1}\\{2}\\{3}", rootDirectory, deviceId, channelNumber, FileNamingHelper.GenerateFileName(startDate));
+            return Path.Combine(rootDirectory, deviceId, channelNumber.ToString(), FileNamingHelper.GenerateFileName(startDate));
         }
 
         #endregion

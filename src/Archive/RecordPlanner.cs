@@ -55,7 +55,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             {
                 // Passing no channel list is a full rebuild: every job is cleared, including the
                 // nightly rebuild job, which is recreated below.
-                _scheduler.Clear();
+                _scheduler.Clear().GetAwaiter().GetResult();
                 schedules = _archiveSettings.ScheduleSettings.Items;
             }
             else
@@ -64,11 +64,11 @@ namespace JALTEVIK.BusinessLogic.Archive
 
                 foreach (long channelId in channelsIds)
                 {
-                    // Jobs are grouped by channel id, but GroupContains matches substrings, so the
-                    // ids for channel 1 also match groups "12" and "21" and delete their jobs too.
-                    var groupMatcher = GroupMatcher<JobKey>.GroupContains(channelId.ToString());
-                    IList<JobKey> jobKeys = _scheduler.GetJobKeys(groupMatcher).ToList();
-                    _scheduler.DeleteJobs(jobKeys);
+                    // Jobs are grouped by channel id; the group must match exactly, so channel 1
+                    // leaves the jobs of groups "12" and "21" alone.
+                    var groupMatcher = GroupMatcher<JobKey>.GroupEquals(channelId.ToString());
+                    IReadOnlyCollection<JobKey> jobKeys = _scheduler.GetJobKeys(groupMatcher).GetAwaiter().GetResult();
+                    _scheduler.DeleteJobs(jobKeys).GetAwaiter().GetResult();
                 }
             }
 
@@ -88,9 +88,9 @@ namespace JALTEVIK.BusinessLogic.Archive
                 }
             }
 
-            if (_scheduler.CheckExists(_dailyInitJobKey))
+            if (_scheduler.CheckExists(_dailyInitJobKey).GetAwaiter().GetResult())
             {
-                _scheduler.DeleteJob(_dailyInitJobKey);
+                _scheduler.DeleteJob(_dailyInitJobKey).GetAwaiter().GetResult();
             }
 
             IJobDetail job = JobBuilder.Create<InintializeDailyScheduleJob>()
@@ -105,7 +105,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 .StartAt(new DateTimeOffset(date.Year, date.Month, date.Day, 23, 59, 59, 500, TimeZoneInfo.Local.GetUtcOffset(date)))
                 .Build();
 
-            _scheduler.ScheduleJob(job, dailyTrigger);
+            _scheduler.ScheduleJob(job, dailyTrigger).GetAwaiter().GetResult();
         }
 
         public void ProcessEventStart(long channelId, DateTime? pStartTime = null)
@@ -164,8 +164,8 @@ namespace JALTEVIK.BusinessLogic.Archive
             // or jobs would be made for channels that no longer exist.
             VerifyChannelSchedules();
 
-            _scheduler = StdSchedulerFactory.GetDefaultScheduler();
-            _scheduler.Start();
+            _scheduler = StdSchedulerFactory.GetDefaultScheduler().GetAwaiter().GetResult();
+            _scheduler.Start().GetAwaiter().GetResult();
 
             // The scheduler has to be started before the first plan is made, because that plan
             // schedules jobs on it.
@@ -200,7 +200,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 .StartAt(new DateTimeOffset(startTime))
                 .Build();
 
-            _scheduler.ScheduleJob(startJobDetail, startTrigger);
+            _scheduler.ScheduleJob(startJobDetail, startTrigger).GetAwaiter().GetResult();
             Logger.Debug("StartTrigger added for channelId = " + channelId + " startRecTime = " + startTime + " job = " + startJobDetail.Key.Name);
         }
 
@@ -220,7 +220,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 .StartAt(new DateTimeOffset(stopTime))
                 .Build();
 
-            _scheduler.ScheduleJob(stopJobDetail, stopTrigger);
+            _scheduler.ScheduleJob(stopJobDetail, stopTrigger).GetAwaiter().GetResult();
             Logger.Debug("StopTrigger added for channelId = " + channelId + " startRecTime = " + startTime +
                 " stopRecTime = " + stopTime + " stopjob = " + stopJobDetail.Key.Name);
         }
@@ -247,7 +247,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         public void Dispose()
         {
             // Passing true makes Shutdown wait for running jobs to finish before it returns.
-            _scheduler.Shutdown(true);
+            _scheduler.Shutdown(true).GetAwaiter().GetResult();
         }
     }
 }

@@ -83,12 +83,11 @@ namespace JALTEVIK.BusinessLogic.Archive
 					var deviceId = channel.CoupledDevice.DeviceId;
 					var channelNumber = channel.ChannelNumber;
 
-					// The count goes up before the running check, so repeat starts are counted
-					// too. Each start needs a matching StopRecord before the thread stops.
-					AddStart(channel);
-
+					// Repeat starts are counted too. Each start needs a matching StopRecord before
+					// the thread stops.
 					if (IsRunning(channel))
 					{
+						AddStart(channel);
 						// An already-running channel returns its current file. This is null if no
 						// file has started yet or the last one has finished.
 						var existendRecordFile = _recordFiles.Where(rf => rf.Key == channel.Id).Select(rf => rf.Value).FirstOrDefault();
@@ -109,8 +108,10 @@ namespace JALTEVIK.BusinessLogic.Archive
 					recordThread.PackageRecordStrategy.RecordFileFinished += OnRecordFileFinishedHandler;
 					recordThread.PackageRecordStrategy.NewPortionRecorded += OnNewPortionRecordedHandler;
 					recordThread.NoAvailableSpace += OnNoAvailableSpace;
-					// The thread is registered before Start so IsRunning sees it from then on.
+					// The thread is registered before Start so IsRunning sees it from then on. The
+					// start is counted only with its thread, so a failed start leaves no count.
 					_threads.Add(GenerateThreadKey(channel), recordThread);
+					AddStart(channel);
 					recordThread.Start();
 					_systemLog.AddLogRecord(DateTime.Now, SystemLogEventTypes.ChannelStartRecord, AccountHelper.CurrentUserIdentityName, null, channel.CoupledDevice, channel);
                     OnChannelRecordStatusChanged(new ChannelRecordStatusChangedEventArgs(channel.Id, true));
@@ -229,8 +230,8 @@ namespace JALTEVIK.BusinessLogic.Archive
 
 		private static string GenerateOutputDirectoryName(string deviceId, int channelNumber, string rootDirectory)
 		{
-			// For example, root "R", device "D1" and channel 3 give "R\D1\3".
-			return string.Format(@"{0}\{1}\{2}", rootDirectory, deviceId, channelNumber);
+			// For example, root "R", device "D1" and channel 3 give "R/D1/3".
+			return Path.Combine(rootDirectory, deviceId, channelNumber.ToString());
 		}
 
 		private static void ValidateOutputDirectory(string deviceId, int channelNumber, string rootDirectory)

@@ -19,7 +19,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private readonly Thread _thread;
 
-        private bool _stop;
+        private volatile bool _stop;
 
         public RecordThread(IChannel channel, IArchiveSettings archiveSettings, IArchiveCleaner archiveCleaner, IPackageRecordStrategy packageRecordStrategy, IRecordService recordService)
         {
@@ -73,9 +73,6 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             var device_id = Channel.CoupledDevice.DeviceId;
             var channel = Channel.ChannelNumber;
-
-
-            _stop = false;
 
             while (!_stop)
             {

@@ -1,6 +1,7 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NLog;
 using Quartz;
+using System.Threading.Tasks;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 
 namespace JALTEVIK.BusinessLogic.Archive
@@ -17,7 +18,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         private const string ChannelId = "channelId";
         private const string StartTime = "startTime";
 
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             // The job data must hold a long under "channelId" and a DateTime under "startTime";
             // otherwise the cast throws.
@@ -26,6 +27,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             Logger.Debug("StartOrdinaryJob executed. ChannelId = " + channelId + " StartTime = " + startTime);
             _recordPlanner.ProcessEventStart(channelId, startTime);
+            return Task.CompletedTask;
         }
     }
 }
