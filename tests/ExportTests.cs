@@ -144,6 +144,84 @@ namespace JALTEVIK.BusinessLogic.Tests
             AssertDuration(5, output.Value);
         }
 
+        private LocalArchivePackingBuilderFragment LocalFragments(ExportArchiveMode mode)
+        {
+            return new LocalArchivePackingBuilderFragment(Fragments(mode, new PackFragment(Day, At(1), At(3)),
+                new PackFragment(Day, At(5), At(7))), _perimeter, new ArchiveController(_repositories));
+        }
+
+        [Fact]
+        public void LocalFragmentsOfTwoChannelsIntoOneFileEach()
+        {
+            Record(Channel(0), 0, 4, 8);
+            Record(Channel(1), 0, 4, 8);
+
+            Pack(LocalFragments(ExportArchiveMode.OneFile));
+
+            var outputs = Outputs();
+            Assert.Equal(2, outputs.Count);
+            AssertDuration(4, outputs["cam_ch1_06.05.2024_10-00-01_06.05.2024_10-00-07.mp4"]);
+            AssertDuration(4, outputs["cam_ch2_06.05.2024_10-00-01_06.05.2024_10-00-07.mp4"]);
+        }
+
+        [Fact]
+        public void LocalFragmentsOfTwoChannelsIntoSeparateFiles()
+        {
+            Record(Channel(0), 0, 4, 8);
+            Record(Channel(1), 0, 8);
+
+            Pack(LocalFragments(ExportArchiveMode.Separate));
+
+            var outputs = Outputs();
+            Assert.Equal(4, outputs.Count);
+            foreach (var name in new[] { "ch1_06.05.2024_10-00-01_06.05.2024_10-00-03", "ch1_06.05.2024_10-00-05_06.05.2024_10-00-07",
+                "ch2_06.05.2024_10-00-01_06.05.2024_10-00-03", "ch2_06.05.2024_10-00-05_06.05.2024_10-00-07" })
+            {
+                AssertDuration(2, outputs["cam_" + name + ".mp4"]);
+            }
+        }
+
+        [Fact]
+        public void LocalFragmentsWhoseRecordsAreGoneEndInError()
+        {
+            foreach (var recordFile in Record(Channel(0), 0, 4, 8).RecordFiles)
+            {
+                File.Delete(recordFile.FilePath);
+            }
+
+            Pack(LocalFragments(ExportArchiveMode.OneFile));
+
+            Assert.Equal(new PackingNotFoundException().Message, Assert.Single(_errors));
+            Assert.True(_finishedWithError);
+        }
+
+        [Fact]
+        public void CancelStopsFfmpegAndRemovesTemporaryFiles()
+        {
+            // The second record is a pipe nobody writes, so ffmpeg waits on it until it is stopped.
+            var blocked = Record(Channel(0), 0, 4, 8).RecordFiles.Last().FilePath;
+            File.Delete(blocked);
+            Process.Start("mkfifo", "\"" + blocked + "\"").WaitForExit();
+            var cancellation = new CancellationTokenSource();
+            var packing = Task.Run(() => Pack(LocalFragments(ExportArchiveMode.OneFile), cancellation));
+
+            Process ffmpeg = null;
+            for (var i = 0; i < 100 && ffmpeg == null; i++)
+            {
+                Thread.Sleep(100);
+                ffmpeg = Process.GetProcessesByName("ffmpeg").FirstOrDefault(process =>
+                    File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(blocked));
+            }
+            Assert.NotNull(ffmpeg);
+            Assert.NotEmpty(Directory.GetFiles(_output));
+            cancellation.Cancel();
+
+            Assert.True(packing.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(ffmpeg.WaitForExit(1000));
+            Assert.Empty(Directory.GetFiles(_output));
+            Assert.Empty(_errors);
+        }
+
         [Fact]
         public void DeviceFragmentsOfTwoChannelsDownloadedIntoOneFileEach()
         {
