@@ -182,6 +182,15 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void LocalFragmentsFoundCountRecordsOfEveryChannel()
+        {
+            Record(Channel(0), 0, 4);
+            Record(Channel(1), 4, 8);
+
+            Assert.Equal(new[] { At(1), At(5) }, LocalFragments(ExportArchiveMode.OneFile).GetFragments().Select(f => f.Start).OrderBy(t => t));
+        }
+
+        [Fact]
         public void LocalFragmentsWhoseRecordsAreGoneEndInError()
         {
             foreach (var recordFile in Record(Channel(0), 0, 4, 8).RecordFiles)
