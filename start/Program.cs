@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
 using System.Threading;
+using CommonServiceLocator;
 using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
+using JALTEVIK.Utils;
 using NLog;
 
 namespace JALTEVIK.Start
@@ -46,8 +49,35 @@ namespace JALTEVIK.Start
             systemPerimeter.Load();
             Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
 
+            // Archive, in the wiring order of the archive: the cleaner, the record service, the
+            // manager (restore, reserve), the planner (registered before it starts its jobs), the
+            // controller and the manual record controllers.
+            var archiveCleaner = new ArchiveCleaner(archiveSettings, repositoryManager, systemLog);
+            var recordService = new RecordService(archiveSettings, new PackageRecordStrategyProvider(archiveSettings, repositoryManager),
+                new RecordThreadProvider(), archiveCleaner, systemLog);
+            var archiveManager = new ArchiveManager(repositoryManager, new ArchiveWorker(archiveSettings, archiveCleaner, archiveCleaner, recordService), systemPerimeter);
+            archiveManager.Restore();
+            archiveManager.Reserve();
+            ArchiveCleaner.StartCleanEventRemovedByRing();
+            var serviceLocator = new SingletonServiceLocator();
+            serviceLocator.Register<IArchiveSettings>(archiveSettings);
+            serviceLocator.Register<IArchiveCleaner>(archiveCleaner);
+            serviceLocator.Register<IArchiveManager>(archiveManager);
+            serviceLocator.Register<ISystemPerimeter>(systemPerimeter);
+            serviceLocator.Register<IRecordPlanner>(() => new RecordPlanner(repositoryManager, archiveSettings, archiveManager, systemPerimeter));
+            ServiceLocator.SetLocatorProvider(() => serviceLocator);
+            var recordPlanner = ServiceLocator.Current.GetInstance<IRecordPlanner>();
+            var archiveController = new ArchiveController(repositoryManager);
+            ManualRecordControllerHelper.Initialize(new ManualRecordController.ManualRecordControllerManager(archiveManager, systemPerimeter));
+            Logger.Info("Archive ready, recording into {0}", archiveSettings.DefaultRecordFolder.Path);
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
+
+            recordPlanner.Dispose();
+            ManualRecordControllerHelper.StopAllRecords();
+            archiveManager.StopAllRec();
+            recordService.Dispose();
 
             systemPerimeter.CloseAllConnections();
 
