@@ -6,6 +6,9 @@ using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.Settings.Builder;
+using JALTEVIK.BusinessLogic.Settings.Facade;
+using JALTEVIK.BusinessLogic.Settings.Manager;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
@@ -48,6 +51,9 @@ namespace JALTEVIK.Start
             var systemPerimeter = new SystemPerimeter(new DeviceRepository(), new ChannelRepository());
             systemPerimeter.Load();
             Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
+            var deviceSettingsFacade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(systemPerimeter),
+                new DeviceSettingsBuilderHelper(systemPerimeter));
 
             // Archive, in the wiring order of the archive: the cleaner, the record service, the
             // manager (restore, reserve), the planner (registered before it starts its jobs), the
