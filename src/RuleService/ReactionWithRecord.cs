@@ -8,7 +8,7 @@ using API;
 
 using Entities.DeviceOriented;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using NLog;
 
@@ -215,9 +215,10 @@ namespace JALTEVIK.BusinessLogic.RuleService
             // on the same channel.
             if (_channelArchiveEvents.TryRemove(channel, out ArchiveEvent archiveEvent))
             {
-                // The timer is taken out of the dictionary, so a later start for this channel
-                // creates a new one.
-                _timersDict.TryRemove(channel, out Timer timer);
+                // The timer is taken out of the dictionary and disposed, so it cannot stop a later
+                // recording on this channel; a later start creates a new one.
+                if (_timersDict.TryRemove(channel, out Timer timer))
+                    timer.Dispose();
 
                 // Stop time is the moment of stopping, not the alarm time, so delayed stops
                 // include the Duration.

@@ -1,4 +1,4 @@
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.Data;
@@ -83,7 +83,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
 
                     newChannelReactionRecord.common_alarm_rule_id = Id;
 
-                    var addedChannelReaction = db.rule_reaction_with_record.Add(newChannelReactionRecord);
+                    var addedChannelReaction = db.rule_reaction_with_record.Add(newChannelReactionRecord).Entity;
                     // SaveChanges runs per new row so its generated id can be written back into
                     // the settings. A later save then updates that row instead of adding a
                     // duplicate.

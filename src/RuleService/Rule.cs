@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.Data;
 using Entities;
 using Entities.DeviceOriented;
 using API;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using NLog;
 
 namespace JALTEVIK.BusinessLogic.RuleService
@@ -123,7 +123,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             {
                 var knownRule = new common_alarm_rule();
                 UpdateCommonReactionSettings(knownRule);
-                knownRule = db.common_alarm_rule.Add(knownRule);
+                knownRule = db.common_alarm_rule.Add(knownRule).Entity;
                 // SaveChanges must run before Id is read so the generated key is known. The
                 // specific table rows and channel reactions below store that Id as their foreign
                 // key.
@@ -267,7 +267,8 @@ namespace JALTEVIK.BusinessLogic.RuleService
             var isInInterval = CheckSchedule(alarmEventArgs);
 
             // Active rules react regardless of schedule. isInInterval is still computed, so an
-            // Active rule sets the latch only when a schedule also matches.
+            // Active rule sets the latch only when a schedule also matches. Only an active alarm
+            // sets the latch; an alarm end leaves it clear for the next alarm.
             if (Status == RuleStatus.Active ||
                 (Status == RuleStatus.Schedule && isInInterval))
             {
@@ -278,7 +279,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                 }
 
                 PerformReactions(alarmEventArgs, recordEventType);
-                _previousScheduleCheckResult = isInInterval;
+                _previousScheduleCheckResult = isInInterval && alarmEventArgs.IsActive;
                 SystemLogActionExecution(systemLogAction);
             }
         }
