@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading;
+using CommonServiceLocator;
 using JALTEVIK.BusinessLogic;
+using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.BusinessLogic.Settings.Builder;
@@ -10,6 +12,7 @@ using JALTEVIK.BusinessLogic.Settings.Manager;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.BusinessLogic.SystemPerimeter;
 using JALTEVIK.Data;
+using JALTEVIK.Utils;
 using NLog;
 
 namespace JALTEVIK.Start
@@ -53,8 +56,35 @@ namespace JALTEVIK.Start
             var deviceSettingsFacade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(systemPerimeter),
                 new DeviceSettingsBuilderHelper(systemPerimeter));
 
+            // Archive, in the wiring order of the archive: the cleaner, the record service, the
+            // manager (restore, reserve), the planner (registered before it starts its jobs), the
+            // controller and the manual record controllers.
+            var archiveCleaner = new ArchiveCleaner(archiveSettings, repositoryManager, systemLog);
+            var recordService = new RecordService(archiveSettings, new PackageRecordStrategyProvider(archiveSettings, repositoryManager),
+                new RecordThreadProvider(), archiveCleaner, systemLog);
+            var archiveManager = new ArchiveManager(repositoryManager, new ArchiveWorker(archiveSettings, archiveCleaner, archiveCleaner, recordService), systemPerimeter);
+            archiveManager.Restore();
+            archiveManager.Reserve();
+            ArchiveCleaner.StartCleanEventRemovedByRing();
+            var serviceLocator = new SingletonServiceLocator();
+            serviceLocator.Register<IArchiveSettings>(archiveSettings);
+            serviceLocator.Register<IArchiveCleaner>(archiveCleaner);
+            serviceLocator.Register<IArchiveManager>(archiveManager);
+            serviceLocator.Register<ISystemPerimeter>(systemPerimeter);
+            serviceLocator.Register<IRecordPlanner>(() => new RecordPlanner(repositoryManager, archiveSettings, archiveManager, systemPerimeter));
+            ServiceLocator.SetLocatorProvider(() => serviceLocator);
+            var recordPlanner = ServiceLocator.Current.GetInstance<IRecordPlanner>();
+            var archiveController = new ArchiveController(repositoryManager);
+            ManualRecordControllerHelper.Initialize(new ManualRecordController.ManualRecordControllerManager(archiveManager, systemPerimeter));
+            Logger.Info("Archive ready, recording into {0}", archiveSettings.DefaultRecordFolder.Path);
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
+
+            recordPlanner.Dispose();
+            ManualRecordControllerHelper.StopAllRecords();
+            archiveManager.StopAllRec();
+            recordService.Dispose();
 
             systemPerimeter.CloseAllConnections();
 
