@@ -6,6 +6,7 @@ using JALTEVIK.BusinessLogic;
 using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.BusinessLogic.Settings.Builder;
 using JALTEVIK.BusinessLogic.Settings.Facade;
 using JALTEVIK.BusinessLogic.Settings.Manager;
@@ -56,8 +57,8 @@ namespace JALTEVIK.Start
                 new DeviceSettingsBuilderHelper(systemPerimeter));
 
             // Archive, in the wiring order of the archive: the cleaner, the record service, the
-            // manager (restore, reserve), the planner (registered before it starts its jobs), the
-            // controller and the manual record controllers.
+            // manager (restore, reserve), the record folders, the planner (registered before it
+            // starts its jobs), the controller and the manual record controllers.
             var archiveCleaner = new ArchiveCleaner(archiveSettings, repositoryManager, systemLog);
             var recordService = new RecordService(archiveSettings, new PackageRecordStrategyProvider(archiveSettings, repositoryManager),
                 new RecordThreadProvider(), archiveCleaner, systemLog);
@@ -65,11 +66,21 @@ namespace JALTEVIK.Start
             archiveManager.Restore();
             archiveManager.Reserve();
             ArchiveCleaner.StartCleanEventRemovedByRing();
+            var alarmWindowMessageService = new AlarmWindowMessageService();
+            var ruleService = new RuleService(archiveSettings, systemPerimeter, systemLog, alarmWindowMessageService);
+            var archiveSettingsManager = new ArchiveSettingsManager(archiveSettings, systemPerimeter, repositoryManager, ruleService, systemLog);
+            archiveSettingsManager.AddManagerHandlers();
+            archiveSettingsManager.UpdateRecordFoldersAvailability();
+            if (!archiveSettingsManager.AreAllRecordFoldersAvailable())
+            {
+                archiveSettingsManager.ProcessRecordFoldersAvailabilityErrors();
+            }
             var serviceLocator = new SingletonServiceLocator();
             serviceLocator.Register<IArchiveSettings>(archiveSettings);
             serviceLocator.Register<IArchiveCleaner>(archiveCleaner);
             serviceLocator.Register<IArchiveManager>(archiveManager);
             serviceLocator.Register<ISystemPerimeter>(systemPerimeter);
+            serviceLocator.Register<IAlarmWindowMessageService>(alarmWindowMessageService);
             serviceLocator.Register<IRecordPlanner>(() => new RecordPlanner(repositoryManager, archiveSettings, archiveManager, systemPerimeter));
             ServiceLocator.SetLocatorProvider(() => serviceLocator);
             var recordPlanner = ServiceLocator.Current.GetInstance<IRecordPlanner>();

@@ -9,6 +9,7 @@ using JALTEVIK.BusinessLogic.Archive;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
 using JALTEVIK.BusinessLogic.Repository;
+using JALTEVIK.BusinessLogic.RuleService;
 using JALTEVIK.Data;
 using JALTEVIK.Utils;
 using Microsoft.EntityFrameworkCore;
@@ -37,21 +38,21 @@ namespace JALTEVIK.BusinessLogic.Tests
         private readonly ArchiveCleaner _cleaner;
         private readonly RecordService _recordService;
         private readonly ArchiveManager _archiveManager;
+        private readonly SystemLog.SystemLog _systemLog = new SystemLog.SystemLog(new SystemLogRepository());
 
         public ArchiveTests()
         {
             _settings = _repositoryManager.ArchiveSettingsRepository.Entities.First();
             _settings.DefaultRecordFolder.MaxSize = MaxSize;
             _settings.PackageSize = 1024 * 1024;
-            var systemLog = new SystemLog.SystemLog(new SystemLogRepository());
             _perimeter = SystemPerimeterTests.NewPerimeter();
             _device = SystemPerimeterTests.NewDevice(Guid.NewGuid(), Vendor.Hik);
             SystemPerimeterTests.Add(_perimeter, _device);
             _channel = _device.Channels.First();
 
-            _cleaner = new ArchiveCleaner(_settings, _repositoryManager, systemLog);
+            _cleaner = new ArchiveCleaner(_settings, _repositoryManager, _systemLog);
             _recordService = new RecordService(_settings, new PackageRecordStrategyProvider(_settings, _repositoryManager),
-                new RecordThreadProvider(), _cleaner, systemLog);
+                new RecordThreadProvider(), _cleaner, _systemLog);
             _archiveManager = new ArchiveManager(_repositoryManager, new ArchiveWorker(_settings, _cleaner, _cleaner, _recordService), _perimeter);
             _archiveManager.Reserve();
             _serviceLocator.Register<IArchiveSettings>(_settings);
@@ -122,6 +123,75 @@ namespace JALTEVIK.BusinessLogic.Tests
             var file = new RecordFile { ChannelId = _channel.Id, FilePath = path, StartRecord = DateTime.Now.AddDays(-daysOld), StopRecord = DateTime.Now.AddDays(-daysOld).AddMinutes(1), VendorId = 1, EncodeMode = EncodeModes.Mjpeg };
             _repositoryManager.RecordFileRepository.Create(file);
             return file;
+        }
+
+        /// <summary>
+        /// The channel records into a second folder; the manager has seen every folder accessible.
+        /// </summary>
+        private ArchiveSettingsManager SecondFolderManager(out IRecordFolder second)
+        {
+            second = new RecordFolder { Path = Path.Combine(_db.Folder, "second"), MaxSize = MaxSize };
+            Directory.CreateDirectory(second.Path);
+            _settings.AddOrUpdateRecordFolder(_channel.Id, second);
+            _repositoryManager.ArchiveSettingsRepository.Update(_settings);
+            var ruleService = new RuleService.RuleService(_settings, _perimeter, _systemLog, new AlarmWindowMessageService());
+            var manager = new ArchiveSettingsManager(_settings, _perimeter, _repositoryManager, ruleService, _systemLog);
+            manager.UpdateRecordFoldersAvailability();
+            Assert.True(manager.AreAllRecordFoldersAvailable());
+            return manager;
+        }
+
+        private IArchiveSettings StoredSettings()
+        {
+            return new RepositoryManager().ArchiveSettingsRepository.Entities.First();
+        }
+
+        [Fact]
+        public void ChannelOfAnInaccessibleFolderMovesToTheDefaultFolder()
+        {
+            IRecordFolder second;
+            var manager = SecondFolderManager(out second);
+            Directory.Delete(second.Path);
+            manager.UpdateRecordFoldersAvailability();
+            Assert.False(manager.AreAllRecordFoldersAvailable());
+
+            manager.ProcessRecordFoldersAvailabilityErrors();
+
+            Assert.Equal(Folder, _settings.GetRecordFolder(_channel.Id).Path);
+            Assert.Equal(Folder, StoredSettings().GetRecordFolder(_channel.Id).Path);
+            Directory.CreateDirectory(second.Path);
+            manager.UpdateRecordFoldersAvailability();
+            Assert.True(manager.AreAllRecordFoldersAvailable());
+        }
+
+        [Fact]
+        public void InaccessibleDefaultFolderIsReplaced()
+        {
+            IRecordFolder second;
+            var manager = SecondFolderManager(out second);
+            var oldDefault = Folder;
+            Directory.Delete(oldDefault, true);
+            manager.UpdateRecordFoldersAvailability();
+
+            manager.ProcessRecordFoldersAvailabilityErrors();
+
+            Assert.Equal(second.Path, _settings.DefaultRecordFolder.Path);
+            Assert.Equal(second.Path, StoredSettings().DefaultRecordFolder.Path);
+        }
+
+        [Fact]
+        public void NoAccessibleFolderStopsTheSchedules()
+        {
+            IRecordFolder second;
+            var manager = SecondFolderManager(out second);
+            _settings.ScheduleSettings.AddOrUpdate(_channel.Id, _settings.ScheduleSettings.GetScheduleById(1));
+            Directory.Delete(second.Path);
+            Directory.Delete(Folder, true);
+            manager.UpdateRecordFoldersAvailability();
+
+            manager.ProcessRecordFoldersAvailabilityErrors();
+
+            Assert.Equal(2, StoredSettings().ScheduleSettings[_channel.Id].Id);
         }
 
         [Fact]
