@@ -6,25 +6,18 @@ namespace Entities.DeviceOriented
     public static class StreamTypesExtensions
     {
         /// <summary>
-        /// The stream type's id in the database, the same ids SurveillanceGridRepository uses.
+        /// The stream type's id in the database, the id SurveillanceGridRepository stores.
         /// </summary>
         /// <exception cref="ArgumentOutOfRangeException">The type has no database id.</exception>
         public static long GetDbId(this StreamTypes streamType)
         {
-            switch (streamType)
+            try
             {
-                case StreamTypes.Auto:
-                    return 0;
-                case StreamTypes.Main:
-                    return 1;
-                case StreamTypes.Additional:
-                    return 2;
-                case StreamTypes.Sub:
-                    return 3;
-                case StreamTypes.Js:
-                    return 4;
-                default:
-                    throw new ArgumentOutOfRangeException("streamType");
+                return JALTEVIK.BusinessLogic.SurveillanceGridRepository.GetStreamTypeId(streamType);
+            }
+            catch (ArgumentException)
+            {
+                throw new ArgumentOutOfRangeException("streamType");
             }
         }
     }
