@@ -88,6 +88,15 @@ namespace JALTEVIK.Start
             ManualRecordControllerHelper.Initialize(new ManualRecordController.ManualRecordControllerManager(archiveManager, systemPerimeter));
             Logger.Info("Archive ready, recording into {0}", archiveSettings.DefaultRecordFolder.Path);
 
+            // Alarm rules, after the devices and the archive settings are loaded and the alarm
+            // window service, the archive manager and the perimeter are registered; each
+            // alarm-window message goes to the console.
+            alarmWindowMessageService.NewMessage += (sender, e) =>
+                Logger.Info("Alarm window: {0} from {1} at {2}, active: {3}", e.AlarmEventType, e.Source, e.DateTime, e.IsActive);
+            ruleService.Load();
+            Logger.Info("Alarm rules: {0} alarm input, {1} motion detection, {2} external",
+                ruleService.AlarmInputRules.Count, ruleService.MotionDetectionRules.Count, ruleService.AlarmExternalRules.Count);
+
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
 
