@@ -43,15 +43,16 @@ namespace JALTEVIK.Start
 
             JalteVikEntities.CreateDatabaseIfNew();
             Logger.Info("Database ready");
+            Logger.Info("Grid schemes: {0}", new GridSchemeRepository().Entities.Count());
 
             var repositoryManager = new RepositoryManager();
-            IArchiveSettings archiveSettings = repositoryManager.ArchiveSettingsRepository.Entities.First();
-            Logger.Info("Default record folder: {0}", archiveSettings.DefaultRecordFolder.Path);
-
             var systemLog = new SystemLog(new SystemLogRepository());
-            var systemPerimeter = new SystemPerimeter(new DeviceRepository(), new ChannelRepository());
+            var systemPerimeter = new SystemPerimeter(repositoryManager.DeviceRepository, repositoryManager.ChannelRepository);
             systemPerimeter.Load();
             Logger.Info("Devices on the perimeter: {0}", systemPerimeter.DeviceCollection.Count());
+
+            IArchiveSettings archiveSettings = repositoryManager.ArchiveSettingsRepository.Entities.First();
+            Logger.Info("Default record folder: {0}", archiveSettings.DefaultRecordFolder.Path);
 
             var deviceSettingsFacade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(systemPerimeter),
                 new DeviceSettingsBuilderHelper(systemPerimeter));

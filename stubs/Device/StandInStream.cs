@@ -8,10 +8,13 @@ using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
 
 namespace StandIn.Device
 {
+    [Serializable]
     public class StandInStream : IStream
     {
         private readonly object _lock = new object();
+        [NonSerialized]
         private EventHandler<FrameDataEventArgs> _newFrameData;
+        [NonSerialized]
         private ManualResetEvent _stopFrames;
 
         public StandInStream(StreamTypes streamType)
@@ -26,9 +29,12 @@ namespace StandIn.Device
             get { return EncodeModes.Mjpeg; }
         }
 
+        /// <summary>
+        /// 25, the rate at which ffmpeg reads raw MJPEG, so recorded and downloaded frames keep their time.
+        /// </summary>
         public byte FrameRate
         {
-            get { return 10; }
+            get { return 25; }
         }
 
         /// <summary>
