@@ -58,8 +58,9 @@ namespace JALTEVIK.Start
                 new DeviceSettingsBuilderHelper(systemPerimeter));
 
             // Archive, in the wiring order of the archive: the cleaner, the record service, the
-            // manager (restore, reserve), the record folders, the planner (registered before it
-            // starts its jobs), the controller and the manual record controllers.
+            // manager (restore, reserve), the services registered (the planner before it starts its
+            // jobs), the alarm rules, the record folders, the planner, the controller and the manual
+            // record controllers.
             var archiveCleaner = new ArchiveCleaner(archiveSettings, repositoryManager, systemLog);
             var recordService = new RecordService(archiveSettings, new PackageRecordStrategyProvider(archiveSettings, repositoryManager),
                 new RecordThreadProvider(), archiveCleaner, systemLog);
@@ -69,13 +70,6 @@ namespace JALTEVIK.Start
             ArchiveCleaner.StartCleanEventRemovedByRing();
             var alarmWindowMessageService = new AlarmWindowMessageService();
             var ruleService = new RuleService(archiveSettings, systemPerimeter, systemLog, alarmWindowMessageService);
-            var archiveSettingsManager = new ArchiveSettingsManager(archiveSettings, systemPerimeter, repositoryManager, ruleService, systemLog);
-            archiveSettingsManager.AddManagerHandlers();
-            archiveSettingsManager.UpdateRecordFoldersAvailability();
-            if (!archiveSettingsManager.AreAllRecordFoldersAvailable())
-            {
-                archiveSettingsManager.ProcessRecordFoldersAvailabilityErrors();
-            }
             var serviceLocator = new SingletonServiceLocator();
             serviceLocator.Register<IArchiveSettings>(archiveSettings);
             serviceLocator.Register<IArchiveCleaner>(archiveCleaner);
@@ -84,10 +78,6 @@ namespace JALTEVIK.Start
             serviceLocator.Register<IAlarmWindowMessageService>(alarmWindowMessageService);
             serviceLocator.Register<IRecordPlanner>(() => new RecordPlanner(repositoryManager, archiveSettings, archiveManager, systemPerimeter));
             ServiceLocator.SetLocatorProvider(() => serviceLocator);
-            var recordPlanner = ServiceLocator.Current.GetInstance<IRecordPlanner>();
-            var archiveController = new ArchiveController(repositoryManager);
-            ManualRecordControllerHelper.Initialize(new ManualRecordController.ManualRecordControllerManager(archiveManager, systemPerimeter));
-            Logger.Info("Archive ready, recording into {0}", archiveSettings.DefaultRecordFolder.Path);
 
             // Alarm rules, after the devices and the archive settings are loaded and the alarm
             // window service, the archive manager and the perimeter are registered; each
@@ -97,6 +87,18 @@ namespace JALTEVIK.Start
             ruleService.Load();
             Logger.Info("Alarm rules: {0} alarm input, {1} motion detection, {2} external",
                 ruleService.AlarmInputRules.Count, ruleService.MotionDetectionRules.Count, ruleService.AlarmExternalRules.Count);
+
+            var archiveSettingsManager = new ArchiveSettingsManager(archiveSettings, systemPerimeter, repositoryManager, ruleService, systemLog);
+            archiveSettingsManager.AddManagerHandlers();
+            archiveSettingsManager.UpdateRecordFoldersAvailability();
+            if (!archiveSettingsManager.AreAllRecordFoldersAvailable())
+            {
+                archiveSettingsManager.ProcessRecordFoldersAvailabilityErrors();
+            }
+            var recordPlanner = ServiceLocator.Current.GetInstance<IRecordPlanner>();
+            var archiveController = new ArchiveController(repositoryManager);
+            ManualRecordControllerHelper.Initialize(new ManualRecordController.ManualRecordControllerManager(archiveManager, systemPerimeter));
+            Logger.Info("Archive ready, recording into {0}", archiveSettings.DefaultRecordFolder.Path);
 
             Logger.Info("Started, press Ctrl+C to stop");
             stop.Wait();
