@@ -215,11 +215,10 @@ namespace JALTEVIK.BusinessLogic.Tests
             var packing = Task.Run(() => Pack(LocalFragments(ExportArchiveMode.OneFile), cancellation));
 
             Process ffmpeg = null;
-            for (var i = 0; i < 100 && ffmpeg == null; i++)
+            for (var i = 0; i < 100 && (ffmpeg == null || Directory.GetFiles(_output).Length == 0); i++)
             {
                 Thread.Sleep(100);
-                ffmpeg = Process.GetProcessesByName("ffmpeg").FirstOrDefault(process =>
-                    File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(blocked));
+                ffmpeg = Process.GetProcessesByName("ffmpeg").FirstOrDefault(process => CommandLine(process).Contains(blocked));
             }
             Assert.NotNull(ffmpeg);
             Assert.NotEmpty(Directory.GetFiles(_output));
@@ -229,6 +228,19 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.True(ffmpeg.WaitForExit(1000));
             Assert.Empty(Directory.GetFiles(_output));
             Assert.Empty(_errors);
+        }
+
+        private static string CommandLine(Process process)
+        {
+            try
+            {
+                return File.ReadAllText("/proc/" + process.Id + "/cmdline");
+            }
+            catch (IOException)
+            {
+                // Another test's ffmpeg ended between the listing and the read.
+                return "";
+            }
         }
 
         [Fact]
