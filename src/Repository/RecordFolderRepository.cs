@@ -23,8 +23,8 @@ namespace JALTEVIK.BusinessLogic.Repository
         private static readonly IMapper Mapper;
 
         /// <summary>
-        /// The maps are registered on the static Mapper once, before the first use of this type, so
-        /// they live for the whole process and are shared with all other Mapper users.
+        /// The maps are registered once, before the first use of this type, in this class's own
+        /// configuration, so they live for the whole process.
         /// </summary>
         static RecordFolderRepository()
         {
