@@ -9,7 +9,5 @@ namespace JALTEVIK.BusinessLogic.Archive.ChannelManagers { }
 namespace JALTEVIK.BusinessLogic.Archive.RecordThreads { }
 namespace JALTEVIK.Data.Interactors { }
 namespace JALTEVIK.BusinessLogic.Properties { }
-namespace JALTEVIK.Utils { }
 namespace JALTEVIK.VSS_Proxy { }
 namespace API { }
-namespace Entities { }

@@ -46,17 +46,17 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Theory]
-        [InlineData(1, "192.168.1.64", 8000)]
-        [InlineData(2, "192.168.1.108", 37777)]
-        [InlineData(3, "192.168.1.100", 30001)]
-        public void ReadDeviceSettings(long vendorId, string ip, int tcpPort)
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void ReadDeviceSettings(long vendorId)
         {
             AddDevice(vendorId);
             var settings = _facade.GetForDevice(_deviceGuid, Types);
 
-            Assert.Equal(ip, Text(settings, NetworkFieldType.Ip).Value);
+            Assert.Equal("192.168.1.10", Text(settings, NetworkFieldType.Ip).Value);
             var tcp = Port(settings, ConnectionFieldType.TcpPort);
-            Assert.Equal(new[] { tcpPort, 1025, 65535 }, new int[] { tcp.SelectedValue, tcp.MinAllowedValue, tcp.MaxAllowedValue });
+            Assert.Equal(new[] { 8000, 1025, 65535 }, new int[] { tcp.SelectedValue, tcp.MinAllowedValue, tcp.MaxAllowedValue });
             var http = Port(settings, ConnectionFieldType.HttpPort);
             Assert.Equal(new[] { 80, 1, 65535 }, new int[] { http.SelectedValue, http.MinAllowedValue, http.MaxAllowedValue });
             Assert.Equal(554, Port(settings, ConnectionFieldType.RtspPort).SelectedValue);

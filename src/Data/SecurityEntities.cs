@@ -29,7 +29,7 @@ namespace JALTEVIK.Data
     }
 
     /// <summary>
-    /// One login; rows outlive their user, the inner join with users drops them.
+    /// One login; the rows are deleted with their user (cascade).
     /// </summary>
     public class user_history
     {

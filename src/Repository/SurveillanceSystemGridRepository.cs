@@ -84,10 +84,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                 // Save errors are only traced and then swallowed, so the caller gets no
                 // exception, and a failure on the second save can leave the grid row stored
                 // without its cells.
-                foreach (var entry in ex.Entries)
-                {
-                    Trace.TraceInformation("Entity: {0} Error: {1}", entry.Metadata.Name, ex.GetBaseException().Message);
-                }
+                Trace.TraceInformation("Error: {0}", ex.GetBaseException().Message);
             }
         }
 

@@ -83,7 +83,7 @@ namespace JALTEVIK.BusinessLogic.SystemPerimeter
                     var standIn = new StandInDevice(row.id, Guid.Parse(row.guid), row.name, row.ip, (int)row.port,
                         row.login, row.password, (Vendor)row.vendor,
                         channels.Where(c => c.device_id == row.id)
-                            .Select(c => (c.id, Guid.Parse(c.guid), c.name, (int)c.channel_number, StreamTypeOf(c.rec_streamtype_id))));
+                            .Select(c => (c.id, Guid.Parse(c.guid), c.name, (int)c.channel_number, SurveillanceGridRepository.GetStreamType(c.rec_streamtype_id) ?? StreamTypes.Auto)));
                     (row.is_removed == 0 ? devices : removedDevices).Add(standIn);
                 }
             }
@@ -302,15 +302,6 @@ namespace JALTEVIK.BusinessLogic.SystemPerimeter
         private IEnumerable<IChannel> Channels(bool withRemoved)
         {
             return Devices(withRemoved).SelectMany(device => device.Channels);
-        }
-
-        /// <summary>
-        /// The stream type whose database id GetDbId gives; Auto for an unknown id.
-        /// </summary>
-        private static StreamTypes StreamTypeOf(long dbId)
-        {
-            return new[] { StreamTypes.Auto, StreamTypes.Main, StreamTypes.Additional, StreamTypes.Sub, StreamTypes.Js }
-                .FirstOrDefault(streamType => streamType.GetDbId() == dbId);
         }
 
         private void OnAddCompleted(AddCompletedEventEventArgs e)

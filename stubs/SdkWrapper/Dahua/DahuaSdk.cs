@@ -1,6 +1,7 @@
 // Stands in for the Dahua device SDK's calls that get and set a device's network, DNS and RTSP
-// configuration. Instead of a login handle the calls take the device they talk to; each device keeps
-// an in-memory copy of its structures, holding factory defaults until they are set.
+// configuration. Instead of a login handle the calls take the device they talk to; each device
+// keeps an in-memory copy of its structures, holding until they are set the device's own address
+// and port and common defaults for the rest.
 using System.Collections.Generic;
 
 namespace SdkWrapper.Dahua
@@ -16,7 +17,7 @@ namespace SdkWrapper.Dahua
             lock (NetCfgs)
             {
                 DhdevNetCfg cfg;
-                return Copy(NetCfgs.TryGetValue(device, out cfg) ? cfg : DefaultNetCfg());
+                return Copy(NetCfgs.TryGetValue(device, out cfg) ? cfg : DefaultNetCfg((IDevice)device));
             }
         }
 
@@ -64,13 +65,13 @@ namespace SdkWrapper.Dahua
             return cfg;
         }
 
-        private static DhdevNetCfg DefaultNetCfg()
+        private static DhdevNetCfg DefaultNetCfg(IDevice device)
         {
-            var cfg = new DhdevNetCfg { EtherNet = new DhEthernet[2], TcpMaxConnectNum = 10, TcpPort = 37777, HttpPort = 80 };
+            var cfg = new DhdevNetCfg { EtherNet = new DhEthernet[2], TcpMaxConnectNum = 10, TcpPort = (ushort)device.Port, HttpPort = 80 };
             cfg.EtherNet[0] = new DhEthernet
                 {
                     Valid = 0x01,
-                    DevIPAddr = "192.168.1.108",
+                    DevIPAddr = device.IP,
                     DevIPMask = "255.255.255.0",
                     GatewayIP = "192.168.1.1"
                 };

@@ -1,6 +1,7 @@
 // Stands in for the Hik device SDK's calls that get and set a device's network and RTSP
-// configuration. Instead of a login handle the calls take the device they talk to; each device keeps
-// an in-memory copy of its structures, holding factory defaults until they are set.
+// configuration. Instead of a login handle the calls take the device they talk to; each device
+// keeps an in-memory copy of its structures, holding until they are set the device's own address
+// and port and common defaults for the rest.
 using System.Collections.Generic;
 
 namespace SdkWrapper.Hik
@@ -15,7 +16,7 @@ namespace SdkWrapper.Hik
             lock (NetCfgs)
             {
                 NetDvrNetCfgV30 cfg;
-                return Copy(NetCfgs.TryGetValue(device, out cfg) ? cfg : DefaultNetCfg());
+                return Copy(NetCfgs.TryGetValue(device, out cfg) ? cfg : DefaultNetCfg((IDevice)device));
             }
         }
 
@@ -48,7 +49,7 @@ namespace SdkWrapper.Hik
             return cfg;
         }
 
-        private static NetDvrNetCfgV30 DefaultNetCfg()
+        private static NetDvrNetCfgV30 DefaultNetCfg(IDevice device)
         {
             var cfg = new NetDvrNetCfgV30
                 {
@@ -58,9 +59,9 @@ namespace SdkWrapper.Hik
                     DnsServer2IpAddr = new NetDvrIpAddr { IpV4 = "8.8.4.4" },
                     HttpPortNo = 80
                 };
-            cfg.EtherNet[0].DVRIP.IpV4 = "192.168.1.64";
+            cfg.EtherNet[0].DVRIP.IpV4 = device.IP;
             cfg.EtherNet[0].DVRIPMask.IpV4 = "255.255.255.0";
-            cfg.EtherNet[0].DVRPort = 8000;
+            cfg.EtherNet[0].DVRPort = (ushort)device.Port;
             return cfg;
         }
     }

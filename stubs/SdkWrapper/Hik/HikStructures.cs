@@ -15,7 +15,7 @@ namespace SdkWrapper.Hik
     }
     public struct NetDvrNetCfgV30
     {
-        /// <summary>MAX_ETHERNET = 2 entries.</summary>
+        /// <summary>One entry per network interface.</summary>
         public NetDvrEthernetV30[] EtherNet;
         public NetDvrIpAddr GatewayIpAddr;
         public NetDvrIpAddr DnsServer1IpAddr;

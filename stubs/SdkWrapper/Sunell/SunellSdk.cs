@@ -1,6 +1,7 @@
 // Stands in for the Sunell device SDK's calls that get and set a device's host network parameters
 // and port parameters. Instead of a login handle the calls take the device they talk to; each
-// device keeps an in-memory copy of its structures, holding factory defaults until they are set.
+// device keeps an in-memory copy of its structures, holding until they are set the device's own
+// address and port and common defaults for the rest.
 using System.Collections.Generic;
 
 namespace SdkWrapper.Sunell
@@ -19,7 +20,7 @@ namespace SdkWrapper.Sunell
                            ? param
                            : new HostNetworkParam
                                {
-                                   LocalIp = "192.168.1.100",
+                                   LocalIp = ((IDevice)device).IP,
                                    LocalSubnetMask = "255.255.255.0",
                                    Gateway = "192.168.1.1",
                                    PrimaryDNSIp = "8.8.8.8",
@@ -41,7 +42,7 @@ namespace SdkWrapper.Sunell
                 DevicePortParam param;
                 return PortParams.TryGetValue(device, out param)
                            ? param
-                           : new DevicePortParam { ControlPort = 30001, HttpPort = 80, RTSPPort = 554 };
+                           : new DevicePortParam { ControlPort = (ushort)((IDevice)device).Port, HttpPort = 80, RTSPPort = 554 };
             }
         }
 
