@@ -68,7 +68,6 @@ namespace JALTEVIK.BusinessLogic.Tests
             _archiveManager.StopAllRec();
             _recordService.Dispose();
             _perimeter.CloseAllConnections();
-            Thread.Sleep(600);
             _db.Dispose();
         }
 
@@ -199,13 +198,17 @@ namespace JALTEVIK.BusinessLogic.Tests
         {
             var now = DateTime.Now;
             var day = new DailySchedule();
-            day.Add(new ScheduleInterval(now.TimeOfDay + TimeSpan.FromSeconds(1), now.TimeOfDay + TimeSpan.FromSeconds(3)));
+            day.Add(new ScheduleInterval(now.TimeOfDay - TimeSpan.FromSeconds(1), now.TimeOfDay + TimeSpan.FromSeconds(5)));
             var schedule = new Schedule { Name = "test" };
             schedule.AddOrUpdateDayOfWeekDailySchedule(now.DayOfWeek, day);
             _settings.ScheduleSettings.AddOrUpdate(_channel.Id, schedule);
 
-            using (ServiceLocator.Current.GetInstance<IRecordPlanner>())
+            using (var planner = ServiceLocator.Current.GetInstance<IRecordPlanner>())
             {
+                WaitFor(() => _recordService.IsRecording(_channel.Id));
+                // A full re-plan, as the nightly job makes, clears the jobs; the running record
+                // still stops at the interval's end.
+                planner.InitializeDailySchedule(DateTime.Now);
                 WaitFor(() => Events().Any(e => e.stop_time != null));
             }
 

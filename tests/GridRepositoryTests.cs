@@ -24,10 +24,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         public GridRepositoryTests()
         {
             _perimeter = new JALTEVIK.BusinessLogic.SystemPerimeter.SystemPerimeter(new DeviceRepository(), new ChannelRepository());
-            var added = new ManualResetEventSlim();
-            _perimeter.AddCompletedEvent += (sender, e) => added.Set();
-            _perimeter.StartAddDevice(GridTests.Device(1, 3), new IPasswordsRecord[0], CancellationToken.None);
-            Assert.True(added.Wait(TimeSpan.FromSeconds(10)));
+            SystemPerimeterTests.Add(_perimeter, GridTests.Device(1, 3));
             _channels = _perimeter.DeviceCollection.Single().Channels.Select(c => _perimeter.GetChannelById(c.Id)).ToList();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -46,14 +47,15 @@ namespace JALTEVIK.BusinessLogic.Tests
         [Fact]
         public void SpaceIsThatOfTheDriveWithTheLongestMatchingRoot()
         {
-            var expected = DriveInfo.GetDrives().Where(d => _folder.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).First();
+            // df names the file system that holds the folder, its size and its free bytes.
+            var df = Process.Start(new ProcessStartInfo("df", "-B1 --output=size,avail \"" + _folder + "\"") { RedirectStandardOutput = true });
+            var expected = df.StandardOutput.ReadToEnd().Split('\n')[1].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToArray();
 
             var free = DriveHelper.GetFreeSpaceOnDrive(_folder);
             var total = DriveHelper.GetTotalSpaceOnDrive(_folder);
 
-            Assert.Equal(expected.TotalSize, total);
-            Assert.InRange(free, 1, total);
-            Assert.InRange(free, expected.AvailableFreeSpace - 64L * 1024 * 1024, expected.AvailableFreeSpace + 64L * 1024 * 1024);
+            Assert.Equal(expected[0], total);
+            Assert.InRange(free, expected[1] - 64L * 1024 * 1024, expected[1] + 64L * 1024 * 1024);
             Assert.Equal(0, DriveHelper.GetTotalSpaceOnDrive("relative/path"));
             Assert.True(DriveHelper.IsDirectoryWritable(_folder));
             Assert.False(DriveHelper.IsDirectoryWritable(Path.Combine(_folder, "missing")));

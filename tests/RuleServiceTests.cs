@@ -72,19 +72,7 @@ namespace JALTEVIK.BusinessLogic.Tests
             _archiveManager.StopAllRec();
             _recordService.Dispose();
             _perimeters.ForEach(perimeter => perimeter.CloseAllConnections());
-            // A record thread that was just stopped may still be closing its file.
-            for (var attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    _db.Dispose();
-                    return;
-                }
-                catch (IOException) when (attempt < 30)
-                {
-                    Thread.Sleep(100);
-                }
-            }
+            _db.Dispose();
         }
 
         private Perimeter NewPerimeter()
@@ -247,7 +235,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         public void StopTimerOfAnAbortedRecordingDoesNotStopTheNextOne()
         {
             var channel = _device.Channels.First();
-            var rule = SaveInputRule(_device, 1, RuleStatus.Active, channel, 1);
+            var rule = SaveInputRule(_device, 1, RuleStatus.Active, channel, 3);
             _device.RaiseAlarmInput(1, true);
             _device.RaiseAlarmInput(1, false);
             rule.Status = RuleStatus.Disable;
@@ -257,7 +245,7 @@ namespace JALTEVIK.BusinessLogic.Tests
             rule.Status = RuleStatus.Active;
             _rules.SaveRule(rule);
             _device.RaiseAlarmInput(1, true);
-            Thread.Sleep(1500);
+            Thread.Sleep(3500);
             Assert.True(_recordService.IsRecording(channel.Id));
         }
 

@@ -43,7 +43,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         /// <summary>
         /// Adds the device through the perimeter and waits for AddCompletedEvent.
         /// </summary>
-        internal static AddCompletedEventEventArgs Add(Perimeter perimeter, IDevice device)
+        internal static AddCompletedEventEventArgs Add(ISystemPerimeter perimeter, IDevice device)
         {
             AddCompletedEventEventArgs result = null;
             using (var done = new ManualResetEventSlim())

@@ -29,7 +29,19 @@ namespace JALTEVIK.BusinessLogic.Tests
         public void Dispose()
         {
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            Directory.Delete(Folder, true);
+            // A record thread that was just stopped may still be closing its file.
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    Directory.Delete(Folder, true);
+                    return;
+                }
+                catch (IOException) when (attempt < 30)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using JALTEVIK.API.Event;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
+using JALTEVIK.BusinessLogic.Helpers;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.BusinessLogic.Repository.Interfaces;
 using JALTEVIK.BusinessLogic.SystemLog;
@@ -647,8 +648,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <returns>Общее количество свободных байтов на диске</returns>
         private static long TotalFreeSpaceOnDrive(string driveName)
         {
-            // The drive is the one whose root is the longest start of the path.
-            var drive = DriveInfo.GetDrives().Where(d => driveName.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).First();
+            var drive = DriveHelper.GetDrive(driveName);
             return drive.TotalFreeSpace;
         }
         #endregion

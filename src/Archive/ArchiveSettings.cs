@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -19,7 +20,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <summary>
         /// Channel id to the channel's record folder.
         /// </summary>
-        private readonly Dictionary<long, IRecordFolder> _channelRecordFolders = new Dictionary<long, IRecordFolder>();
+        private readonly ConcurrentDictionary<long, IRecordFolder> _channelRecordFolders = new ConcurrentDictionary<long, IRecordFolder>();
 
         public ArchiveSettings(IRepositoryManager repositoryManager)
         {
@@ -85,13 +86,12 @@ namespace JALTEVIK.BusinessLogic.Archive
         public void RemoveRecordFolder(long channelId)
         {
             IRecordFolder recordFolder;
-            if (!_channelRecordFolders.TryGetValue(channelId, out recordFolder))
+            if (!_channelRecordFolders.TryRemove(channelId, out recordFolder))
             {
                 return;
             }
 
-            _channelRecordFolders.Remove(channelId);
-            if (recordFolder != DefaultRecordFolder && !_channelRecordFolders.ContainsValue(recordFolder))
+            if (recordFolder != DefaultRecordFolder && !_channelRecordFolders.Values.Contains(recordFolder))
             {
                 RecordFolders.Remove(recordFolder);
             }
@@ -105,7 +105,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             _channelRecordFolders.Clear();
             foreach (var channelRecordFolder in channelRecordFoldersDictionary)
             {
-                _channelRecordFolders.Add(channelRecordFolder.Key, channelRecordFolder.Value);
+                _channelRecordFolders[channelRecordFolder.Key] = channelRecordFolder.Value;
             }
         }
 

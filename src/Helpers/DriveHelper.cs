@@ -40,11 +40,8 @@ namespace JALTEVIK.BusinessLogic.Helpers
 
         public static long GetFreeSpaceOnDrive(string path)
         {
-            var drives = DriveInfo.GetDrives();
-            // The drive is the one whose root is the longest start of the path: "/mnt/archive/cam1"
-            // gives "/mnt/archive" when that is mounted, else "/". Paths that start no drive's root
-            // report 0.
-            var driveInfo = drives.Where(d => path.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).FirstOrDefault();
+            // Paths that start no drive's root report 0.
+            var driveInfo = GetDrive(path);
             var freeSpace = 0L;
             try
             {
@@ -66,8 +63,7 @@ namespace JALTEVIK.BusinessLogic.Helpers
 
         public static long GetTotalSpaceOnDrive(string path)
         {
-            var drives = DriveInfo.GetDrives();
-            var driveInfo = drives.Where(d => path.StartsWith(d.Name)).OrderByDescending(d => d.Name.Length).FirstOrDefault();
+            var driveInfo = GetDrive(path);
             var totalSpace = 0L;
             try
             {
@@ -80,6 +76,18 @@ namespace JALTEVIK.BusinessLogic.Helpers
                 totalSpace = 0;
             }
             return (driveInfo != null ? totalSpace : 0);
+        }
+
+        /// <summary>
+        /// The drive whose root is the longest start of the path: "/mnt/archive/cam1" gives
+        /// "/mnt/archive" when that is mounted, else "/". Null when no drive's root starts the path.
+        /// </summary>
+        public static DriveInfo GetDrive(string path)
+        {
+            return DriveInfo.GetDrives()
+                .Where(d => path == d.Name || path.StartsWith(d.Name.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                .OrderByDescending(d => d.Name.Length)
+                .FirstOrDefault();
         }
 
         /// <summary>
