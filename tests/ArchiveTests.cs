@@ -164,6 +164,30 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void StartWithAnUnreachableFolderMovesItsChannelAndRecords()
+        {
+            var removedDisk = Path.Combine(_db.Folder, "removed-disk");
+            File.WriteAllText(removedDisk, "");
+            var unreachable = new RecordFolder { Path = Path.Combine(removedDisk, "records"), MaxSize = MaxSize };
+            _settings.AddOrUpdateRecordFolder(_channel.Id, unreachable);
+            _settings.RecordFolders.Move(_settings.RecordFolders.Count - 1, 0);
+            Directory.Delete(Folder, true);
+
+            // As the start does: reserve, then check the folders.
+            _archiveManager.Reserve();
+            var ruleService = new RuleService.RuleService(_settings, _perimeter, _systemLog, new AlarmWindowMessageService());
+            var manager = new ArchiveSettingsManager(_settings, _perimeter, _repositoryManager, ruleService, _systemLog);
+            manager.UpdateRecordFoldersAvailability();
+            manager.ProcessRecordFoldersAvailabilityErrors();
+
+            Assert.True(File.Exists(Path.Combine(Folder, "dummy")));
+            Assert.False(unreachable.IsAccessible);
+            Assert.Equal(Folder, _settings.GetRecordFolder(_channel.Id).Path);
+            _recordService.StartRecord(_channel);
+            WaitFor(() => Directory.GetFiles(Path.Combine(Folder, _device.DeviceId), "*", SearchOption.AllDirectories).Any());
+        }
+
+        [Fact]
         public void InaccessibleDefaultFolderIsReplaced()
         {
             IRecordFolder second;
@@ -252,6 +276,24 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.All(files.Take(files.Count - 1), f => Assert.True(new FileInfo(f.path).Length >= _settings.PackageSize));
         }
 
+        [Fact]
+        public void RingRecordingKeepsTheEventWhoseOlderPackagesAreDeleted()
+        {
+            _settings.PackageSize = BlankMjpegFrame.Bytes.Length * 3;
+            _settings.DefaultRecordFolder.MaxSize = BlankMjpegFrame.Bytes.Length * 12;
+            _cleaner.Reserve();
+            var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.RecordOrdinary);
+            _archiveManager.ProcessEventStart(archiveEvent);
+            Thread.Sleep(2500);
+            _archiveManager.ProcessEventStop(archiveEvent);
+
+            var stored = Events().Single();
+            AssertRecorded(stored);
+            Assert.True(stored.record_file.Count >= 2);
+            // The folder holds at most four packages; the rest were deleted on the way.
+            Assert.True(archiveEvent.RecordFiles.Count > stored.record_file.Count);
+        }
+
         private sealed class Watcher : IManualRecordWatcher
         {
             public int Stopped;
@@ -301,15 +343,20 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
-        public void CleanerRemovesFilesOlderThanTheDaysLimit()
+        public void CleanerRemovesFilesOlderThanTheDaysLimitInEveryFolder()
         {
-            _settings.FileStoreDaysLimit = 2;
             var old = OldRecord("a", 1024, 3);
             var recent = OldRecord("b", 1024, 1);
+            IRecordFolder second;
+            SecondFolderManager(out second);
+            var oldInSecond = Path.Combine(second.Path, "c");
+            File.WriteAllBytes(oldInSecond, new byte[512]);
+            File.SetLastWriteTime(oldInSecond, DateTime.Now.AddDays(-3));
 
-            Assert.Equal(1024, _cleaner.Clean(_settings.FileStoreDaysLimit));
+            Assert.Equal(1536, _cleaner.Clean(2));
 
             Assert.False(File.Exists(old.FilePath));
+            Assert.False(File.Exists(oldInSecond));
             Assert.True(File.Exists(recent.FilePath));
             Assert.True(File.Exists(Path.Combine(Folder, "dummy")));
             Assert.Equal(new[] { recent.FilePath }, _repositoryManager.RecordFileRepository.Entities.Select(f => f.FilePath).ToArray());

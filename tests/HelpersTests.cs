@@ -57,6 +57,8 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.Equal(expected[0], total);
             Assert.InRange(free, expected[1] - 64L * 1024 * 1024, expected[1] + 64L * 1024 * 1024);
             Assert.Equal(0, DriveHelper.GetTotalSpaceOnDrive("relative/path"));
+            // One entry a drive, though a mount point such as /dev/shm may be listed twice.
+            Assert.True(DriveHelper.GetFreeSpaceOnDrives().ContainsKey(DriveHelper.GetDrive(_folder).Name));
             Assert.True(DriveHelper.IsDirectoryWritable(_folder));
             Assert.False(DriveHelper.IsDirectoryWritable(Path.Combine(_folder, "missing")));
         }

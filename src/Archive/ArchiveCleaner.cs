@@ -184,8 +184,10 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             lock (_lock)
             {
-                // The dummy is left out by name, so only recordings past the age limit are listed.
-                var files = GetFilesByAge(ArchiveSettings.DefaultRecordFolder.Path, ArchiveSettings.FileStoreDaysLimit).ToArray();
+                // Every record folder that can be reached is aged. The dummy is left out by name, so
+                // only recordings past the age limit are listed.
+                var files = ArchiveSettings.RecordFolders.Where(rf => Directory.Exists(rf.Path))
+                    .SelectMany(rf => GetFilesByAge(rf.Path, daysCount)).ToArray();
                 var freedSpace = files.Any() ? files.Sum(f => f.Length) : 0;
                 // The target equals the total size of the listed files, so every one of them is
                 // deleted. Failures are logged and skipped.
@@ -249,8 +251,19 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// </summary>
         public void Reserve()
         {
+            // A folder that cannot be made (a removed disk) is logged and left; the availability
+            // check then marks it inaccessible and moves its channels.
             foreach (var folder in ArchiveSettings.RecordFolders)
-                Reserve(folder);
+            {
+                try
+                {
+                    Reserve(folder);
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    Logger.Error(ex.Message);
+                }
+            }
         }
 
         public void Reserve(IRecordFolder recordFolder)

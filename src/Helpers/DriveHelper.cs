@@ -31,7 +31,7 @@ namespace JALTEVIK.BusinessLogic.Helpers
             {
                 if (drive.DriveType != DriveType.CDRom && IsDirectoryWritable(drive.RootDirectory.FullName))
                 {
-                    result.Add(drive.Name, drive.TotalFreeSpace);
+                    result[drive.Name] = drive.TotalFreeSpace;
                 }
             }
 

@@ -69,7 +69,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 						start_time = entity.StartTime,
 						stop_time = entity.StopTime,
 						external_event = entity.ExternalEvent.ToString(),
-						record_file = entity.RecordFiles.Select(rf => _jalteVikEntities.record_file.Find(rf.Id)).ToList()
+						record_file = entity.RecordFiles.Select(rf => _jalteVikEntities.record_file.Find(rf.Id)).Where(rf => rf != null).ToList()
 					};
 
 					_jalteVikEntities.events.Add(ev);
@@ -97,9 +97,10 @@ namespace JALTEVIK.BusinessLogic.Repository
 						ev.start_time = entity.StartTime;
 						ev.stop_time = entity.StopTime;
 						// The old links are cleared before the new list is assigned so that no
-						// earlier file stays attached to the event.
+						// earlier file stays attached to the event. Files the cleaner has already
+						// deleted are left out.
 						ev.record_file.Clear();
-						ev.record_file = entity.RecordFiles.Select(rf => jalteVikEntities.record_file.Find(rf.Id)).ToList();
+						ev.record_file = entity.RecordFiles.Select(rf => jalteVikEntities.record_file.Find(rf.Id)).Where(rf => rf != null).ToList();
 
 						jalteVikEntities.SaveChanges();
 					}
