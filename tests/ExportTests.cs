@@ -144,6 +144,24 @@ namespace JALTEVIK.BusinessLogic.Tests
             AssertDuration(5, output.Value);
         }
 
+        [Fact]
+        public void LocalEventWithinLongerRecordsIsExportedAsLongAsItLasted()
+        {
+            // A motion event from 1 s to 7 s on a channel recording by hand from 0 s to 10 s.
+            var manual = Record(Channel(0), 0, 4, 10);
+            var motion = new ArchiveEvent(Channel(0), Day + At(1), Day + At(7), RecordEventType.MotionDetection);
+            foreach (var recordFile in manual.RecordFiles)
+            {
+                motion.RecordFiles.Add(recordFile);
+            }
+            _repositories.ArchiveEventRepository.Create(motion);
+            var events = new List<IArchiveEvent> { _repositories.ArchiveEventRepository.GetById(motion.Id) };
+
+            Pack(new LocalArchivePackingBuilderSimple(new PackInfo { OutputDirectory = _output, ArchiveEvents = events }, _perimeter));
+
+            AssertDuration(6, Assert.Single(Outputs()).Value);
+        }
+
         private LocalArchivePackingBuilderFragment LocalFragments(ExportArchiveMode mode)
         {
             return new LocalArchivePackingBuilderFragment(Fragments(mode, new PackFragment(Day, At(1), At(3)),
@@ -204,30 +222,53 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.True(_finishedWithError);
         }
 
-        [Fact]
-        public void CancelStopsFfmpegAndRemovesTemporaryFiles()
+        /// <summary>
+        /// Records an event whose second record is a pipe held open that nobody writes, so ffmpeg
+        /// waits on it until it is stopped; packs it and cancels once ffmpeg reads the pipe and
+        /// the given number of files is in the output folder.
+        /// </summary>
+        private void PackAndCancelOnABlockedRecord(Func<IArchiveEvent, ArchivePackBuilderBase> builder, int outputs)
         {
-            // The second record is a pipe nobody writes, so ffmpeg waits on it until it is stopped.
-            var blocked = Record(Channel(0), 0, 4, 8).RecordFiles.Last().FilePath;
+            var archiveEvent = Record(Channel(1), 0, 4, 8);
+            var blocked = archiveEvent.RecordFiles.Last().FilePath;
             File.Delete(blocked);
             Process.Start("mkfifo", "\"" + blocked + "\"").WaitForExit();
+            var writer = Process.Start("sh", "-c \"exec 3>'" + blocked + "'; exec sleep 60\"");
             var cancellation = new CancellationTokenSource();
-            var packing = Task.Run(() => Pack(LocalFragments(ExportArchiveMode.OneFile), cancellation));
+            var packing = Task.Run(() => Pack(builder(archiveEvent), cancellation));
 
             Process ffmpeg = null;
-            for (var i = 0; i < 100 && (ffmpeg == null || Directory.GetFiles(_output).Length == 0); i++)
+            for (var i = 0; i < 100 && (ffmpeg == null || Directory.GetFiles(_output).Length < outputs); i++)
             {
                 Thread.Sleep(100);
                 ffmpeg = Process.GetProcessesByName("ffmpeg").FirstOrDefault(process => CommandLine(process).Contains(blocked));
             }
             Assert.NotNull(ffmpeg);
-            Assert.NotEmpty(Directory.GetFiles(_output));
+            Assert.True(Directory.GetFiles(_output).Length >= outputs);
             cancellation.Cancel();
 
             Assert.True(packing.Wait(TimeSpan.FromSeconds(10)));
             Assert.True(ffmpeg.WaitForExit(1000));
-            Assert.Empty(Directory.GetFiles(_output));
+            writer.Kill();
             Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void CancelStopsFfmpegAndRemovesTemporaryFiles()
+        {
+            PackAndCancelOnABlockedRecord(archiveEvent => LocalFragments(ExportArchiveMode.OneFile), 1);
+
+            Assert.Empty(Directory.GetFiles(_output));
+        }
+
+        [Fact]
+        public void CancelWhileTheFinalFileIsWrittenDeletesItAndKeepsTheFinishedOnes()
+        {
+            var finished = Record(Channel(0), 0, 2);
+            PackAndCancelOnABlockedRecord(blocked => new LocalArchivePackingBuilderSimple(
+                new PackInfo { OutputDirectory = _output, ArchiveEvents = new List<IArchiveEvent> { finished, blocked } }, _perimeter), 2);
+
+            Assert.Equal(new[] { "cam_ch1_06.05.2024_10-00-00_06.05.2024_10-00-02.mp4" }, Directory.GetFiles(_output).Select(Path.GetFileName));
         }
 
         private static string CommandLine(Process process)

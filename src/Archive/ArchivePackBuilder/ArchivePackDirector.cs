@@ -47,6 +47,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         public void Pack(CancellationTokenSource cancellationTokenSource)
         {
             var hasError = false;
+            // The final file being written, deleted with the temporary files when the run is
+            // cancelled or fails; a file that was there before is not this run's.
+            string unfinishedFile = null;
             try
             {
                 _builder.CheckStart();
@@ -64,6 +67,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                         continue;
                     }
 
+                    unfinishedFile = File.Exists(argument.File) ? null : argument.File;
                     foreach (var child in argument.Child)
                     {
                         Run(child.Args, child.IsNeedExports, cancellationTokenSource);
@@ -82,6 +86,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                             argument.IsNeedExports, cancellationTokenSource);
                     }
 
+                    unfinishedFile = null;
                     OnNext(++index, count);
                 }
             }
@@ -107,7 +112,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             }
             finally
             {
-                DeleteTempFiles();
+                DeleteTempFiles(unfinishedFile);
             }
 
             OnFinish(hasError);
@@ -138,9 +143,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             throw new InvalidOperationException(string.Format("ffmpeg завершился с ошибкой: {0}", args));
         }
 
-        private void DeleteTempFiles()
+        private void DeleteTempFiles(string unfinishedFile)
         {
-            foreach (var file in _builder.GetTempFiles().Distinct())
+            foreach (var file in _builder.GetTempFiles().Concat(new[] { unfinishedFile }).Distinct())
             {
                 try
                 {

@@ -23,10 +23,6 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         #region Public Properties
         private readonly List<String> _tempFiles = new List<string>();
         public PackInfo PackInfo { get { return (PackInfo)packInfo; } }
-        /// <summary>
-        /// Tolerance in seconds used by GenerateDurationArguments.
-        /// </summary>
-        private const int StopDiffThreshold = 5;
         private readonly ISystemPerimeter _systemPerimeter;
         #endregion
 
@@ -162,11 +158,6 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             if (archiveEvent.StopTime == null) return string.Empty;
             var firstPackStartTime = archiveEvent.RecordFiles.OrderBy(rf => rf.StartRecord).First().StartRecord;
             var duration = firstPackStartTime > archiveEvent.StartTime ? archiveEvent.StopTime.Value.Subtract(firstPackStartTime) : archiveEvent.StopTime.Value.Subtract(archiveEvent.StartTime);
-            // With several packs, the -t limit is dropped when the event stop lies within
-            // StopDiffThreshold seconds of the first pack start plus the duration, so the whole
-            // joined input is encoded.
-            if ((archiveEvent.RecordFiles.Count > 1) && (Math.Abs(archiveEvent.StopTime.Value.Subtract(firstPackStartTime.Add(duration)).TotalSeconds) <= StopDiffThreshold))
-                return string.Empty;
             // Duration is taken from the first pack's start when recording began after the event
             // did. Example: the event runs 10:00:00–10:10:00 and the first pack starts 10:02:00,
             // so the duration is 00:08:00.
