@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JALTEVIK.API;
 using JALTEVIK.BusinessLogic.Settings.Builder;
 using JALTEVIK.BusinessLogic.Settings.Enums;
 using JALTEVIK.BusinessLogic.Settings.Facade;
 using JALTEVIK.BusinessLogic.Settings.Manager;
 using JALTEVIK.BusinessLogic.Settings.MarshalObjects;
+using StandIn.Device;
 using Xunit;
 
 namespace JALTEVIK.BusinessLogic.Tests
@@ -28,11 +30,13 @@ namespace JALTEVIK.BusinessLogic.Tests
             _db.Dispose();
         }
 
-        private void AddDevice(long vendorId)
+        private StandInDevice AddDevice(long vendorId)
         {
             var perimeter = SystemPerimeterTests.NewPerimeter();
-            SystemPerimeterTests.Add(perimeter, SystemPerimeterTests.NewDevice(_deviceGuid, (Vendor)vendorId));
+            var device = SystemPerimeterTests.NewDevice(_deviceGuid, (Vendor)vendorId);
+            SystemPerimeterTests.Add(perimeter, device);
             _facade = new DeviceSettingsFacade(new DeviceSettingsManagerHelper(perimeter), new DeviceSettingsBuilderHelper(perimeter));
+            return device;
         }
 
         private static MarshalDeviceSettingSingle<string> Text(MarshalDeviceSettings s, NetworkFieldType field)
@@ -77,6 +81,35 @@ namespace JALTEVIK.BusinessLogic.Tests
             var again = _facade.GetForDevice(_deviceGuid, Types);
             Assert.Equal("10.0.0.9", Text(again, NetworkFieldType.Ip).Value);
             Assert.Equal(8080, Port(again, ConnectionFieldType.HttpPort).SelectedValue);
+        }
+
+        [Fact]
+        public void LaterSavesWithoutAReadKeepWhatWasSaved()
+        {
+            var channelGuid = AddDevice(Vendor.Dahua.Id).Channels.First().ChannelGuid;
+            var settings = _facade.GetForDevice(_deviceGuid, Types);
+            Port(settings, ConnectionFieldType.HttpPort).SelectedValue = 8092;
+            _facade.SaveForDevice(_deviceGuid, settings);
+            var ip = Text(settings, NetworkFieldType.Ip);
+            ip.Value = "10.0.0.9";
+            _facade.SaveForDevice(_deviceGuid, new MarshalDeviceSettings { Settings = new MarshalDeviceSettingCollection { ip } });
+            _facade.SaveForChannel(channelGuid, _facade.GetForChannel(channelGuid, new HashSet<ChannelSettingsType> { ChannelSettingsType.Encoder }));
+
+            var again = _facade.GetForDevice(_deviceGuid, Types);
+            Assert.Equal("10.0.0.9", Text(again, NetworkFieldType.Ip).Value);
+            Assert.Equal(8092, Port(again, ConnectionFieldType.HttpPort).SelectedValue);
+        }
+
+        [Theory]
+        [InlineData(DeviceSettingsType.Network)]
+        [InlineData(DeviceSettingsType.Connections)]
+        public void GetGivesOnlyTheGroupsAskedFor(DeviceSettingsType type)
+        {
+            AddDevice(Vendor.Hik.Id);
+            var settings = _facade.GetForDevice(_deviceGuid, new HashSet<DeviceSettingsType> { type });
+
+            Assert.NotEmpty(settings.Settings);
+            Assert.All(settings.Settings, s => Assert.Equal(type, s.DeviceSettingDescription.SettingsType));
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Builder
 
         /// <summary>
         /// The converters give the network and the connection records from the same structures,
-        /// so one network step serves both groups.
+        /// so one network step serves both groups; the records of a group not asked for are then
+        /// dropped from the result.
         /// </summary>
         public void GenerateSettings(HashSet<DeviceSettingsType> types)
         {
@@ -32,6 +33,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Builder
 
             if (types.Contains(DeviceSettingsType.Network) || types.Contains(DeviceSettingsType.Connections))
                 _builder.BuildDeviceNetworkSettings();
+
+            _builder.GetResult().Settings.RemoveAll(s => !types.Contains((DeviceSettingsType)s.DeviceSettingDescription.SettingsType));
         }
 
         /// <summary>

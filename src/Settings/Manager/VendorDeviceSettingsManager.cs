@@ -52,15 +52,18 @@ namespace JALTEVIK.BusinessLogic.Settings.Manager
         protected abstract void LoadStructures();
 
         /// <summary>
-        /// Sends the structure of type T held for the device, with the settings applied by update.
-        /// Nothing is sent when the holder has no such structure.
+        /// Sends the structure of type T held for the device, with the settings applied by update,
+        /// and holds it as sent, so a later save starts from it. Nothing is sent when the holder
+        /// has no such structure.
         /// </summary>
         protected void Send<T>(Func<T, T> update, Action<IDevice, T> send)
         {
             var structure = Holder.GetStructure(DeviceGuid, typeof(T));
             if (structure != null)
             {
-                send(Device, update((T)structure));
+                var updated = update((T)structure);
+                send(Device, updated);
+                Holder.AddStructure(DeviceGuid, updated);
             }
         }
     }
