@@ -126,7 +126,8 @@ namespace JALTEVIK.BusinessLogic
         }
         /// <summary>
         /// The Clone streaming context lets serialization callbacks tell a copy from persistence.
-        /// PropertyChanged is non-serialized, so the copy starts without its subscribers.
+        /// PropertyChanged and CollectionChanged are non-serialized, so the copy starts without
+        /// their subscribers.
         /// </summary>
         private static object DeepClone(object original)
         {
@@ -262,6 +263,7 @@ namespace JALTEVIK.BusinessLogic
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        [field: NonSerialized]
         public event NotifyCollectionChangedEventHandler CollectionChanged;
         protected virtual void RaiseCollectionChanged(NotifyCollectionChangedEventArgs e)
         {

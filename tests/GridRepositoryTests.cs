@@ -78,6 +78,11 @@ namespace JALTEVIK.BusinessLogic.Tests
             repository.Create(grid);
 
             Assert.Equal(new long[] { 0 }, repository.GetById(grid.Id).SurveillanceCellCollection.Select(c => c.GridPosition).ToArray());
+
+            // Window layouts are listed without such a cell.
+            var windows = new SurveillanceSystemGridRepository(_perimeter, _schemes);
+            windows.Create(grid);
+            Assert.Equal(new long[] { 0 }, windows.Entities.Single().SurveillanceCellCollection.Select(c => c.GridPosition).ToArray());
         }
 
         [Fact]
@@ -87,11 +92,15 @@ namespace JALTEVIK.BusinessLogic.Tests
             var grid = Grid("Window", 2);
 
             repository.Create(grid);
-            grid.AddCell(_channels[2]);
+            grid.GridScheme = _schemes.Entities.Single(s => s.CellListLength == 6);
+            grid.Name = "Window on six";
+            grid.AddCell(_channels[2], 5);
             grid.SurveillanceCellCollection[0].SelectedStreamType = StreamTypes.Main;
             repository.Update(grid);
 
-            Assert.True(grid.IsEqual(repository.Entities.Single()));
+            var loaded = repository.Entities.Single();
+            Assert.True(grid.IsEqual(loaded));
+            Assert.Equal("Window on six", loaded.Name);
             Assert.Empty(new SurveillanceGridRepository(_schemes, _perimeter).Entities);
         }
     }

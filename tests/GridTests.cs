@@ -60,10 +60,14 @@ namespace JALTEVIK.BusinessLogic.Tests
             var grid = new SurveillanceGrid();
             grid.AddCell(channels[0]);
             grid.AddCell(channels[1]).SelectedStreamType = StreamTypes.Sub;
+            var heard = 0;
+            grid.CollectionChanged += (sender, e) => heard++;
 
             var copy = (ISurveillanceGrid)grid.Clone();
 
             Assert.True(grid.IsEqual(copy));
+            ((SurveillanceGrid)copy).RemoveCell(copy.SurveillanceCellCollection[0]);
+            Assert.Equal(0, heard);
             copy.SurveillanceCellCollection.Single(c => c.GridPosition == 1).SelectedStreamType = StreamTypes.Main;
             Assert.False(grid.IsEqual(copy));
         }

@@ -106,6 +106,8 @@ namespace JALTEVIK.BusinessLogic.Repository
                 // Коллекция сохраняется, создавая новые строки.
                 db.grid_channel_corespondance.RemoveRange(db.grid_channel_corespondance.Where(item => item.grid_id == entity.Id));
                 SaveCellCollection(entity, db);
+                sgEntry.scheme_id = entity.GridScheme.Id;
+                sgEntry.name = entity.Name;
                 db.SaveChanges();
             }
         }
@@ -159,22 +161,27 @@ namespace JALTEVIK.BusinessLogic.Repository
                 // Если в БД есть хоть 1 строка раскладки по данному Id - готовим ее к загрузке.
                 if (db.grid_channel_corespondance.Any(x => x.grid_id == id))
                 {
-                    // Unlike GetById, this path has no ChannelNotFoundException handler, so one
-                    // cell with a missing channel makes the whole Entities getter throw and
-                    // nothing is deleted.
                     var gridChannelRows = db.grid_channel_corespondance.Where(gcc => gcc.grid_id == id);
                     // Для каждой запущенной трансляции создаем соответствующий экземпляр ячейки раскладки.
                     foreach (grid_channel_corespondance cellRow in gridChannelRows)
                     {
-                        cellsCollection.Add(
-                            new SurveillanceCell(
-                                cellRow.grid_position, 
-                                _systemPerimeter.GetChannelById(cellRow.channel_id, false))
-                                    {
-                                        IsSoundSwitchOn = cellRow.play_sound == 1,
-                                        SelectedStreamType = SurveillanceGridRepository.GetStreamType(cellRow.stream_type_id),
-                                        KeepAspectRatio = cellRow.keep_aspect_ratio == 1
-                            });
+                        try
+                        {
+                            cellsCollection.Add(
+                                new SurveillanceCell(
+                                    cellRow.grid_position,
+                                    _systemPerimeter.GetChannelById(cellRow.channel_id, false))
+                                        {
+                                            IsSoundSwitchOn = cellRow.play_sound == 1,
+                                            SelectedStreamType = SurveillanceGridRepository.GetStreamType(cellRow.stream_type_id),
+                                            KeepAspectRatio = cellRow.keep_aspect_ratio == 1
+                                });
+                        }
+                        catch (ChannelNotFoundException)
+                        {
+                            // A cell whose channel is gone is left out, as GetById leaves it out;
+                            // listing deletes nothing.
+                        }
                     }
                 }
                 // Создаем экземпляр раскладки на основании данных полученных из БД.
