@@ -109,6 +109,21 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         /// <summary>
+        /// Records the event through the archive manager for the given time and gives its stored
+        /// row, each of its files on disk, holding frames and closed.
+        /// </summary>
+        private @event RecordEvent(ArchiveEvent archiveEvent, int milliseconds)
+        {
+            _archiveManager.ProcessEventStart(archiveEvent);
+            Thread.Sleep(milliseconds);
+            _archiveManager.ProcessEventStop(archiveEvent);
+
+            var stored = Events().Single();
+            AssertRecorded(stored);
+            return stored;
+        }
+
+        /// <summary>
         /// A file of the given size and age in the record folder, with its record_file row.
         /// </summary>
         private IRecordFile OldRecord(string name, long size, int daysOld)
@@ -247,14 +262,9 @@ namespace JALTEVIK.BusinessLogic.Tests
         public void EventRecordingThroughTheArchiveManager()
         {
             var external = Guid.NewGuid();
-            var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput, external);
-            _archiveManager.ProcessEventStart(archiveEvent);
-            Thread.Sleep(1500);
-            _archiveManager.ProcessEventStop(archiveEvent);
+            var stored = RecordEvent(new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput, external), 1500);
 
             Assert.False(_recordService.IsRecording(_channel.Id));
-            var stored = Events().Single();
-            AssertRecorded(stored);
             Assert.Equal(external.ToString(), stored.external_event);
             var file = stored.record_file.Single();
             Assert.Equal(Path.Combine(Folder, _device.DeviceId, _channel.ChannelNumber.ToString(), FileNamingHelper.GenerateFileName(file.start_record)), file.path);
@@ -264,13 +274,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         public void PackageSplitsAtPackageSize()
         {
             _settings.PackageSize = BlankMjpegFrame.Bytes.Length * 3;
-            var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput);
-            _archiveManager.ProcessEventStart(archiveEvent);
-            Thread.Sleep(2500);
-            _archiveManager.ProcessEventStop(archiveEvent);
-
-            var stored = Events().Single();
-            AssertRecorded(stored);
+            var stored = RecordEvent(new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput), 2500);
             var files = stored.record_file.OrderBy(f => f.start_record).ToList();
             Assert.True(files.Count >= 2);
             Assert.All(files.Take(files.Count - 1), f => Assert.True(new FileInfo(f.path).Length >= _settings.PackageSize));
@@ -283,12 +287,7 @@ namespace JALTEVIK.BusinessLogic.Tests
             _settings.DefaultRecordFolder.MaxSize = BlankMjpegFrame.Bytes.Length * 12;
             _cleaner.Reserve();
             var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.RecordOrdinary);
-            _archiveManager.ProcessEventStart(archiveEvent);
-            Thread.Sleep(2500);
-            _archiveManager.ProcessEventStop(archiveEvent);
-
-            var stored = Events().Single();
-            AssertRecorded(stored);
+            var stored = RecordEvent(archiveEvent, 2500);
             Assert.True(stored.record_file.Count >= 2);
             // The folder holds at most four packages; the rest were deleted on the way.
             Assert.True(archiveEvent.RecordFiles.Count > stored.record_file.Count);
