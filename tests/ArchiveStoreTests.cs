@@ -49,6 +49,28 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void CreatedArchiveSettingsKeepTheirValues()
+        {
+            var manager = new RepositoryManager();
+            var settings = manager.ArchiveSettingsRepository.Entities.First();
+            settings.SnapShotFolder = Path.Combine(_db.Folder, "snaps");
+            settings.WarnThreshold = 7;
+            settings.WarnThresholdPercent = 15;
+            settings.IsRecycleRecord = true;
+            settings.FileStoreDaysLimit = 9;
+            settings.FileStoreDaysLimitEnabled = true;
+            manager.ArchiveSettingsRepository.Create(settings);
+
+            var created = manager.ArchiveSettingsRepository.Entities.Single(s => s.Id == settings.Id);
+            Assert.Equal(settings.SnapShotFolder, created.SnapShotFolder);
+            Assert.Equal(7, created.WarnThreshold);
+            Assert.Equal(15, created.WarnThresholdPercent);
+            Assert.True(created.IsRecycleRecord);
+            Assert.Equal(9, created.FileStoreDaysLimit);
+            Assert.True(created.FileStoreDaysLimitEnabled);
+        }
+
+        [Fact]
         public void ArchiveEventsWithRecordFilesFoundByChannelAndInterval()
         {
             var manager = new RepositoryManager();
@@ -68,6 +90,11 @@ namespace JALTEVIK.BusinessLogic.Tests
             // Still open and begun before the interval.
             Assert.Equal(open.Id, manager.ArchiveEventRepository.GetByChannelAndDateInterval(5, start.AddHours(2), start.AddHours(3), DateTime.Now).Single().Id);
             Assert.Equal(closed.Id, manager.ArchiveEventRepository.GetByExtGuid(external).Id);
+
+            // The day's events for the archive calendar: both of that day, none the day before.
+            var controller = new ArchiveController(manager);
+            Assert.Equal(new[] { closed.Id, open.Id }, controller.GetArchiveEvents(5, start.Date).Select(e => e.Id).OrderBy(id => id));
+            Assert.Empty(controller.GetArchiveEvents(5, start.Date.AddDays(-1)));
         }
 
         [Fact]

@@ -175,14 +175,13 @@ namespace JALTEVIK.BusinessLogic.Repository
 
 					foreach (@event ev in events)
 					{
-						// Records are trimmed to the interval exactly as passed, while events were
-						// selected with the bounds put in order; reversed bounds can therefore
-						// leave an event with no records.
+						// Records are trimmed to the interval with the bounds put in order, as the
+						// events were selected.
 						ev.record_file = ev.record_file.AsQueryable().BelongsToTheInterval(
 										rf => rf.start_record,
 										rf => rf.stop_record ?? emptyStopDate,
-										fromDt,
-										toDt)
+										earlerDateTime,
+										latestDateTime)
 								  .ToList();
 					}
 

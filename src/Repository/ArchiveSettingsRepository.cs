@@ -174,13 +174,19 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             var scheduleSettingsRepository = new ScheduleSettingsRepository(_repositoryManager);
             // New rows get the same snapshot defaults that loading falls back to, 3 for counts and
-            // 1 for intervals. The entity's own snapshot values are not written here.
+            // 1 for intervals. The entity's own snapshot counts and intervals are not written here.
             var efArchiveSettings = new archive_settings
                                     {
                                         is_parallel_record = entity.IsParallelRecord,
                                         package_size = entity.PackageSize,
                                         record_format = entity.RecordFormat,
                                         default_record_folder_id = entity.DefaultRecordFolder.Id,
+                                        snap_shot_folder = entity.SnapShotFolder,
+                                        warn_threshold = entity.WarnThreshold,
+                                        warn_threshold_percent = entity.WarnThresholdPercent,
+                                        is_recycle_record = entity.IsRecycleRecord,
+                                        file_store_days_limit = entity.FileStoreDaysLimit,
+                                        file_store_days_limit_enabled = entity.FileStoreDaysLimitEnabled,
                                         live_snap_cnt = 3,
                                         live_snap_itvl = 1,
                                         arch_snap_cnt = 3,
