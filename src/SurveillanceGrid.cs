@@ -63,12 +63,17 @@ namespace JALTEVIK.BusinessLogic
 
         /// <summary>
         /// Stores the scheme without the null check. Name still goes through its setter and sets
-        /// IsChanged. A null cell sequence throws ArgumentNullException.
+        /// IsChanged. A null cell sequence throws ArgumentNullException. The cells' changes mark
+        /// the layout changed, as for added cells.
         /// </summary>
         public SurveillanceGrid(long id, string name, IEnumerable<ISurveillanceCell> gridCells, IGridScheme gridScheme)
         {
             this.Id = id;
             _surveillanceCellCollection = new ObservableCollection<ISurveillanceCell>(gridCells);
+            foreach (var cell in _surveillanceCellCollection)
+            {
+                cell.PropertyChanged += cell_PropertyChanged;
+            }
             _gridScheme = gridScheme;
             this.Name = name;
         }

@@ -83,6 +83,12 @@ namespace JALTEVIK.BusinessLogic.Tests
             var windows = new SurveillanceSystemGridRepository(_perimeter, _schemes);
             windows.Create(grid);
             Assert.Equal(new long[] { 0 }, windows.Entities.Single().SurveillanceCellCollection.Select(c => c.GridPosition).ToArray());
+            // A window layout loaded by id loses the cell, also in the database.
+            Assert.Equal(new long[] { 0 }, windows.GetById(grid.Id).SurveillanceCellCollection.Select(c => c.GridPosition).ToArray());
+            using (var context = new JALTEVIK.Data.JalteVikEntities())
+            {
+                Assert.Equal(1, context.grid_channel_corespondance.Count(c => c.grid_id == grid.Id));
+            }
         }
 
         [Fact]
@@ -102,6 +108,16 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.True(grid.IsEqual(loaded));
             Assert.Equal("Window on six", loaded.Name);
             Assert.Empty(new SurveillanceGridRepository(_schemes, _perimeter).Entities);
+
+            // A loaded layout is marked changed when a cell's stream type changes.
+            ((SurveillanceGrid)loaded).ResetIsChanged();
+            loaded.SurveillanceCellCollection[0].SelectedStreamType = StreamTypes.Sub;
+            Assert.True(loaded.IsChanged);
+
+            // A layout whose scheme has no row is refused, not reported as stored.
+            var four = _schemes.GetById(DefaultGridScheme.FourCellSchemeId);
+            var unsaved = new GridScheme("Unsaved", four.RowList.ToList(), four.ColumnList.ToList(), four.CellList.ToList());
+            Assert.Throws<Microsoft.EntityFrameworkCore.DbUpdateException>(() => repository.Create(new SurveillanceGrid(unsaved)));
         }
     }
 }

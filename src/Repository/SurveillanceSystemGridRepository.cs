@@ -81,10 +81,10 @@ namespace JALTEVIK.BusinessLogic.Repository
             }
             catch (DbUpdateException ex)
             {
-                // Save errors are only traced and then swallowed, so the caller gets no
-                // exception, and a failure on the second save can leave the grid row stored
-                // without its cells.
+                // Save errors are traced and passed on to the caller; a failure on the second
+                // save can leave the grid row stored without its cells.
                 Trace.TraceInformation("Error: {0}", ex.GetBaseException().Message);
+                throw;
             }
         }
 
