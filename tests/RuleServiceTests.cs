@@ -152,6 +152,10 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.Equal(2, reloaded.RuleReactions.Count);
             Assert.True(reloaded.IsScheduleUsedInRules(1));
             Assert.False(reloaded.IsScheduleUsedInRules(2));
+
+            // A schedule that only an external rule uses is in use too.
+            _rules.SaveRule(new AlarmExternalRule("external", Schedule(2), RuleStatus.Schedule, false, Guid.NewGuid(), Guid.NewGuid(), Record(motionChannel, 1)));
+            Assert.True(_rules.IsScheduleUsedInRules(2));
         }
 
         [Fact]
@@ -200,7 +204,10 @@ namespace JALTEVIK.BusinessLogic.Tests
         public void ScheduledRuleReactsOnlyInsideItsIntervalAndDisabledRuleNever()
         {
             var channel = _device.Channels.First();
-            SaveInputRule(_device, 1, RuleStatus.Disable, channel, 0);
+            var disabled = SaveInputRule(_device, 1, RuleStatus.Disable, channel, 0);
+            // Put on schedule before a schedule is chosen: it is saved and never in an interval.
+            disabled.Status = RuleStatus.Schedule;
+            _rules.SaveRule(disabled);
             var rule = new AlarmInputRule(null, true, _device, 2, Record(channel, 0)) { Status = RuleStatus.Schedule, Schedule = Schedule(2) };
             _rules.SaveRule(rule);
 
@@ -247,6 +254,21 @@ namespace JALTEVIK.BusinessLogic.Tests
             _device.RaiseAlarmInput(1, true);
             Thread.Sleep(3500);
             Assert.True(_recordService.IsRecording(channel.Id));
+        }
+
+        [Fact]
+        public void RepeatedAutoStopAlarmRearmsTheStopTimer()
+        {
+            var channel = _device.Channels.First();
+            var guid = Guid.NewGuid();
+            var rule = new AlarmExternalRule("external", null, RuleStatus.Active, false, guid, Guid.NewGuid(), Record(channel, 1));
+            _rules.SaveRule(rule);
+
+            rule.CheckAndPerformReactions(new ExternalClientAlarmEventArgs(guid, Guid.NewGuid(), "client", true), RecordEventType.AlarmInput);
+            rule.CheckAndPerformReactions(new ExternalClientAlarmEventArgs(guid, Guid.NewGuid(), "client", true), RecordEventType.AlarmInput);
+            Assert.True(_recordService.IsRecording(channel.Id));
+            WaitUntilStopped(channel, 5);
+            Assert.False(_recordService.IsRecording(channel.Id));
         }
 
         [Fact]

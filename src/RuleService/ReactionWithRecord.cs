@@ -143,8 +143,12 @@ namespace JALTEVIK.BusinessLogic.RuleService
                     else if (_timersDict.TryGetValue(channel, out Timer timerFromDict))
                     {
                         // A repeated activation on a channel already recording disarms its pending
-                        // stop timer, so recording continues until the next stop.
-                        timerFromDict.Change(-1, -1);
+                        // stop timer, so recording continues until the next stop. With auto stop no
+                        // stop comes, so the timer is rearmed for Duration instead.
+                        if (alarmEventArgs.IsAutoStop)
+                            TimerStart(channel, channelRecordSetting);
+                        else
+                            timerFromDict.Change(-1, -1);
                     }
                 }
                 //Если нужно выполнить остановку записи реакцией по камере

@@ -109,10 +109,10 @@ namespace JALTEVIK.BusinessLogic.RuleService
 
                 if (!changeIsPerformed)
                 {
-                    // Schedule is dereferenced here without a null check. A Disable to Schedule
-                    // move therefore needs a non-null Schedule.
+                    // A null Schedule counts as schedule id 0, as UpdateCommonReactionSettings
+                    // stores it.
                     changeIsPerformed = currentStatus == (long) RuleStatus.Disable && Status == RuleStatus.Schedule &&
-                                        !(Schedule.Id == currentRule.schedule_id);
+                                        !((Schedule == null ? 0 : Schedule.Id) == currentRule.schedule_id);
                 }
 
 

@@ -121,10 +121,10 @@ namespace JALTEVIK.BusinessLogic.RuleService
 
         public bool IsScheduleUsedInRules(long scheduleId)
         {
-            // Only alarm-input and motion-detection rules are checked here. External rules are
-            // not.
+            // Alarm-input, motion-detection and external rules are checked.
             return _alarmInputRules.Any(rule => rule.Schedule != null && rule.Schedule.Id == scheduleId) ||
-                   _motionDetectionRules.Any(rule => rule.Schedule != null && rule.Schedule.Id == scheduleId);
+                   _motionDetectionRules.Any(rule => rule.Schedule != null && rule.Schedule.Id == scheduleId) ||
+                   _alarmExternalRules.Any(rule => rule.Schedule != null && rule.Schedule.Id == scheduleId);
         }
 
         public void RestoreRules()
