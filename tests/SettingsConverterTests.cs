@@ -59,8 +59,9 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.Equal("1.1.1.1", Single<string>(c, NetworkFieldType.SecondaryDns).Value);
             Assert.Equal(new ushort[] { 8000, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
             Assert.Equal(new ushort[] { 80, 1, 65535 }, Range(c, ConnectionFieldType.HttpPort));
-            Assert.Equal(new ushort[] { 554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
-            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554);
+            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.RtspPort).SelectedValue = 0);
             Edit(c);
             Port(c, ConnectionFieldType.RtspPort).SelectedValue = 5554;
 
@@ -88,7 +89,8 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.Equal("8.8.8.8", Single<string>(c, NetworkFieldType.PrimaryDns).Value);
             Assert.Equal(new ushort[] { 10, 0, 0 }, Range(c, ConnectionFieldType.MaxConnections));
             Assert.Equal(new ushort[] { 37777, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
-            Assert.Equal(new ushort[] { 1554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Assert.Equal(new ushort[] { 1554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
             Edit(c);
             Port(c, ConnectionFieldType.MaxConnections).SelectedValue = 500;
             Single<string>(c, NetworkFieldType.PrimaryDns).Value = "9.9.9.9";
@@ -115,7 +117,8 @@ namespace JALTEVIK.BusinessLogic.Tests
             c.AddRange(ports.ConvertTo());
             Assert.Equal("255.0.0.0", Single<string>(c, NetworkFieldType.SubnetMask).Value);
             Assert.Equal(new ushort[] { 30001, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
-            Assert.Equal(new ushort[] { 554, 1025, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
+            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
             Edit(c);
             Port(c, ConnectionFieldType.TcpPort).SelectedValue = 30002;
 

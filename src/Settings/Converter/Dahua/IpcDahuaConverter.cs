@@ -88,8 +88,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
         }
 
         /// <summary>
-        /// Exposes the RTSP port as a ranged record; ports below 1025 are outside the allowed range
-        /// shown to the editor.
+        /// Exposes the RTSP port as a ranged record from 1, so the standard 554 may be kept.
         /// </summary>
         public static MarshalDeviceSettingCollection ConvertTo(this DhdevRtspCfg dhdevRtspCfg)
         {
@@ -99,7 +98,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
                         DeviceSettingsResources.DeviceSettings_RtspPortFieldName, false)
                         {
                             SelectedValue = dhdevRtspCfg.Port,
-                            MinAllowedValue = 1025,
+                            MinAllowedValue = 1,
                             MaxAllowedValue = 65535
                         }
                 };

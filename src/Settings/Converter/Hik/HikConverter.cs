@@ -17,7 +17,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Hik
         // Max value of port number, max port number is UInt16.MaxValue
         private const int MaxPortValue = UInt16.MaxValue;
 
-        // Min value of HTTP port number
+        // Min value of HTTP and RTSP port numbers, whose standard ports (80, 554) are reserved ones
         private const int MinHttpPortValue = 1;
 
         /// <summary>
@@ -124,8 +124,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Hik
         /// <returns></returns>
         public static MarshalDeviceSettingCollection ConvertTo(this NetDvrRtspCfg netDvrRtspCfg)
         {
-            // The RTSP port is the only setting here and is limited to 1025..65535 like the TCP
-            // port, unlike the HTTP port, which may go as low as 1.
+            // The RTSP port is the only setting here and, like the HTTP port, may go as low as 1,
+            // so it may keep its standard 554; the TCP port is limited to 1025..65535.
             return new MarshalDeviceSettingCollection
                        {
                            new MarshalDeviceSettingSingleWithAllowedRange<UInt16>(
@@ -138,7 +138,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Hik
                                    // outside 0..65535; the range is only a limit offered to the
                                    // editor.
                                    SelectedValue = netDvrRtspCfg.Port,
-                                   MinAllowedValue = MinPortValue,
+                                   MinAllowedValue = MinHttpPortValue,
                                    MaxAllowedValue = MaxPortValue
                                },
                        };

@@ -17,7 +17,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Sunell
         // Max value of port number, max port number is UInt16.MaxValue
         private const int MaxPortValue = UInt16.MaxValue;
 
-        // Min value of HTTP port number
+        // Min value of HTTP and RTSP port numbers, whose standard ports (80, 554) are reserved ones
         private const int MinHttpPortValue = 1;
 
         /// <summary>
@@ -110,8 +110,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Sunell
                                ConnectionFieldType.TcpPort),
                                DeviceSettingsResources.DeviceSettings_TcpPortFieldName)
                                {
-                                   // Control and RTSP ports are limited to 1025..65535, the HTTP
-                                   // port to 1..65535; e.g. 554 for RTSP lies below this minimum.
+                                   // The control port is limited to 1025..65535, the HTTP and
+                                   // RTSP ports to 1..65535, so RTSP may keep its standard 554.
                                    SelectedValue = devicePortParam.ControlPort,
                                    MinAllowedValue = MinPortValue,
                                    MaxAllowedValue = MaxPortValue
@@ -133,7 +133,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Sunell
                                DeviceSettingsResources.DeviceSettings_RtspPortFieldName)
                                {
                                    SelectedValue = devicePortParam.RTSPPort,
-                                   MinAllowedValue = MinPortValue,
+                                   MinAllowedValue = MinHttpPortValue,
                                    MaxAllowedValue = MaxPortValue
                                }
                        };
