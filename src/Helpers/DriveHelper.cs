@@ -127,15 +127,15 @@ namespace JALTEVIK.BusinessLogic.Helpers
         public static void DeleteDirectory(string target_dir)
         {
             // Attributes are reset first so read-only or hidden files can be deleted. A failed
-            // file delete is logged and skipped, and the walk goes on.
+            // attribute reset or file delete is logged and skipped, and the walk goes on.
             var files = Directory.GetFiles(target_dir);
             var dirs = Directory.GetDirectories(target_dir);
 
             foreach (var file in files)
             {
-                File.SetAttributes(file, FileAttributes.Normal);
                 try
                 {
+                    File.SetAttributes(file, FileAttributes.Normal);
                     File.Delete(file);
                 }
                 catch (Exception ex)

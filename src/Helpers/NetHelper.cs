@@ -22,9 +22,11 @@ namespace JALTEVIK.BusinessLogic.Helpers
         /// </summary>
         public static bool IsHostAvailable(IPAddress ipAddress)
         {
-            Ping ping = new Ping();
-            PingReply reply = ping.Send(ipAddress, PingTimeOut);
-            return reply.Status == IPStatus.Success;
+            using (Ping ping = new Ping())
+            {
+                PingReply reply = ping.Send(ipAddress, PingTimeOut);
+                return reply.Status == IPStatus.Success;
+            }
         }
 
         #endregion

@@ -113,7 +113,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Facade
         }
 
         /// <summary>
-        /// Sends through the device-level path; channelGuid is used only to find the owning device.
+        /// The manager is created for the owning device and sends the settings for this channel.
         /// </summary>
         public void SaveForChannel(Guid channelGuid, MarshalDeviceSettings settings)
         {
@@ -124,7 +124,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Facade
             var manager = _deviceSettingsManagerHelper.GenerateManager(deviceGuid);
 
             // отправляем данные в устройство
-            manager.SendForDevice(settings.Settings, DeviceSettingsHolder.Instance);
+            manager.SendForChannel(channelGuid, settings.Settings, DeviceSettingsHolder.Instance);
         }
 
         #endregion
