@@ -49,8 +49,8 @@ namespace JALTEVIK.BusinessLogic
                     _exportFileMask = ConfigurationManager.AppSettings["ExportFileExtension"];
                     
                     // The extension may be configured with or without the leading dot: "mp4"
-                    // becomes ".mp4".
-                    if (!_exportFileMask.StartsWith("."))
+                    // becomes ".mp4". An absent key gives no extension.
+                    if (_exportFileMask != null && !_exportFileMask.StartsWith("."))
                     {
                         _exportFileMask = "." + _exportFileMask;
                     }
