@@ -307,6 +307,26 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void DeviceFragmentsTakeEveryRecordOfTheirOwnDay()
+        {
+            // The first day's fragment spans two records; the next day records too, but not at
+            // the time of its fragment.
+            var channel = (StandInChannel)Channel(0);
+            channel.AddRecord(Day + At(0), Day + At(4));
+            channel.AddRecord(Day + At(4), Day + At(10));
+            channel.AddRecord(Day.AddDays(1) + At(0), Day.AddDays(1) + At(4));
+            var info = Fragments(ExportArchiveMode.Separate, new PackFragment(Day, At(2), At(7)),
+                new PackFragment(Day.AddDays(1), At(5), At(7)));
+            info.IdChannels.RemoveAt(1);
+
+            Pack(new DeviceArchivePackingBuilderFragment(info, _perimeter));
+
+            var output = Assert.Single(Outputs());
+            Assert.Equal("cam_ch1_06.05.2024_10-00-02_06.05.2024_10-00-07.mp4", output.Key);
+            AssertDuration(5, output.Value);
+        }
+
+        [Fact]
         public void DeviceRecordsWhole()
         {
             var channel = (StandInChannel)Channel(0);

@@ -143,12 +143,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                         var lastPackFile = String.Empty;
                         var childs = new List<MmpegArgument>();
 
-                        // The break means only the first record overlapping the fragment is
-                        // downloaded and cut, even if later records also overlap it.
+                        // Every record overlapping the fragment is downloaded for its part of the
+                        // fragment, and the parts are joined in order.
                         foreach (var recordFile in recFiles)
                         {
                             lastPackFile = GenerateChildArguments(cancellationTokenSource, recordFile, childs, fragment, lastPackFile);
-                            break;
                         }
 
                         // If no record overlapped or the download failed, lastPackFile stays empty
@@ -184,7 +183,6 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                         foreach (var recordFile in recFiles)
                         {
                             lastPackFile = GenerateChildArguments(cancellationTokenSource, recordFile, childs, fragment, lastPackFile);
-                            break;
                         }
                     }
 
@@ -331,18 +329,12 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         private bool PeriodNotIncludeFile(PlayBackDeviceRecord record, PackFragment fragment)
         {
-            var d = fragment.Date;
-            // Only a record starting on the fragment's date can be excluded; records from other
-            // dates always count as overlapping.
-            if (d.Date == record.NetRecordFileInfo.StartTime.Date)
+            // Excluded only when the fragment lies wholly before the record starts or wholly after
+            // it ends, dates included, so touching edges count as overlap.
+            if ((fragment.DateStart < record.NetRecordFileInfo.StartTime && fragment.DateEnd < record.NetRecordFileInfo.StartTime)
+                || (fragment.DateStart > record.NetRecordFileInfo.EndTime && fragment.DateEnd > record.NetRecordFileInfo.EndTime))
             {
-                // Excluded only when the fragment lies wholly before the record starts or wholly
-                // after it ends, so touching edges count as overlap.
-                if ((fragment.Start < record.NetRecordFileInfo.StartTime.TimeOfDay && fragment.End < record.NetRecordFileInfo.StartTime.TimeOfDay)
-                    || (fragment.Start > record.NetRecordFileInfo.EndTime.TimeOfDay && fragment.End > record.NetRecordFileInfo.EndTime.TimeOfDay))
-                {
-                    return true;
-                }
+                return true;
             }
             return false;
         }
