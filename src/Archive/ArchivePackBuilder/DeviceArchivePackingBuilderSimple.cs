@@ -47,9 +47,10 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 				}
 
 				var isNeedExport = false;
+				var isDownloaded = false;
 				try
 				{
-					DownloadingFile(cancellationTokenSource, record);
+					isDownloaded = DownloadingFile(cancellationTokenSource, record);
 				}
 				catch (OperationCanceledException)
 				{
@@ -60,6 +61,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 				catch (Exception e)
 				{
 					throw (e);
+				}
+
+				// A download that failed gives the error marker, not a pack of what it left.
+				if (!isDownloaded && !isNeedExport)
+				{
+					yield return new MmpegArgument(true);
+					continue;
 				}
 
 				// Pack throws if the temporary file does not exist, so a cancelled download that
