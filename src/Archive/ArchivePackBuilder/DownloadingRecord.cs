@@ -60,9 +60,8 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
             if (_taskCompletionSource != null)
             {
-                // SetCanceled throws if the completion was already set, so Stop must run before
-                // completion or disconnection is signalled.
-                _taskCompletionSource.SetCanceled();
+                // A completion already set (completed, disconnected or stopped) stays as it is.
+                _taskCompletionSource.TrySetCanceled();
             }
         }
 
@@ -97,14 +96,18 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                         var ex = innerExc as BuilderException.DownloadedLostConnectionException;
                         if (ex != null)
                         {
-                            _taskCompletionSource.SetResult(false);
+                            _taskCompletionSource.TrySetResult(false);
                             throw ex;
                         }
                     }
                     return;
                 }
-                _taskCompletionSource.SetResult(false);
-                throw;
+                // A failure before anything completed the download sets the result to false and is
+                // rethrown.
+                if (_taskCompletionSource.TrySetResult(false))
+                {
+                    throw;
+                }
             }
             finally
             {
@@ -126,12 +129,12 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     _cancellationTokenSource.Cancel(false);
                 }
 
-                _taskCompletionSource.SetException(new BuilderException.DownloadedLostConnectionException());
+                _taskCompletionSource.TrySetException(new BuilderException.DownloadedLostConnectionException());
             }
         }
         private void DownloadedRecordOnDownloadCompleted(object sender, EventArgs eventArgs)
         {
-            _taskCompletionSource.SetResult(true);
+            _taskCompletionSource.TrySetResult(true);
         }
 
         private void DownloadedRecordOnDownloadProgressUpdated(object sender, DownloadProgressUpdatedEventArgs e)
