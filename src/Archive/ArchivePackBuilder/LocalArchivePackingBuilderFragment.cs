@@ -254,8 +254,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // argument, and trimming happens in the later cut step.
             var generateStrArgs = Pack(record.FilePath, tempConcateFile, record.Vendor, fragment.Start, fragment.End);
 
-            var tmpFilePath = GetTempFileName();
-            return new MmpegArgument(generateStrArgs, "", tmpFilePath, false);
+            return new MmpegArgument(generateStrArgs, "", tempConcateFile, false);
         }
 
         private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(string pathFile1, string pathFile2, string pathResult)
