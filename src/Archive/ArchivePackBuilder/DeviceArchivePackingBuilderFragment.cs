@@ -302,7 +302,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     throw new BuilderException.DownloadedLostConnectionException();
                 }
 
-                throw new Exception();
+                throw;
             }
         }
 

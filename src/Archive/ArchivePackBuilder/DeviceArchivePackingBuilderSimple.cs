@@ -150,7 +150,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 					throw new DownloadedLostConnectionException();
 				}
 
-				throw new Exception();
+				throw;
 			}
 
 			return isSuccess;
