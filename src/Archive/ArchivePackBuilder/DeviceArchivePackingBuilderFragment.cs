@@ -34,8 +34,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
             foreach (var channelId in packInfo.IdChannels)
             {
-                // Every id in the pack info adds one entry, so the channel count used by
-                // GetCountFragments matches the requested ids.
+                // Every id in the pack info adds one entry, in the order of the requested ids.
                 _channels.Add(systemPerimeter.GetChannelById(channelId, false));
             }
         }
@@ -82,11 +81,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
             if (PackInfo.ExportArchiveMode == ExportArchiveMode.OneFile)
             {
-                return _channels.Count;
+                return _channels.Count(channel => GetCountFragmentForRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
             }
-            // Example: 3 fragments over 2 channels gives 6 expected outputs, counted even when a
-            // channel or fragment has no records.
-            return PackInfo.PackFragments.Count * _channels.Count;
+            // One expected output for each fragment a channel has records for, as the arguments
+            // are generated.
+            return _channels.Sum(channel => GetCountFragmentForRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count);
         }
 
         public override List<PackFragment> GetFragments()

@@ -76,12 +76,12 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         public override int GetCountFragments()
         {
-            // In OneFile mode there is one output per configured channel. Otherwise, there is one
-            // output for every fragment of every channel.
+            // In OneFile mode there is one output per channel with recorded fragments. Otherwise,
+            // there is one output for every recorded fragment of every channel.
             if (PackInfo.ExportArchiveMode == ExportArchiveMode.OneFile)
-                return _channels.Count;
+                return _channels.Count(channel => GetCountFragmentForRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
 
-            return PackInfo.PackFragments.Count * _channels.Count;
+            return _channels.Sum(channel => GetCountFragmentForRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count);
         }
 
         public override List<PackFragment> GetFragments()
