@@ -275,10 +275,14 @@ namespace JALTEVIK.BusinessLogic.Archive
             var freeSpace = GetFreeSpace(recordFolder);
 
             // While the folder is over quota, the oldest files are deleted by the overflow amount
-            // until it fits.
+            // until it fits. When no file can be deleted, the folder stays over quota and gets no
+            // dummy.
             while (freeSpace < 0)
             {
-                Clean(recordFolder, Math.Abs(freeSpace));
+                if (Clean(recordFolder, Math.Abs(freeSpace)) == 0)
+                {
+                    return;
+                }
                 freeSpace = GetFreeSpace(recordFolder);
             }
 
