@@ -308,6 +308,26 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void StopWhileTheWaitedRecordStartsStopsIt()
+        {
+            _device.Disconnect();
+            var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput);
+            // The stop comes as the channel, once connected, starts recording for the waiting event.
+            _recordService.ChannelRecordStatusChanged += (sender, args) =>
+            {
+                if (args.IsRecording)
+                {
+                    _archiveManager.ProcessEventStop(archiveEvent);
+                }
+            };
+            _archiveManager.ProcessEventStart(archiveEvent);
+            _device.Connect();
+
+            WaitFor(() => Events().Any(e => e.stop_time != null));
+            Assert.False(_recordService.IsRecording(_channel.Id));
+        }
+
+        [Fact]
         public void ManualRecordingThroughTheControllerManager()
         {
             var manager = new ManualRecordController.ManualRecordControllerManager(_archiveManager, _perimeter);

@@ -32,6 +32,11 @@ namespace JALTEVIK.BusinessLogic.Archive
 		/// </summary>
 		readonly ConcurrentDictionary<IArchiveEvent, byte> _recEvents = new ConcurrentDictionary<IArchiveEvent, byte>();
 		readonly ConcurrentDictionary<IArchiveEvent, byte> _waitChannelInitEvents = new ConcurrentDictionary<IArchiveEvent, byte>();
+		/// <summary>
+		/// Taken by the wait for a channel while it starts the event's record, and by a stop while
+		/// it looks for the event among the waiting ones.
+		/// </summary>
+		private readonly object _waitLock = new object();
 
 		public ArchiveManager(IRepositoryManager repositoryManager,
 			IArchiveWorker archiveWorker,
@@ -86,12 +91,20 @@ namespace JALTEVIK.BusinessLogic.Archive
 
 						if (channel.IsInitialized)
 						{
-							// The start is moved to the moment recording actually begins, so the
-							// event does not claim the time spent waiting.
-							archiveEvent.StartTime = DateTime.Now;
-							StartStreamRecord(archiveEvent, channelId);
-							byte o;
-							_waitChannelInitEvents.TryRemove(archiveEvent, out o);
+							// The event leaves the wait set before its record starts, so a stop
+							// either cancels the wait or finds the event recording.
+							lock (_waitLock)
+							{
+								byte o;
+								if (!_waitChannelInitEvents.TryRemove(archiveEvent, out o))
+								{
+									break;
+								}
+								// The start is moved to the moment recording actually begins, so the
+								// event does not claim the time spent waiting.
+								archiveEvent.StartTime = DateTime.Now;
+								StartStreamRecord(archiveEvent, channelId);
+							}
 
 							Logger.Debug(
 								"ChannelState changed. Start record. ArchiveEvent startTime = {0} ChannelId = {1}",
@@ -129,10 +142,13 @@ namespace JALTEVIK.BusinessLogic.Archive
 		{
 			byte o;
 			// если запись не началась, не стартовала - вышли из лока ожидания
-			if (_waitChannelInitEvents.ContainsKey(archiveEvent))
+			lock (_waitLock)
 			{
-				_waitChannelInitEvents.TryRemove(archiveEvent, out o);
-				return;
+				if (_waitChannelInitEvents.ContainsKey(archiveEvent))
+				{
+					_waitChannelInitEvents.TryRemove(archiveEvent, out o);
+					return;
+				}
 			}
 
 			// Only logged; the stop still goes ahead.
