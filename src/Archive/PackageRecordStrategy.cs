@@ -63,6 +63,17 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         private volatile Stream _fileStream;
 
+        /// <summary>
+        /// Taken to write a frame to _fileStream and to close it, so neither runs during the other.
+        /// </summary>
+        private readonly object _fileStreamLock = new object();
+
+        /// <summary>
+        /// Set by the stream's thread when a frame could not be written; the recording loop then
+        /// ends the file.
+        /// </summary>
+        private volatile bool _writeFailed;
+
         private volatile IStream _recordableStream;
 
 
@@ -219,6 +230,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 RecordableStream = Channel.RecordedStream;
                 
                 _currentSize = 0;
+                _writeFailed = false;
 
                 // Files never span a day: e.g. a start at 14:03 gives a limit of 23:59:59.999 that
                 // day.
@@ -322,10 +334,13 @@ namespace JALTEVIK.BusinessLogic.Archive
                     RecordableStream.NewFrameData -= OnNewFrameData;
                 }
 
-                if (_fileStream != null)
+                lock (_fileStreamLock)
                 {
-                    _fileStream.Close();
-                    _fileStream = null;
+                    if (_fileStream != null)
+                    {
+                        _fileStream.Close();
+                        _fileStream = null;
+                    }
                 }
                 OnRecordFileFinished(Channel, _recordFile);
             }
@@ -370,6 +385,11 @@ namespace JALTEVIK.BusinessLogic.Archive
                 else if (Channel.RecordStreamType != RecordableStream.StreamType)
                 {
                     StopRecord(StopRecordPacketReason.RecordStreamChange);
+                    break;
+                }
+                else if (_writeFailed)
+                {
+                    StopRecord(StopRecordPacketReason.Error);
                     break;
                 }
 
@@ -465,28 +485,40 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // The native buffer is copied because it is valid only during this callback.
                 System.Runtime.InteropServices.Marshal.Copy(args.Buffer, newBuf, 0, (int)size);
 
-                // _fileStream may already be closed and set to null by a stop that runs at the
-                // same time.
-                if (_fileStream != null && _fileStream.CanWrite)
+                // A stop closes _fileStream and sets it to null under the same lock.
+                lock (_fileStreamLock)
                 {
-                    _fileStream.Write(newBuf, 0, (int)size);
-
-                    _currentSize += size;
-
-                    // The notification fires once for every NewPortionRecordedSize bytes (100 MB
-                    // by default), and the counter then restarts from zero.
-                    _portionSizeCounter += size;
-                    if (_portionSizeCounter < NewPortionRecordedSize)
+                    if (_fileStream != null && _fileStream.CanWrite && !_writeFailed)
                     {
-                        return;
-                    }
-                    _portionSizeCounter = 0;
+                        try
+                        {
+                            _fileStream.Write(newBuf, 0, (int)size);
+                        }
+                        catch (Exception ex)
+                        {
+                            // The file ends here rather than going on with a gap in its data.
+                            Logger.Error(Resources.ErrorPackageRecord, Channel.CoupledDevice.DeviceId, Channel.ChannelNumber, ex.Message);
+                            _writeFailed = true;
+                            return;
+                        }
 
-                    if (EnableNewPortionRecordedEvent)
-                    {
-                        OnNewPortionRecorded(); //записали часть данных
-                    }
+                        _currentSize += size;
 
+                        // The notification fires once for every NewPortionRecordedSize bytes (100 MB
+                        // by default), and the counter then restarts from zero.
+                        _portionSizeCounter += size;
+                        if (_portionSizeCounter < NewPortionRecordedSize)
+                        {
+                            return;
+                        }
+                        _portionSizeCounter = 0;
+
+                        if (EnableNewPortionRecordedEvent)
+                        {
+                            OnNewPortionRecorded(); //записали часть данных
+                        }
+
+                    }
                 }
             }
             catch (Exception)
