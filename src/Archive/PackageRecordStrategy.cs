@@ -294,10 +294,10 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             try
             {
-                // A client stop is final (STOPPED); any other reason returns to INITIAL for the
-                // next file.
+                // A client stop is final (STOPPED); any other reason returns STARTED to INITIAL for
+                // the next file and leaves STOPPED as it is.
                 int prevState = stopRecordPacketReason == StopRecordPacketReason.ClientStopRequest ?
-                                        Interlocked.Exchange(ref _stateFlag, STOPPED_STATE) : Interlocked.Exchange(ref _stateFlag, INITIAL_STATE);
+                                        Interlocked.Exchange(ref _stateFlag, STOPPED_STATE) : Interlocked.CompareExchange(ref _stateFlag, INITIAL_STATE, STARTED_STATE);
                 if (prevState == INITIAL_STATE)
                 {
                     Logger.Error("Попытка перехода из начального состояния в состояние стоп channelId = {0} ", Channel.Id);
