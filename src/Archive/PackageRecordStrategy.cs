@@ -350,6 +350,14 @@ namespace JALTEVIK.BusinessLogic.Archive
                 {
                     RecordableStream.NewFrameData -= OnNewFrameData;
                 }
+                lock (_fileStreamLock)
+                {
+                    if (_fileStream != null)
+                    {
+                        _fileStream.Close();
+                        _fileStream = null;
+                    }
+                }
                 Logger.Error(Resources.ErrorStoppingPackageRecord, Channel.CoupledDevice.DeviceId, Channel.ChannelNumber, ex.Message + " \n Стоп записи. Stack trace :\n" + ex.StackTrace);
             }
 
