@@ -362,6 +362,23 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void CleanerCountsTheDummyOnceWhenItIsOlderThanARecording()
+        {
+            var oldest = OldRecord("a", 3 * 1024 * 1024, 3);
+            _cleaner.Reserve();
+            // Room for a package is cut from the dummy, then the package is recorded.
+            _cleaner.Clean(_settings.DefaultRecordFolder, 3 * 1024 * 1024);
+            Thread.Sleep(20);
+            var newer = OldRecord("b", 3 * 1024 * 1024, 0);
+
+            var freed = _cleaner.Clean(_settings.DefaultRecordFolder, 6 * 1024 * 1024);
+
+            Assert.Equal(8 * 1024 * 1024, freed);
+            Assert.False(File.Exists(oldest.FilePath));
+            Assert.False(File.Exists(newer.FilePath));
+        }
+
+        [Fact]
         public void CleanerRemovesFilesOlderThanTheDaysLimitInEveryFolder()
         {
             var old = OldRecord("a", 1024, 3);

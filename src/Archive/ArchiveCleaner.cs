@@ -541,7 +541,8 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             var fileList = files as IList<FileInfo> ?? files.ToList();
             // Sorted by oldest last write time first, so the oldest recordings are deleted first.
-            result.AddRange(fileList.OrderBy(f => f.LastWriteTime));
+            // The dummy, already first, is left out here so it is counted once.
+            result.AddRange(fileList.Where(f => dummyFile == null || f.FullName != dummyFile.FullName).OrderBy(f => f.LastWriteTime));
 
             return result;
         }
