@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using JALTEVIK.API;
 using JALTEVIK.BusinessLogic.Archive;
+using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Data;
@@ -68,6 +69,15 @@ namespace JALTEVIK.BusinessLogic.Tests
             // Still open and begun before the interval.
             Assert.Equal(open.Id, manager.ArchiveEventRepository.GetByChannelAndDateInterval(5, start.AddHours(2), start.AddHours(3), DateTime.Now).Single().Id);
             Assert.Equal(closed.Id, manager.ArchiveEventRepository.GetByExtGuid(external).Id);
+        }
+
+        [Fact]
+        public void ScheduleWithNoStoredCopyCountsAsUnchanged()
+        {
+            var scheduleSettings = new RepositoryManager().ArchiveSettingsRepository.Entities.First().ScheduleSettings;
+            var schedules = new ISchedule[] { new Schedule { Name = "new" } };
+
+            Assert.False(scheduleSettings.CheckScheduleChanges(schedules));
         }
 
         [Fact]

@@ -193,7 +193,11 @@ namespace JALTEVIK.BusinessLogic.Archive
             return schedules.Select(schedule => new { schedule, efSchedule = efSchedules.FirstOrDefault(x => x.Id == schedule.Id) }).Where(    
                        c =>
                        { 
-                           if (c.efSchedule == null || c.schedule.Name.Equals(c.efSchedule.Name))
+                           // As in the single-schedule check, one with no stored copy counts as
+                           // unchanged.
+                           if (c.efSchedule == null)
+                               return false;
+                           if (c.schedule.Name.Equals(c.efSchedule.Name))
                                if (!CheckDailySchedule(c.schedule.DailyScheduleCollection.Select(x => x.Value), c.efSchedule.DailyScheduleCollection.Select(x => x.Value)))
                                    if (!CheckHolidaySchedule(c.schedule.HolidaySchedule, c.efSchedule.HolidaySchedule))
                                        return CheckHolidayDates(c.schedule.HolidayDateCollection, c.efSchedule.HolidayDateCollection);
