@@ -73,9 +73,10 @@ namespace JALTEVIK.BusinessLogic.Archive
                 _channelsSchedules.Add(channelId, schedule);
             }
 
-            // Raised before the handler is attached, and the handler is added on every call, so
-            // rebinding the same schedule makes later edits raise the event more than once.
+            // Raised before the handler is attached. The handler is detached first, so a schedule
+            // bound again or to several channels raises the event once per edit.
             OnScheduleSettingsChanged(this, EventArgs.Empty);
+            schedule.ScheduleChanged -= OnScheduleSettingsChanged;
             schedule.ScheduleChanged += OnScheduleSettingsChanged;
         }
 
