@@ -162,11 +162,13 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             public void StopAll()
             {
-                // Iterates without taking _lockObj, so a controller added at the same time can
-                // break the enumeration.
-                foreach (KeyValuePair<long, ManualRecordController> keyValue in _controllerCollection)
+                // Iterates under _lockObj, so a controller is not added during the enumeration.
+                lock (_lockObj)
                 {
-                    keyValue.Value.InternalStop();
+                    foreach (KeyValuePair<long, ManualRecordController> keyValue in _controllerCollection)
+                    {
+                        keyValue.Value.InternalStop();
+                    }
                 }
             }
 
