@@ -181,17 +181,23 @@ namespace JALTEVIK.BusinessLogic.Archive
 
 		public bool IsRecording(long channelId)
 		{
-			return _threads.Values.Any(rt => rt.Channel.Id == channelId);
+			lock (_lock)
+			{
+				return _threads.Values.Any(rt => rt.Channel.Id == channelId);
+			}
 		}
 
 		public IRecordFile GetRecordFile(long channelId)
 		{
-			if (!_recordFiles.ContainsKey(channelId))
+			lock (_lock)
 			{
-				return null;
-			}
+				if (!_recordFiles.ContainsKey(channelId))
+				{
+					return null;
+				}
 
-			return _recordFiles[channelId];
+				return _recordFiles[channelId];
+			}
 		}
 
 		private void AddStart(IChannel channel)
