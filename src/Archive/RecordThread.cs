@@ -88,6 +88,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
                     if (freeSpace < size)
                     {
+                        OnNoAvailabaleSpace(Channel);
                         Thread.Sleep(TimeSpan.FromMilliseconds(RETRY_CLEAN_DELAY));
                         continue;
                     }
