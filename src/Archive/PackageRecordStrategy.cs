@@ -298,9 +298,12 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // the next file and leaves STOPPED as it is.
                 int prevState = stopRecordPacketReason == StopRecordPacketReason.ClientStopRequest ?
                                         Interlocked.Exchange(ref _stateFlag, STOPPED_STATE) : Interlocked.CompareExchange(ref _stateFlag, INITIAL_STATE, STARTED_STATE);
+                // Between files the last one has already been closed and registered, so its stop
+                // time is left as it is.
                 if (prevState == INITIAL_STATE)
                 {
                     Logger.Error("Попытка перехода из начального состояния в состояние стоп channelId = {0} ", Channel.Id);
+                    return;
                 }
 
                 // Already stopped by a client, so the file has been closed and registered.
