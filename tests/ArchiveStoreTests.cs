@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using JALTEVIK.API;
 using JALTEVIK.BusinessLogic.Archive;
+using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.BusinessLogic.Entities.DeviceOriented;
 using JALTEVIK.BusinessLogic.Repository;
 using JALTEVIK.Data;
@@ -95,6 +96,15 @@ namespace JALTEVIK.BusinessLogic.Tests
             var controller = new ArchiveController(manager);
             Assert.Equal(new[] { closed.Id, open.Id }, controller.GetArchiveEvents(5, start.Date).Select(e => e.Id).OrderBy(id => id));
             Assert.Empty(controller.GetArchiveEvents(5, start.Date.AddDays(-1)));
+        }
+
+        [Fact]
+        public void ScheduleWithNoStoredCopyCountsAsUnchanged()
+        {
+            var scheduleSettings = new RepositoryManager().ArchiveSettingsRepository.Entities.First().ScheduleSettings;
+            var schedules = new ISchedule[] { new Schedule { Name = "new" } };
+
+            Assert.False(scheduleSettings.CheckScheduleChanges(schedules));
         }
 
         [Fact]

@@ -308,6 +308,26 @@ namespace JALTEVIK.BusinessLogic.Tests
         }
 
         [Fact]
+        public void StopWhileTheWaitedRecordStartsStopsIt()
+        {
+            _device.Disconnect();
+            var archiveEvent = new ArchiveEvent(_channel, DateTime.Now, null, RecordEventType.AlarmInput);
+            // The stop comes as the channel, once connected, starts recording for the waiting event.
+            _recordService.ChannelRecordStatusChanged += (sender, args) =>
+            {
+                if (args.IsRecording)
+                {
+                    _archiveManager.ProcessEventStop(archiveEvent);
+                }
+            };
+            _archiveManager.ProcessEventStart(archiveEvent);
+            _device.Connect();
+
+            WaitFor(() => Events().Any(e => e.stop_time != null));
+            Assert.False(_recordService.IsRecording(_channel.Id));
+        }
+
+        [Fact]
         public void ManualRecordingThroughTheControllerManager()
         {
             var manager = new ManualRecordController.ManualRecordControllerManager(_archiveManager, _perimeter);
@@ -339,6 +359,23 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.False(File.Exists(oldest.FilePath));
             Assert.True(File.Exists(newer.FilePath));
             Assert.Equal(new[] { newer.FilePath }, _repositoryManager.RecordFileRepository.Entities.Select(f => f.FilePath).ToArray());
+        }
+
+        [Fact]
+        public void CleanerCountsTheDummyOnceWhenItIsOlderThanARecording()
+        {
+            var oldest = OldRecord("a", 3 * 1024 * 1024, 3);
+            _cleaner.Reserve();
+            // Room for a package is cut from the dummy, then the package is recorded.
+            _cleaner.Clean(_settings.DefaultRecordFolder, 3 * 1024 * 1024);
+            Thread.Sleep(20);
+            var newer = OldRecord("b", 3 * 1024 * 1024, 0);
+
+            var freed = _cleaner.Clean(_settings.DefaultRecordFolder, 6 * 1024 * 1024);
+
+            Assert.Equal(8 * 1024 * 1024, freed);
+            Assert.False(File.Exists(oldest.FilePath));
+            Assert.False(File.Exists(newer.FilePath));
         }
 
         [Fact]

@@ -275,10 +275,14 @@ namespace JALTEVIK.BusinessLogic.Archive
             var freeSpace = GetFreeSpace(recordFolder);
 
             // While the folder is over quota, the oldest files are deleted by the overflow amount
-            // until it fits.
+            // until it fits. When no file can be deleted, the folder stays over quota and gets no
+            // dummy.
             while (freeSpace < 0)
             {
-                Clean(recordFolder, Math.Abs(freeSpace));
+                if (Clean(recordFolder, Math.Abs(freeSpace)) == 0)
+                {
+                    return;
+                }
                 freeSpace = GetFreeSpace(recordFolder);
             }
 
@@ -537,7 +541,8 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             var fileList = files as IList<FileInfo> ?? files.ToList();
             // Sorted by oldest last write time first, so the oldest recordings are deleted first.
-            result.AddRange(fileList.OrderBy(f => f.LastWriteTime));
+            // The dummy, already first, is left out here so it is counted once.
+            result.AddRange(fileList.Where(f => dummyFile == null || f.FullName != dummyFile.FullName).OrderBy(f => f.LastWriteTime));
 
             return result;
         }

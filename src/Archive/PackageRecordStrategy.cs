@@ -63,6 +63,17 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         private volatile Stream _fileStream;
 
+        /// <summary>
+        /// Taken to write a frame to _fileStream and to close it, so neither runs during the other.
+        /// </summary>
+        private readonly object _fileStreamLock = new object();
+
+        /// <summary>
+        /// Set by the stream's thread when a frame could not be written; the recording loop then
+        /// ends the file.
+        /// </summary>
+        private volatile bool _writeFailed;
+
         private volatile IStream _recordableStream;
 
 
@@ -219,6 +230,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 RecordableStream = Channel.RecordedStream;
                 
                 _currentSize = 0;
+                _writeFailed = false;
 
                 // Files never span a day: e.g. a start at 14:03 gives a limit of 23:59:59.999 that
                 // day.
@@ -282,13 +294,16 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             try
             {
-                // A client stop is final (STOPPED); any other reason returns to INITIAL for the
-                // next file.
+                // A client stop is final (STOPPED); any other reason returns STARTED to INITIAL for
+                // the next file and leaves STOPPED as it is.
                 int prevState = stopRecordPacketReason == StopRecordPacketReason.ClientStopRequest ?
-                                        Interlocked.Exchange(ref _stateFlag, STOPPED_STATE) : Interlocked.Exchange(ref _stateFlag, INITIAL_STATE);
+                                        Interlocked.Exchange(ref _stateFlag, STOPPED_STATE) : Interlocked.CompareExchange(ref _stateFlag, INITIAL_STATE, STARTED_STATE);
+                // Between files the last one has already been closed and registered, so its stop
+                // time is left as it is.
                 if (prevState == INITIAL_STATE)
                 {
                     Logger.Error("Попытка перехода из начального состояния в состояние стоп channelId = {0} ", Channel.Id);
+                    return;
                 }
 
                 // Already stopped by a client, so the file has been closed and registered.
@@ -322,10 +337,13 @@ namespace JALTEVIK.BusinessLogic.Archive
                     RecordableStream.NewFrameData -= OnNewFrameData;
                 }
 
-                if (_fileStream != null)
+                lock (_fileStreamLock)
                 {
-                    _fileStream.Close();
-                    _fileStream = null;
+                    if (_fileStream != null)
+                    {
+                        _fileStream.Close();
+                        _fileStream = null;
+                    }
                 }
                 OnRecordFileFinished(Channel, _recordFile);
             }
@@ -334,6 +352,14 @@ namespace JALTEVIK.BusinessLogic.Archive
                 if (RecordableStream != null)
                 {
                     RecordableStream.NewFrameData -= OnNewFrameData;
+                }
+                lock (_fileStreamLock)
+                {
+                    if (_fileStream != null)
+                    {
+                        _fileStream.Close();
+                        _fileStream = null;
+                    }
                 }
                 Logger.Error(Resources.ErrorStoppingPackageRecord, Channel.CoupledDevice.DeviceId, Channel.ChannelNumber, ex.Message + " \n Стоп записи. Stack trace :\n" + ex.StackTrace);
             }
@@ -370,6 +396,11 @@ namespace JALTEVIK.BusinessLogic.Archive
                 else if (Channel.RecordStreamType != RecordableStream.StreamType)
                 {
                     StopRecord(StopRecordPacketReason.RecordStreamChange);
+                    break;
+                }
+                else if (_writeFailed)
+                {
+                    StopRecord(StopRecordPacketReason.Error);
                     break;
                 }
 
@@ -465,28 +496,40 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // The native buffer is copied because it is valid only during this callback.
                 System.Runtime.InteropServices.Marshal.Copy(args.Buffer, newBuf, 0, (int)size);
 
-                // _fileStream may already be closed and set to null by a stop that runs at the
-                // same time.
-                if (_fileStream != null && _fileStream.CanWrite)
+                // A stop closes _fileStream and sets it to null under the same lock.
+                lock (_fileStreamLock)
                 {
-                    _fileStream.Write(newBuf, 0, (int)size);
-
-                    _currentSize += size;
-
-                    // The notification fires once for every NewPortionRecordedSize bytes (100 MB
-                    // by default), and the counter then restarts from zero.
-                    _portionSizeCounter += size;
-                    if (_portionSizeCounter < NewPortionRecordedSize)
+                    if (_fileStream != null && _fileStream.CanWrite && !_writeFailed)
                     {
-                        return;
-                    }
-                    _portionSizeCounter = 0;
+                        try
+                        {
+                            _fileStream.Write(newBuf, 0, (int)size);
+                        }
+                        catch (Exception ex)
+                        {
+                            // The file ends here rather than going on with a gap in its data.
+                            Logger.Error(Resources.ErrorPackageRecord, Channel.CoupledDevice.DeviceId, Channel.ChannelNumber, ex.Message);
+                            _writeFailed = true;
+                            return;
+                        }
 
-                    if (EnableNewPortionRecordedEvent)
-                    {
-                        OnNewPortionRecorded(); //записали часть данных
-                    }
+                        _currentSize += size;
 
+                        // The notification fires once for every NewPortionRecordedSize bytes (100 MB
+                        // by default), and the counter then restarts from zero.
+                        _portionSizeCounter += size;
+                        if (_portionSizeCounter < NewPortionRecordedSize)
+                        {
+                            return;
+                        }
+                        _portionSizeCounter = 0;
+
+                        if (EnableNewPortionRecordedEvent)
+                        {
+                            OnNewPortionRecorded(); //записали часть данных
+                        }
+
+                    }
                 }
             }
             catch (Exception)

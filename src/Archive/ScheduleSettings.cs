@@ -73,9 +73,10 @@ namespace JALTEVIK.BusinessLogic.Archive
                 _channelsSchedules.Add(channelId, schedule);
             }
 
-            // Raised before the handler is attached, and the handler is added on every call, so
-            // rebinding the same schedule makes later edits raise the event more than once.
+            // Raised before the handler is attached. The handler is detached first, so a schedule
+            // bound again or to several channels raises the event once per edit.
             OnScheduleSettingsChanged(this, EventArgs.Empty);
+            schedule.ScheduleChanged -= OnScheduleSettingsChanged;
             schedule.ScheduleChanged += OnScheduleSettingsChanged;
         }
 
@@ -193,7 +194,11 @@ namespace JALTEVIK.BusinessLogic.Archive
             return schedules.Select(schedule => new { schedule, efSchedule = efSchedules.FirstOrDefault(x => x.Id == schedule.Id) }).Where(    
                        c =>
                        { 
-                           if (c.efSchedule == null || c.schedule.Name.Equals(c.efSchedule.Name))
+                           // As in the single-schedule check, one with no stored copy counts as
+                           // unchanged.
+                           if (c.efSchedule == null)
+                               return false;
+                           if (c.schedule.Name.Equals(c.efSchedule.Name))
                                if (!CheckDailySchedule(c.schedule.DailyScheduleCollection.Select(x => x.Value), c.efSchedule.DailyScheduleCollection.Select(x => x.Value)))
                                    if (!CheckHolidaySchedule(c.schedule.HolidaySchedule, c.efSchedule.HolidaySchedule))
                                        return CheckHolidayDates(c.schedule.HolidayDateCollection, c.efSchedule.HolidayDateCollection);
