@@ -337,14 +337,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                     RecordableStream.NewFrameData -= OnNewFrameData;
                 }
 
-                lock (_fileStreamLock)
-                {
-                    if (_fileStream != null)
-                    {
-                        _fileStream.Close();
-                        _fileStream = null;
-                    }
-                }
+                CloseFileStream();
                 OnRecordFileFinished(Channel, _recordFile);
             }
             catch (Exception ex)
@@ -353,17 +346,25 @@ namespace JALTEVIK.BusinessLogic.Archive
                 {
                     RecordableStream.NewFrameData -= OnNewFrameData;
                 }
-                lock (_fileStreamLock)
-                {
-                    if (_fileStream != null)
-                    {
-                        _fileStream.Close();
-                        _fileStream = null;
-                    }
-                }
+                CloseFileStream();
                 Logger.Error(Resources.ErrorStoppingPackageRecord, Channel.CoupledDevice.DeviceId, Channel.ChannelNumber, ex.Message + " \n Стоп записи. Stack trace :\n" + ex.StackTrace);
             }
 
+        }
+
+        /// <summary>
+        /// Closes the file stream and sets it to null under the lock that frame writes take.
+        /// </summary>
+        private void CloseFileStream()
+        {
+            lock (_fileStreamLock)
+            {
+                if (_fileStream != null)
+                {
+                    _fileStream.Close();
+                    _fileStream = null;
+                }
+            }
         }
 
         #region Записывающий поток
