@@ -32,7 +32,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 // Id is copied too, so a caller passing a nonzero Id sends that value with the
                 // insert.
-                var rtsp = this.CreateRtsp((IRtsp) entity);
+                var rtsp = this.CreateRtsp(entity);
                 context.channel_rtsp.Add(rtsp);
                 context.SaveChanges();
                 // The key is read only after SaveChanges, because the database assigns it on
