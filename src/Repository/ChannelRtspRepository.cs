@@ -101,9 +101,9 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 var channelRtsps =
                     context.channel_rtsp.Where(rtsp => rtsp.id_channel == idChannel);
-                foreach (channel_rtsp rtsp1 in channelRtsps)
+                foreach (channel_rtsp channelRtsp in channelRtsps)
                 {
-                    result.Add(this.CreateRtsp(rtsp1));
+                    result.Add(this.CreateRtsp(channelRtsp));
                 }
             }
 
