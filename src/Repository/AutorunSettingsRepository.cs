@@ -35,7 +35,7 @@ namespace JALTEVIK.BusinessLogic.Repository {
         #endregion
 
         #region IAutorunSettingsRepository
-        public void Add(IAutorunRecord userHistoryRecord)
+        public void Add(IAutorunRecord autorunRecord)
         {
                 throw new NotImplementedException();
         }
@@ -57,7 +57,7 @@ namespace JALTEVIK.BusinessLogic.Repository {
             }
         }
 
-        public void Remove(IAutorunRecord userHistoryRecord) 
+        public void Remove(IAutorunRecord autorunRecord) 
         {
             throw new NotImplementedException();
         }

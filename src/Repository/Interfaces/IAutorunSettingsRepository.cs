@@ -6,17 +6,17 @@ namespace JALTEVIK.BusinessLogic.Repository.Interfaces
     public interface IAutorunSettingsRepository
     {
         /// <summary>
-        /// The parameter is named userHistoryRecord but holds an autorun record.
+        /// The parameter holds an autorun record.
         /// </summary>
-        void Add(IAutorunRecord userHistoryRecord);
+        void Add(IAutorunRecord autorunRecord);
         /// <summary>
         /// The parameter here is also an autorun record.
         /// </summary>
-        void Update(IAutorunRecord userHistoryRecord);
+        void Update(IAutorunRecord autorunRecord);
         /// <summary>
         /// The parameter here is also an autorun record.
         /// </summary>
-        void Remove(IAutorunRecord userHistoryRecord);
+        void Remove(IAutorunRecord autorunRecord);
         /// <summary>
         /// Returns the stored autorun settings.
         /// </summary>
