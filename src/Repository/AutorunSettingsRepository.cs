@@ -66,9 +66,9 @@ namespace JALTEVIK.BusinessLogic.Repository {
         {
             using (var context = new JalteVikEntities())
             {
-                var userpRef = context.autorun_preferences.Find(1);
+                var autorunPrefEntity = context.autorun_preferences.Find(1);
                 // Returns null when the settings record is missing.
-                return userpRef == null ? null : Mapper.Map<autorun_preferences, AutorunRecord>(userpRef);
+                return autorunPrefEntity == null ? null : Mapper.Map<autorun_preferences, AutorunRecord>(autorunPrefEntity);
             }
         }
         #endregion
