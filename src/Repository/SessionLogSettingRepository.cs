@@ -55,9 +55,9 @@ namespace JALTEVIK.BusinessLogic.Repository
         protected override string Serialize(SessionLogSetting value)
         {
             var ser = new XmlSerializer(typeof(SessionLogSetting));
-            StringWriter parameter = new StringWriter();
-            ser.Serialize(parameter, value);
-            return parameter.ToString();
+            StringWriter writer = new StringWriter();
+            ser.Serialize(writer, value);
+            return writer.ToString();
         }
 
         protected override SessionLogSetting Deserialize(JALTEVIK.Data.setting obj, string value)
