@@ -67,8 +67,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             // DTD processing and external resolution are disabled, so stored XML cannot pull in
             // outside entities while being read.
             var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
-            var parameter = (SessionLogSetting)ser.Deserialize(xmlReader);
-            return parameter;
+            return (SessionLogSetting)ser.Deserialize(xmlReader);
         }
     }
 }
