@@ -60,7 +60,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             return writer.ToString();
         }
 
-        protected override SessionLogSetting Deserialize(JALTEVIK.Data.setting obj, string value)
+        protected override SessionLogSetting Deserialize(JALTEVIK.Data.setting row, string value)
         {
             var ser = new XmlSerializer(typeof(SessionLogSetting));
             var reader = new StringReader(value);

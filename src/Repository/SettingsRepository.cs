@@ -55,7 +55,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             return root.ToString();
         }
 
-        protected virtual T Deserialize(setting obj, string value)
+        protected virtual T Deserialize(setting row, string value)
         {
             var result = new T();
             var root = XElement.Parse(value);
