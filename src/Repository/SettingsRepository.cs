@@ -32,7 +32,7 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             using (var context = new JalteVikEntities())
             {
-                var row = context.settings.Find((long)(int)Id);
+                var row = context.settings.Find((long)Id);
                 if (row == null)
                 {
                     row = new setting { id = (int)Id };
