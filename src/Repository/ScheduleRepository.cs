@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using JALTEVIK.BusinessLogic.Archive;
+using JALTEVIK.BusinessLogic.Archive.Enums;
 using JALTEVIK.BusinessLogic.Archive.Interfaces;
 using JALTEVIK.Data;
 using ScheduleImpl = JALTEVIK.BusinessLogic.Archive.Schedule;
@@ -42,9 +43,9 @@ namespace JALTEVIK.BusinessLogic.Repository
                         // Day type 7 holds the holiday intervals, since 0 to 6 are taken by the
                         // DayOfWeek values; if no such row exists, an empty schedule with Id 0 is
                         // used.
-                        schedule.HolidaySchedule = GetHolidayScheduleFromEf(efSchedule.daily_schedule.FirstOrDefault(s => s.day_type_id == 7));
+                        schedule.HolidaySchedule = GetHolidayScheduleFromEf(efSchedule.daily_schedule.FirstOrDefault(s => s.day_type_id == (int)DayType.Holiday));
 
-                        foreach (var efDaySchedule in efSchedule.daily_schedule.Where(s => s.day_type_id != 7).ToList())
+                        foreach (var efDaySchedule in efSchedule.daily_schedule.Where(s => s.day_type_id != (int)DayType.Holiday).ToList())
                         {
                             // Day type ids 0 to 6 cast straight to DayOfWeek, 0 being Sunday.
                             var dayOfWeek = (DayOfWeek) efDaySchedule.day_type_id;
@@ -94,7 +95,7 @@ namespace JALTEVIK.BusinessLogic.Repository
                     // First throws if the stored schedule has no day type 7 row; Create always
                     // writes one.
                     UpdateEfHolidaySchedule(
-                            efSchedule.daily_schedule.First(ds => ds.day_type_id == 7),
+                            efSchedule.daily_schedule.First(ds => ds.day_type_id == (int)DayType.Holiday),
                             entity.HolidaySchedule,
                             _jalteVikEntities);
 
@@ -273,7 +274,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 
         private static void UpdateIntervalsIds(ISchedule schedule, schedule efSchedule)
         {
-            var efhSchedule = efSchedule.daily_schedule.First(ds => ds.day_type_id == 7);
+            var efhSchedule = efSchedule.daily_schedule.First(ds => ds.day_type_id == (int)DayType.Holiday);
             foreach (var interval in schedule.HolidaySchedule.Intervals)
             {
                 // Intervals are matched back to rows by start time alone, so two intervals on one
@@ -309,7 +310,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             }
 
             // The holiday row uses day type 7 here and in every query.
-            schedule.HolidaySchedule.Id = efSchedule.daily_schedule.First(ds => ds.day_type_id == 7).id;
+            schedule.HolidaySchedule.Id = efSchedule.daily_schedule.First(ds => ds.day_type_id == (int)DayType.Holiday).id;
         }
 
         private static IDailySchedule GetHolidayScheduleFromEf(daily_schedule holidaySchedule)
