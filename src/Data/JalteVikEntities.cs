@@ -140,8 +140,8 @@ namespace JALTEVIK.Data
                     warn_threshold = 1024L * 1024 * 1024, warn_threshold_percent = 10, is_recycle_record = true,
                     file_store_days_limit = 30
                 });
-                db.schedules.Add(PermanentSchedule(1, "Constant", true));
-                db.schedules.Add(PermanentSchedule(2, "Stop", false));
+                db.schedules.Add(PermanentSchedule(BusinessLogic.Archive.ArchiveConstants.ConstantScheduleId, "Constant", true));
+                db.schedules.Add(PermanentSchedule(BusinessLogic.Archive.ArchiveConstants.StopScheduleId, "Stop", false));
                 db.roles.Add(new role { id = Guid.NewGuid().ToString(), name = BusinessLogic.Resources.AdminRoleName });
                 db.roles.Add(new role { id = Guid.NewGuid().ToString(), name = BusinessLogic.Resources.OperatorRoleName });
                 db.grid_scheme.Add(GridSchemeRow(1, "1 ячейка",
