@@ -182,7 +182,7 @@ namespace JALTEVIK.Data
         private static schedule PermanentSchedule(long id, string name, bool allDay)
         {
             var result = new schedule { id = id, name = name, is_permanent = true };
-            for (long dayType = 0; dayType <= 7; dayType++)
+            for (long dayType = 0; dayType <= (long)BusinessLogic.Archive.Enums.DayType.Holiday; dayType++)
             {
                 var day = new daily_schedule { day_type_id = dayType };
                 if (allDay)
