@@ -146,9 +146,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 								Math.Min(Math.Max(fromDt.Ticks, toDt.Ticks), Math.Max(ev.start_time.Ticks, (ev.stop_time ?? emptyStopDate).Ticks)) >=
 								Math.Max(Math.Min(fromDt.Ticks, toDt.Ticks), Math.Min(ev.start_time.Ticks, (ev.stop_time ?? emptyStopDate).Ticks))).ToList();
 
-					var archiveEvents = events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
-
-					return archiveEvents;
+					return events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
 				}
 			}
 		}
@@ -185,9 +183,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 								  .ToList();
 					}
 
-					IEnumerable<IArchiveEvent> archiveEvents = events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
-
-					return archiveEvents;
+					return events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
 				}
 			}
 		}
@@ -213,9 +209,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 								  .ToList();
 					}
 
-					IEnumerable<IArchiveEvent> archiveEvents = events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
-
-					return archiveEvents;
+					return events.Select(ev => new ArchiveEvent(ev)).Cast<IArchiveEvent>().ToList();
 				}
 			}
 		}
@@ -280,9 +274,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 									earlerDateTime,
 									latestDateTime);
 
-					var archiveEvent = events.FirstOrDefault();
-
-					return archiveEvent != null;
+					return events.FirstOrDefault() != null;
 				}
 			}
 		}
@@ -311,8 +303,7 @@ namespace JALTEVIK.BusinessLogic.Repository
 
 					// Days are taken from each record's start, so a record that crosses midnight
 					// counts only for the day it started; duplicate days are removed.
-					List<DateTime> withoutime = dates.Select(date => date.Date).Distinct().ToList();
-					return withoutime;
+					return dates.Select(date => date.Date).Distinct().ToList();
 				}
 			}
 		}
