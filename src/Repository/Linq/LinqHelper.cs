@@ -39,23 +39,23 @@ namespace JALTEVIK.BusinessLogic.Repository.Linq
             if (start == null) ThrowIfArgumentNull(start, "stop");
 
             //start <= eventStart <= stop
-            Expression intervalStart1 = GetBody<TEntity, TValue1>(selectorStart, start, stop);
+            Expression startInIntervalBody = GetBody<TEntity, TValue1>(selectorStart, start, stop);
             // The predicate reuses the selector's own parameter, because its body already refers
             // to it.
-            var intervalStart2 = Expression.Lambda<Func<TEntity, bool>>(intervalStart1, selectorStart.Parameters.Single());
+            var startInInterval = Expression.Lambda<Func<TEntity, bool>>(startInIntervalBody, selectorStart.Parameters.Single());
             
 
             //start <= eventStop <= stop
-            Expression intervalStop1 = GetBody<TEntity, TValue2>(selectorStop, start, stop);
-            var intervalStop2 = Expression.Lambda<Func<TEntity, bool>>(intervalStop1, selectorStop.Parameters.Single());
+            Expression stopInIntervalBody = GetBody<TEntity, TValue2>(selectorStop, start, stop);
+            var stopInInterval = Expression.Lambda<Func<TEntity, bool>>(stopInIntervalBody, selectorStop.Parameters.Single());
 
             //eventStart <= start and stop <= eventStop
-            Expression covering1 = GetBody<TEntity, TValue1, TValue2>(selectorStart, selectorStop, start, stop);
-            var belongsToInterval = Expression.Lambda<Func<TEntity, bool>>(covering1, selectorStop.Parameters.Single());
+            Expression belongsToIntervalBody = GetBody<TEntity, TValue1, TValue2>(selectorStart, selectorStop, start, stop);
+            var belongsToInterval = Expression.Lambda<Func<TEntity, bool>>(belongsToIntervalBody, selectorStop.Parameters.Single());
 
             // For the interval 10:00–11:00: an event 09:30–10:15 matches on its end, 10:30–12:00
             // on its start, and 09:00–12:00 by spanning. An event 08:00–09:00 does not match.
-            return query.Where(intervalStart2.Or(intervalStop2).Or(belongsToInterval));
+            return query.Where(startInInterval.Or(stopInInterval).Or(belongsToInterval));
         }
 
         /// <summary>
