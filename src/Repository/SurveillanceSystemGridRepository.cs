@@ -150,7 +150,7 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             // Returns null when no grid row has this id; the cell query is skipped when the grid
             // has no rows.
-            ISurveillanceGrid surv_grid = null;
+            ISurveillanceGrid surveillanceGrid = null;
             // Находим в DB запись с раскладкой по Id.
             var sGridRow = db.surv_grid.FirstOrDefault(sg => sg.id == id);
 
@@ -185,9 +185,9 @@ namespace JALTEVIK.BusinessLogic.Repository
                     }
                 }
                 // Создаем экземпляр раскладки на основании данных полученных из БД.
-                surv_grid = new SurveillanceGrid(sGridRow.id, sGridRow.name, cellsCollection, _gridSchemeRepository.GetById(sGridRow.scheme_id));
+                surveillanceGrid = new SurveillanceGrid(sGridRow.id, sGridRow.name, cellsCollection, _gridSchemeRepository.GetById(sGridRow.scheme_id));
             }
-            return surv_grid;
+            return surveillanceGrid;
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             // Returns null when no grid row has this id; a grid with no remaining cells is still
             // returned with an empty collection.
-            ISurveillanceGrid surv_grid = null;
+            ISurveillanceGrid surveillanceGrid = null;
             using (JalteVikEntities db = new JalteVikEntities())
             {
                 // Находим в DB запись с раскладкой по Id.
@@ -244,10 +244,10 @@ namespace JALTEVIK.BusinessLogic.Repository
                         }
                     }
                     // Создаем экземпляр раскладки на основании данных полученных из БД.
-                    surv_grid = new SurveillanceGrid(sGridRow.id, sGridRow.name, cellsCollection, _gridSchemeRepository.GetById(sGridRow.scheme_id));
+                    surveillanceGrid = new SurveillanceGrid(sGridRow.id, sGridRow.name, cellsCollection, _gridSchemeRepository.GetById(sGridRow.scheme_id));
                 }
             }            
-            return surv_grid;
+            return surveillanceGrid;
         }
 
         #endregion IRepository implementation
