@@ -35,7 +35,7 @@ namespace JALTEVIK.BusinessLogic.Repository {
         #endregion
 
         #region IAutorunSettingsRepository
-        public void Add(IAutorunRecord userHistoryRecord)
+        public void Add(IAutorunRecord autorunRecord)
         {
                 throw new NotImplementedException();
         }
@@ -57,7 +57,7 @@ namespace JALTEVIK.BusinessLogic.Repository {
             }
         }
 
-        public void Remove(IAutorunRecord userHistoryRecord) 
+        public void Remove(IAutorunRecord autorunRecord) 
         {
             throw new NotImplementedException();
         }
@@ -66,9 +66,9 @@ namespace JALTEVIK.BusinessLogic.Repository {
         {
             using (var context = new JalteVikEntities())
             {
-                var userpRef = context.autorun_preferences.Find(1);
+                var autorunPrefEntity = context.autorun_preferences.Find(1);
                 // Returns null when the settings record is missing.
-                return userpRef == null ? null : Mapper.Map<autorun_preferences, AutorunRecord>(userpRef);
+                return autorunPrefEntity == null ? null : Mapper.Map<autorun_preferences, AutorunRecord>(autorunPrefEntity);
             }
         }
         #endregion

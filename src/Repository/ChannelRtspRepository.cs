@@ -32,7 +32,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 // Id is copied too, so a caller passing a nonzero Id sends that value with the
                 // insert.
-                var rtsp = this.CreateRtsp((IRtsp) entity);
+                var rtsp = this.CreateRtsp(entity);
                 context.channel_rtsp.Add(rtsp);
                 context.SaveChanges();
                 // The key is read only after SaveChanges, because the database assigns it on
@@ -101,9 +101,9 @@ namespace JALTEVIK.BusinessLogic.Repository
             {
                 var channelRtsps =
                     context.channel_rtsp.Where(rtsp => rtsp.id_channel == idChannel);
-                foreach (channel_rtsp rtsp1 in channelRtsps)
+                foreach (channel_rtsp channelRtsp in channelRtsps)
                 {
-                    result.Add(this.CreateRtsp(rtsp1));
+                    result.Add(this.CreateRtsp(channelRtsp));
                 }
             }
 

@@ -55,20 +55,19 @@ namespace JALTEVIK.BusinessLogic.Repository
         protected override string Serialize(SessionLogSetting value)
         {
             var ser = new XmlSerializer(typeof(SessionLogSetting));
-            StringWriter parameter = new StringWriter();
-            ser.Serialize(parameter, value);
-            return parameter.ToString();
+            StringWriter writer = new StringWriter();
+            ser.Serialize(writer, value);
+            return writer.ToString();
         }
 
-        protected override SessionLogSetting Deserialize(JALTEVIK.Data.setting obj, string value)
+        protected override SessionLogSetting Deserialize(JALTEVIK.Data.setting row, string value)
         {
             var ser = new XmlSerializer(typeof(SessionLogSetting));
             var reader = new StringReader(value);
             // DTD processing and external resolution are disabled, so stored XML cannot pull in
             // outside entities while being read.
             var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
-            var parameter = (SessionLogSetting)ser.Deserialize(xmlReader);
-            return parameter;
+            return (SessionLogSetting)ser.Deserialize(xmlReader);
         }
     }
 }

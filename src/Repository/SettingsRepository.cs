@@ -32,7 +32,7 @@ namespace JALTEVIK.BusinessLogic.Repository
         {
             using (var context = new JalteVikEntities())
             {
-                var row = context.settings.Find((long)(int)Id);
+                var row = context.settings.Find((long)Id);
                 if (row == null)
                 {
                     row = new setting { id = (int)Id };
@@ -55,7 +55,7 @@ namespace JALTEVIK.BusinessLogic.Repository
             return root.ToString();
         }
 
-        protected virtual T Deserialize(setting obj, string value)
+        protected virtual T Deserialize(setting row, string value)
         {
             var result = new T();
             var root = XElement.Parse(value);
