@@ -11,9 +11,9 @@ namespace JALTEVIK.BusinessLogic
         public static bool IsEqual(this ISurveillanceGrid grid1, ISurveillanceGrid grid2)
         {
 
-            var isAnyIdTheSame = grid1.SurveillanceCellCollection.Any(x => grid2.SurveillanceCellCollection.Any(y => y.GridPosition == x.GridPosition && !CellsAreEqual(x, y)));
+            var anyCellDiffers = grid1.SurveillanceCellCollection.Any(x => grid2.SurveillanceCellCollection.Any(y => y.GridPosition == x.GridPosition && !CellsAreEqual(x, y)));
 
-            return grid1.GridScheme.Id == grid2.GridScheme.Id && grid1.SurveillanceCellCollection.Count == grid2.SurveillanceCellCollection.Count && !isAnyIdTheSame;
+            return grid1.GridScheme.Id == grid2.GridScheme.Id && grid1.SurveillanceCellCollection.Count == grid2.SurveillanceCellCollection.Count && !anyCellDiffers;
         }
 
         private static bool CellsAreEqual(ISurveillanceCell cell1, ISurveillanceCell cell2)
