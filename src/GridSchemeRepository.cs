@@ -23,12 +23,12 @@ namespace JALTEVIK.BusinessLogic
                 // Rebuilt on every read, so each access hits the database and returns fresh scheme
                 // objects.
                 _entities = new List<IGridScheme>();
-                var repo = new List<grid_scheme>();
+                var schemeEntities = new List<grid_scheme>();
                 using (var context = new JalteVikEntities())
                 {
-                    repo.AddRange(context.grid_scheme);
+                    schemeEntities.AddRange(context.grid_scheme);
                 }
-                foreach (var schemeEntity in repo)
+                foreach (var schemeEntity in schemeEntities)
                 {
                     // Each row is loaded again through GetById, one extra query per scheme; a row
                     // removed in between yields a null entry.
@@ -77,12 +77,12 @@ namespace JALTEVIK.BusinessLogic
             {
                 using (var context = new JalteVikEntities())
                 {
-                    var result1 = context.grid_scheme.FirstOrDefault(gs => gs.id == id);
-                    if (result1 != null)
+                    var schemeEntity = context.grid_scheme.FirstOrDefault(gs => gs.id == id);
+                    if (schemeEntity != null)
                     {
                         // The stored bytes are parsed as XML; a null scheme column makes
                         // MemoryStream throw.
-                        result = new GridScheme(result1.id, result1.name, new MemoryStream(result1.scheme));
+                        result = new GridScheme(schemeEntity.id, schemeEntity.name, new MemoryStream(schemeEntity.scheme));
                     }
                 }
             }
