@@ -274,8 +274,8 @@ namespace JALTEVIK.BusinessLogic
 
                     if (db.grid_channel_corespondance.Any(x => x.grid_id == id))
                     {
-                        var corespondinKeyValuePairs = db.grid_channel_corespondance.Where(gcc => gcc.grid_id == id);
-                        foreach (var corespondinKey in corespondinKeyValuePairs)
+                        var corespondances = db.grid_channel_corespondance.Where(gcc => gcc.grid_id == id);
+                        foreach (var corespondance in corespondances)
                         {
                             Entities.DeviceOriented.IChannel channel;
                             // A cell whose channel lookup throws ChannelNotFoundException is
@@ -284,11 +284,11 @@ namespace JALTEVIK.BusinessLogic
                             try
                             {
                                 // Called with the default findInRemoved of false.
-                                channel = _systemPerimeter.GetChannelById(corespondinKey.channel_id);
+                                channel = _systemPerimeter.GetChannelById(corespondance.channel_id);
                                 // play_sound and keep_aspect_ratio count as true only when exactly
                                 // 1. An unknown stream_type_id throws ArgumentException, which is
                                 // not caught here and leaves GetById.
-                                var cell = new SurveillanceCell(corespondinKey.grid_position, channel) { IsSoundSwitchOn = corespondinKey.play_sound == 1, SelectedStreamType = GetStreamType(corespondinKey.stream_type_id), KeepAspectRatio = corespondinKey.keep_aspect_ratio == 1 };
+                                var cell = new SurveillanceCell(corespondance.grid_position, channel) { IsSoundSwitchOn = corespondance.play_sound == 1, SelectedStreamType = GetStreamType(corespondance.stream_type_id), KeepAspectRatio = corespondance.keep_aspect_ratio == 1 };
                                 surveillanceCellCollection.Add(cell);
                             }
                             catch (Exceptions.ChannelNotFoundException)
