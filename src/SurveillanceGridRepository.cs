@@ -51,8 +51,7 @@ namespace JALTEVIK.BusinessLogic
                 // further queries for cells and scheme. The cost grows with the number of layouts.
                 foreach (var entity in list)
                 {
-                    var item = GetById(entity.id);
-                    _entities.Add(item);
+                    _entities.Add(GetById(entity.id));
                 }
 
                 return _entities.AsQueryable();
