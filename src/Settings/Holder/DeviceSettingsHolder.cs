@@ -39,9 +39,9 @@ namespace JALTEVIK.BusinessLogic.Settings.Holder
 
             // At most one structure per exact type is kept per key; a newer one replaces the
             // older. Matching is by exact type, so subclasses are stored separately.
-            object temp = GetValue(guid).FirstOrDefault(o => o.GetType() == structure.GetType());
-            if (temp != null)
-                GetValue(guid).Remove(temp);
+            object olderStructure = GetValue(guid).FirstOrDefault(o => o.GetType() == structure.GetType());
+            if (olderStructure != null)
+                GetValue(guid).Remove(olderStructure);
             GetValue(guid).Add(structure);
         }
 
