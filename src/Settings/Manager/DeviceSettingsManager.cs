@@ -58,8 +58,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Manager
         {
             // A new concrete manager is created on every call; state between calls lives only in
             // the holder.
-            var factory = CreateManager(holder);
-            factory.Load(types);
+            var manager = CreateManager(holder);
+            manager.Load(types);
         }
 
         /// <summary>
@@ -71,8 +71,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Manager
         {
             // Relies on structures already present in the holder from an earlier Load for this
             // device.
-            var factory = CreateManager(holder);
-            factory.SendForDevice(settings);
+            var manager = CreateManager(holder);
+            manager.SendForDevice(settings);
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Manager
         {
             // Channel load uses the same holder, so channel structures share the device's cache
             // entry rules.
-            var factory = CreateManager(holder);
-            factory.Load(channelGuid, types);
+            var manager = CreateManager(holder);
+            manager.Load(channelGuid, types);
         }
 
         /// <summary>
@@ -98,8 +98,8 @@ namespace JALTEVIK.BusinessLogic.Settings.Manager
         public void SendForChannel(Guid channelGuid, MarshalDeviceSettingCollection settings, DeviceSettingsHolder holder)
         {
             // Each send builds a fresh manager bound to the given holder.
-            var factory = CreateManager(holder);
-            factory.SendForChannel(channelGuid, settings);
+            var manager = CreateManager(holder);
+            manager.SendForChannel(channelGuid, settings);
         }
 
 
