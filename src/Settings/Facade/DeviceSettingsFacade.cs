@@ -75,10 +75,10 @@ namespace JALTEVIK.BusinessLogic.Settings.Facade
         /// Writes go through the same shared holder, so the native structures loaded by an earlier
         /// GetForDevice are the base that edited values are applied to.
         /// </summary>
-        public void SaveForDevice(Guid deviceId, MarshalDeviceSettings settings)
+        public void SaveForDevice(Guid deviceGuid, MarshalDeviceSettings settings)
         {
             // Инициалпизируем менеджера настроек
-            var manager = _deviceSettingsManagerHelper.GenerateManager(deviceId);
+            var manager = _deviceSettingsManagerHelper.GenerateManager(deviceGuid);
 
             // отправляем данные в устройство
             manager.SendForDevice(settings.Settings, DeviceSettingsHolder.Instance);
