@@ -30,7 +30,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
         {
             // Only the first network interface is read or written; other entries of EtherNet are
             // left untouched.
-            const int i = 0;
+            const int interfaceIndex = 0;
             return new MarshalDeviceSettingCollection
                 {
                     new MarshalDeviceSettingSingle<string>(new DeviceSettingDescription(DeviceSettingsType.Network, NetworkFieldType.IpVer),
@@ -43,22 +43,22 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
                     new MarshalDeviceSettingSingle<bool>(new DeviceSettingDescription(DeviceSettingsType.Network, NetworkFieldType.Dhcp),
                         DeviceSettingsResources.DeviceSettings_DhcpFieldName, false)
                         {
-                            Value = (dhdevNetCfg.EtherNet[i].Valid & EnableDhcp) == EnableDhcp
+                            Value = (dhdevNetCfg.EtherNet[interfaceIndex].Valid & EnableDhcp) == EnableDhcp
                         },
                     new MarshalDeviceSettingSingle<string>(new DeviceSettingDescription(DeviceSettingsType.Network, NetworkFieldType.Ip),
                         DeviceSettingsResources.DeviceSettings_IpAddressFieldName, false)
                         {
-                            Value = dhdevNetCfg.EtherNet[i].DevIPAddr
+                            Value = dhdevNetCfg.EtherNet[interfaceIndex].DevIPAddr
                         },
                     new MarshalDeviceSettingSingle<string>(new DeviceSettingDescription(DeviceSettingsType.Network, NetworkFieldType.SubnetMask),
                         DeviceSettingsResources.DeviceSettings_SubnetMaskFieldName, false)
                         {
-                            Value = dhdevNetCfg.EtherNet[i].DevIPMask
+                            Value = dhdevNetCfg.EtherNet[interfaceIndex].DevIPMask
                         },
                     new MarshalDeviceSettingSingle<string>(new DeviceSettingDescription(DeviceSettingsType.Network, NetworkFieldType.DefaultGateway),
                         DeviceSettingsResources.DeviceSettings_GatewayFieldName, false)
                         {
-                            Value = dhdevNetCfg.EtherNet[i].GatewayIP
+                            Value = dhdevNetCfg.EtherNet[interfaceIndex].GatewayIP
                         },
 
                      #region Connections
@@ -138,7 +138,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
         {
             // Must match the interface index used by ConvertTo so that edits land on the same
             // entry that was read.
-            const int i = 0;
+            const int interfaceIndex = 0;
             // The cast must use the same generic type as ConvertTo (bool here); otherwise the
             // record is silently ignored.
             var dhcp = collection.Get(DeviceSettingsType.Network, NetworkFieldType.Dhcp) as MarshalDeviceSettingSingle<bool>;
@@ -148,22 +148,22 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
                 // clears it, other flag bits are kept. Example: Valid 0x03 with DHCP off gives
                 // 0x03 & 0xFD = 0x01.
                 if (dhcp.Value)
-                    dhdevNetCfg.EtherNet[i].Valid |= EnableDhcp;
+                    dhdevNetCfg.EtherNet[interfaceIndex].Valid |= EnableDhcp;
                 else
-                    dhdevNetCfg.EtherNet[i].Valid &= DisableDhcp;
+                    dhdevNetCfg.EtherNet[interfaceIndex].Valid &= DisableDhcp;
             }
 
             var ip = collection.Get(DeviceSettingsType.Network, NetworkFieldType.Ip) as MarshalDeviceSettingSingle<string>;
             if (ip != null)
-                dhdevNetCfg.EtherNet[i].DevIPAddr = ip.Value;
+                dhdevNetCfg.EtherNet[interfaceIndex].DevIPAddr = ip.Value;
 
             var mask = collection.Get(DeviceSettingsType.Network, NetworkFieldType.SubnetMask) as MarshalDeviceSettingSingle<string>;
             if (mask != null)
-                dhdevNetCfg.EtherNet[i].DevIPMask = mask.Value;
+                dhdevNetCfg.EtherNet[interfaceIndex].DevIPMask = mask.Value;
 
             var gateway = collection.Get(DeviceSettingsType.Network, NetworkFieldType.DefaultGateway) as MarshalDeviceSettingSingle<string>;
             if (gateway != null)
-                dhdevNetCfg.EtherNet[i].GatewayIP = gateway.Value;
+                dhdevNetCfg.EtherNet[interfaceIndex].GatewayIP = gateway.Value;
 
             // No range is set for this record in ConvertTo, so the value is copied as selected
             // without a bound.
