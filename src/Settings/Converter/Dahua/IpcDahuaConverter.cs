@@ -73,14 +73,14 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
                         {
                             SelectedValue = dhdevNetCfg.TcpPort,
                             MinAllowedValue = 1025,
-                            MaxAllowedValue = 65535
+                            MaxAllowedValue = ushort.MaxValue
                         },
                     new MarshalDeviceSettingSingleWithAllowedRange<ushort>(new DeviceSettingDescription(DeviceSettingsType.Connections, ConnectionFieldType.HttpPort),
                         DeviceSettingsResources.DeviceSettings_HttpPortFieldName, false)
                         {
                             SelectedValue = dhdevNetCfg.HttpPort,
                             MinAllowedValue = 1,
-                            MaxAllowedValue = 65535
+                            MaxAllowedValue = ushort.MaxValue
                         }
                         
                      #endregion
@@ -99,7 +99,7 @@ namespace JALTEVIK.BusinessLogic.Settings.Converter.Dahua
                         {
                             SelectedValue = dhdevRtspCfg.Port,
                             MinAllowedValue = 1,
-                            MaxAllowedValue = 65535
+                            MaxAllowedValue = ushort.MaxValue
                         }
                 };
         }
