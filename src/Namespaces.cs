@@ -1,4 +1,4 @@
-// Namespaces that the usings of the first commit name and that hold no type.
+// Namespaces that the library's usings name and that hold no type.
 namespace JALTEVIK.API.Event { }
 namespace JALTEVIK.Entities.BusinessProcedures { }
 namespace JALTEVIK.Entities.Event { }
