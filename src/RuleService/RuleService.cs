@@ -10,7 +10,6 @@ using JALTEVIK.BusinessLogic.Properties;
 using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.Data;
-using AlarmService = JALTEVIK.API.RecordEventType;
 using Channel = Entities.DeviceOriented.Channel;
 
 namespace JALTEVIK.BusinessLogic.RuleService
@@ -428,7 +427,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             {
                 // The event carries the rule id so the reactions can refer back to it.
                 deviceAlarmInputEventArgs.Id = alarmInputRule.Id;
-                alarmInputRule.CheckAndPerformReactions(deviceAlarmInputEventArgs, AlarmService.AlarmInput,
+                alarmInputRule.CheckAndPerformReactions(deviceAlarmInputEventArgs, RecordEventType.AlarmInput,
                     () => _systemLog.AddLogRecord(deviceAlarmInputEventArgs.DateTime,
                         deviceAlarmInputEventArgs.IsActive ? SystemLogEventTypes.AlarmInputSignal : SystemLogEventTypes.AlarmInputSignalEnd,
                         AccountHelper.CurrentUserIdentityName,
@@ -459,7 +458,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                 if (motionDetectionRule != null)
                 {
                     channelAlarmEventArgs.Id = motionDetectionRule.Id;
-                    motionDetectionRule.CheckAndPerformReactions(channelAlarmEventArgs, AlarmService.MotionDetection,
+                    motionDetectionRule.CheckAndPerformReactions(channelAlarmEventArgs, RecordEventType.MotionDetection,
                     () => _systemLog.AddLogRecord(channelAlarmEventArgs.DateTime,
                         channelAlarmEventArgs.IsActive ? SystemLogEventTypes.VideoMotionBegin : SystemLogEventTypes.VideoMotionEnd,
                         AccountHelper.CurrentUserIdentityName,
