@@ -272,7 +272,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                     if (rule is AlarmInputRule)
                     {
                         var alarmInputRule = rule as AlarmInputRule;
-                        _alarmInputRules.Add(rule as AlarmInputRule);
+                        _alarmInputRules.Add(alarmInputRule);
                         _systemLog.AddLogRecord(DateTime.Now,
                                                 SystemLogEventTypes.CreatingAlarmRules,
                                                 string.Empty,
@@ -283,7 +283,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                     if (rule is MotionDetectionRule)
                     {
                         var motionDetectionRule = rule as MotionDetectionRule;
-                        _motionDetectionRules.Add(rule as MotionDetectionRule);
+                        _motionDetectionRules.Add(motionDetectionRule);
                         _systemLog.AddLogRecord(DateTime.Now,
                                                 SystemLogEventTypes.CreatingAlarmRules,
                                                 string.Empty,
@@ -371,7 +371,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             if (rule is MotionDetectionRule)
             {
                 var motionDetectionRule = rule as MotionDetectionRule;
-                _motionDetectionRules.Remove((MotionDetectionRule) rule);
+                _motionDetectionRules.Remove(motionDetectionRule);
                 _systemLog.AddLogRecord(DateTime.Now,
                                         SystemLogEventTypes.DeletingAlarmRules,
                                         string.Empty,
@@ -382,7 +382,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             else if (rule is AlarmInputRule)
             {
                 var alarmInputRule = rule as AlarmInputRule;
-                _alarmInputRules.Remove((AlarmInputRule) rule);
+                _alarmInputRules.Remove(alarmInputRule);
                 _systemLog.AddLogRecord(DateTime.Now,
                                         SystemLogEventTypes.DeletingAlarmRules,
                                         string.Empty,
