@@ -121,16 +121,16 @@ namespace JALTEVIK.BusinessLogic.RuleService
             }
             else
             {
-                var knownRule = new common_alarm_rule();
-                UpdateCommonReactionSettings(knownRule);
-                knownRule = db.common_alarm_rule.Add(knownRule).Entity;
+                var newRule = new common_alarm_rule();
+                UpdateCommonReactionSettings(newRule);
+                newRule = db.common_alarm_rule.Add(newRule).Entity;
                 // SaveChanges must run before Id is read so the generated key is known. The
                 // specific table rows and channel reactions below store that Id as their foreign
                 // key.
                 db.SaveChanges();
-                Id = knownRule.id;
+                Id = newRule.id;
                 PerformAddToSpecificAlarmTable(db);
-                PerformSpecificRuleUpdateActions(db, knownRule);
+                PerformSpecificRuleUpdateActions(db, newRule);
                 WasSavedToDb = true;
                 additionIsPerformed = true;
             }
