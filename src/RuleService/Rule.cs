@@ -180,7 +180,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
         private bool CheckSchedule(AlarmEventArgs alarmEventArgs)
         {
             var result = false;
-            IDailySchedule knownSchedule = null;
+            IDailySchedule dailySchedule = null;
             if (Schedule == null)
             {
                 return false;
@@ -190,17 +190,17 @@ namespace JALTEVIK.BusinessLogic.RuleService
             {
                 if (Schedule.HolidayDateCollection.Any(time => time.Date == alarmEventArgs.DateTime.Date))
                 {
-                    knownSchedule = Schedule.HolidaySchedule;
+                    dailySchedule = Schedule.HolidaySchedule;
                 }
             }
 
-            if (knownSchedule == null && Schedule.DailyScheduleCollection != null)
+            if (dailySchedule == null && Schedule.DailyScheduleCollection != null)
             {
                 try
                 {
                     // First throws when no entry exists for that weekday. The catch turns that
                     // into "not in schedule".
-                    knownSchedule =
+                    dailySchedule =
                         Schedule.DailyScheduleCollection.First(pair => pair.Key == alarmEventArgs.DateTime.DayOfWeek)
                                 .Value;
                 }
@@ -209,9 +209,9 @@ namespace JALTEVIK.BusinessLogic.RuleService
                 }
             }
 
-            if (knownSchedule != null)
+            if (dailySchedule != null)
             {
-                var intervalsList = knownSchedule.Intervals;
+                var intervalsList = dailySchedule.Intervals;
                 if (intervalsList.Any(interval =>
                                       interval.StartTime <= alarmEventArgs.DateTime.TimeOfDay &&
                                       alarmEventArgs.DateTime.TimeOfDay <=
