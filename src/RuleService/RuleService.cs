@@ -216,24 +216,24 @@ namespace JALTEVIK.BusinessLogic.RuleService
         private ReactionWithRecord GetReactionWithRecord(common_alarm_rule commonAlarmRule)
         {
             var reactionWithRecord = new ReactionWithRecord();
-            foreach (var @event in commonAlarmRule.rule_reaction_with_record.Where(@event => @event.channel != null))
+            foreach (var reaction in commonAlarmRule.rule_reaction_with_record.Where(reaction => reaction.channel != null))
             {
                 var device =
                     _systemPerimeter.DeviceCollection.FirstOrDefault(
-                        device1 => device1.Id == @event.channel.device_id);
+                        device1 => device1.Id == reaction.channel.device_id);
                 if (device != null)
                 {
-                    var channel = device.Channels.FirstOrDefault(channel1 => channel1.Id == @event.channel_id);
+                    var channel = device.Channels.FirstOrDefault(channel1 => channel1.Id == reaction.channel_id);
                     if (channel != null)
                         reactionWithRecord.AddRecordedChannel(new ChannelRecordSettings
                                                                   {
-                                                                      Id = @event.id,
+                                                                      Id = reaction.id,
                                                                       Channel = channel,
-                                                                      IsRecording = (@event.is_recording == 1),
-                                                                      Duration = @event.duration,
+                                                                      IsRecording = (reaction.is_recording == 1),
+                                                                      Duration = reaction.duration,
                                                                       IsShowWindow =
-                                                                          (@event.show_in_alarm_window == 1) &&
-                                                                          (@event.show_in_alarm_window.HasValue)
+                                                                          (reaction.show_in_alarm_window == 1) &&
+                                                                          (reaction.show_in_alarm_window.HasValue)
                                                                   });
                 }
             }
