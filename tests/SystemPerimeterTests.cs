@@ -132,7 +132,7 @@ namespace JALTEVIK.BusinessLogic.Tests
             Assert.True(perimeter.IsDeletedChannel(channel.Id));
 
             // Added again, the device of the recycle bin gets its rows back.
-            var again = NewDevice(((StandInDevice)device).DeviceGuid, Vendor.Hik, "cam2");
+            var again = NewDevice(device.DeviceGuid, Vendor.Hik, "cam2");
             Add(perimeter, again);
             Assert.Equal(device.Id, again.Id);
             Assert.Equal(channel.Id, again.Channels.Last().Id);
