@@ -112,7 +112,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         private long[] LoggedEvents()
         {
             return _systemLog.SearchForLogRecords(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1))
-                .Select(record => record.event_type_id).Where(id => id >= 43 && id <= 46).ToArray();
+                .Select(record => record.event_type_id).Where(id => id >= (long)SystemLogEventTypes.MotionDetectionStart && id <= (long)SystemLogEventTypes.AlarmInputStop).ToArray();
         }
 
         /// <summary>
