@@ -13,35 +13,35 @@ namespace JALTEVIK.BusinessLogic.Tests
 {
     public class SettingsConverterTests
     {
-        private static MarshalDeviceSettingSingle<T> Single<T>(MarshalDeviceSettingCollection c, Enum field)
+        private static MarshalDeviceSettingSingle<T> Single<T>(MarshalDeviceSettingCollection settings, Enum field)
         {
-            return (MarshalDeviceSettingSingle<T>)c.Get(DeviceSettingsType.Network, field);
+            return (MarshalDeviceSettingSingle<T>)settings.Get(DeviceSettingsType.Network, field);
         }
 
-        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettingCollection c, ConnectionFieldType field)
+        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettingCollection settings, ConnectionFieldType field)
         {
-            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)c.Get(DeviceSettingsType.Connections, field);
+            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)settings.Get(DeviceSettingsType.Connections, field);
         }
 
         // Edits the IP version (read-only), DHCP, IP and HTTP port, and checks that an out-of-range port is refused.
-        private static void Edit(MarshalDeviceSettingCollection c)
+        private static void Edit(MarshalDeviceSettingCollection settings)
         {
-            var ipVer = Single<string>(c, NetworkFieldType.IpVer);
+            var ipVer = Single<string>(settings, NetworkFieldType.IpVer);
             Assert.True(ipVer.IsReadOnly);
             ipVer.Value = "IPv6";
-            Single<bool>(c, NetworkFieldType.Dhcp).Value = true;
-            Single<string>(c, NetworkFieldType.Ip).Value = "10.0.0.9";
-            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.HttpPort).SelectedValue = 0);
-            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.TcpPort).SelectedValue = 1024);
-            Port(c, ConnectionFieldType.HttpPort).SelectedValue = 8080;
+            Single<bool>(settings, NetworkFieldType.Dhcp).Value = true;
+            Single<string>(settings, NetworkFieldType.Ip).Value = "10.0.0.9";
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(settings, ConnectionFieldType.HttpPort).SelectedValue = 0);
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(settings, ConnectionFieldType.TcpPort).SelectedValue = 1024);
+            Port(settings, ConnectionFieldType.HttpPort).SelectedValue = 8080;
         }
 
-        private static void AssertEdited(MarshalDeviceSettingCollection c)
+        private static void AssertEdited(MarshalDeviceSettingCollection settings)
         {
-            Assert.Equal("IPv4", Single<string>(c, NetworkFieldType.IpVer).Value);
-            Assert.True(Single<bool>(c, NetworkFieldType.Dhcp).Value);
-            Assert.Equal("10.0.0.9", Single<string>(c, NetworkFieldType.Ip).Value);
-            Assert.Equal(8080, Port(c, ConnectionFieldType.HttpPort).SelectedValue);
+            Assert.Equal("IPv4", Single<string>(settings, NetworkFieldType.IpVer).Value);
+            Assert.True(Single<bool>(settings, NetworkFieldType.Dhcp).Value);
+            Assert.Equal("10.0.0.9", Single<string>(settings, NetworkFieldType.Ip).Value);
+            Assert.Equal(8080, Port(settings, ConnectionFieldType.HttpPort).SelectedValue);
         }
 
         [Fact]
@@ -53,20 +53,20 @@ namespace JALTEVIK.BusinessLogic.Tests
             net.DnsServer2IpAddr.IpV4 = "1.1.1.1";
             var rtsp = new NetDvrRtspCfg { Port = 554 };
 
-            var c = net.ConvertTo();
-            c.AddRange(rtsp.ConvertTo());
-            Assert.Equal("10.0.0.5", Single<string>(c, NetworkFieldType.Ip).Value);
-            Assert.Equal("1.1.1.1", Single<string>(c, NetworkFieldType.SecondaryDns).Value);
-            Assert.Equal(new ushort[] { 8000, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
-            Assert.Equal(new ushort[] { 80, 1, 65535 }, Range(c, ConnectionFieldType.HttpPort));
-            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
-            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
-            Assert.Throws<ArgumentOutOfRangeException>(() => Port(c, ConnectionFieldType.RtspPort).SelectedValue = 0);
-            Edit(c);
-            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 5554;
+            var settings = net.ConvertTo();
+            settings.AddRange(rtsp.ConvertTo());
+            Assert.Equal("10.0.0.5", Single<string>(settings, NetworkFieldType.Ip).Value);
+            Assert.Equal("1.1.1.1", Single<string>(settings, NetworkFieldType.SecondaryDns).Value);
+            Assert.Equal(new ushort[] { 8000, 1025, 65535 }, Range(settings, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 80, 1, 65535 }, Range(settings, ConnectionFieldType.HttpPort));
+            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(settings, ConnectionFieldType.RtspPort));
+            Port(settings, ConnectionFieldType.RtspPort).SelectedValue = 554;
+            Assert.Throws<ArgumentOutOfRangeException>(() => Port(settings, ConnectionFieldType.RtspPort).SelectedValue = 0);
+            Edit(settings);
+            Port(settings, ConnectionFieldType.RtspPort).SelectedValue = 5554;
 
-            net = c.Update(net);
-            rtsp = c.Update(rtsp);
+            net = settings.Update(net);
+            rtsp = settings.Update(rtsp);
             Assert.Equal(1, net.UseDhcp);
             var again = net.ConvertTo();
             again.AddRange(rtsp.ConvertTo());
@@ -82,29 +82,29 @@ namespace JALTEVIK.BusinessLogic.Tests
             var dns = new DhdevDnsCfg { PrimaryIp = "8.8.8.8" };
             var rtsp = new DhdevRtspCfg { Port = 1554 };
 
-            var c = net.ConvertTo();
-            c.AddRange(dns.ConvertTo());
-            c.AddRange(rtsp.ConvertTo());
-            Assert.False(Single<bool>(c, NetworkFieldType.Dhcp).Value);
-            Assert.Equal("8.8.8.8", Single<string>(c, NetworkFieldType.PrimaryDns).Value);
-            Assert.Equal(new ushort[] { 10, 0, 0 }, Range(c, ConnectionFieldType.MaxConnections));
-            Assert.Equal(new ushort[] { 37777, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
-            Assert.Equal(new ushort[] { 1554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
-            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
-            Edit(c);
-            Port(c, ConnectionFieldType.MaxConnections).SelectedValue = 500;
-            Single<string>(c, NetworkFieldType.PrimaryDns).Value = "9.9.9.9";
+            var settings = net.ConvertTo();
+            settings.AddRange(dns.ConvertTo());
+            settings.AddRange(rtsp.ConvertTo());
+            Assert.False(Single<bool>(settings, NetworkFieldType.Dhcp).Value);
+            Assert.Equal("8.8.8.8", Single<string>(settings, NetworkFieldType.PrimaryDns).Value);
+            Assert.Equal(new ushort[] { 10, 0, 0 }, Range(settings, ConnectionFieldType.MaxConnections));
+            Assert.Equal(new ushort[] { 37777, 1025, 65535 }, Range(settings, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 1554, 1, 65535 }, Range(settings, ConnectionFieldType.RtspPort));
+            Port(settings, ConnectionFieldType.RtspPort).SelectedValue = 554;
+            Edit(settings);
+            Port(settings, ConnectionFieldType.MaxConnections).SelectedValue = 500;
+            Single<string>(settings, NetworkFieldType.PrimaryDns).Value = "9.9.9.9";
 
-            net = c.Update(net);
+            net = settings.Update(net);
             Assert.Equal(0x03, net.EtherNet[0].Valid);
             var again = net.ConvertTo();
-            again.AddRange(c.Update(dns).ConvertTo());
+            again.AddRange(settings.Update(dns).ConvertTo());
             AssertEdited(again);
             Assert.Equal(500, Port(again, ConnectionFieldType.MaxConnections).SelectedValue);
             Assert.Equal("9.9.9.9", Single<string>(again, NetworkFieldType.PrimaryDns).Value);
 
-            Single<bool>(c, NetworkFieldType.Dhcp).Value = false;
-            Assert.Equal(0x01, c.Update(net).EtherNet[0].Valid);
+            Single<bool>(settings, NetworkFieldType.Dhcp).Value = false;
+            Assert.Equal(0x01, settings.Update(net).EtherNet[0].Valid);
         }
 
         [Fact]
@@ -113,17 +113,17 @@ namespace JALTEVIK.BusinessLogic.Tests
             var network = new HostNetworkParam { AutoGetIpFlag = 0, LocalIp = "10.0.0.5", LocalSubnetMask = "255.0.0.0" };
             var ports = new DevicePortParam { ControlPort = 30001, HttpPort = 80, RTSPPort = 554 };
 
-            var c = network.ConvertTo();
-            c.AddRange(ports.ConvertTo());
-            Assert.Equal("255.0.0.0", Single<string>(c, NetworkFieldType.SubnetMask).Value);
-            Assert.Equal(new ushort[] { 30001, 1025, 65535 }, Range(c, ConnectionFieldType.TcpPort));
-            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(c, ConnectionFieldType.RtspPort));
-            Port(c, ConnectionFieldType.RtspPort).SelectedValue = 554;
-            Edit(c);
-            Port(c, ConnectionFieldType.TcpPort).SelectedValue = 30002;
+            var settings = network.ConvertTo();
+            settings.AddRange(ports.ConvertTo());
+            Assert.Equal("255.0.0.0", Single<string>(settings, NetworkFieldType.SubnetMask).Value);
+            Assert.Equal(new ushort[] { 30001, 1025, 65535 }, Range(settings, ConnectionFieldType.TcpPort));
+            Assert.Equal(new ushort[] { 554, 1, 65535 }, Range(settings, ConnectionFieldType.RtspPort));
+            Port(settings, ConnectionFieldType.RtspPort).SelectedValue = 554;
+            Edit(settings);
+            Port(settings, ConnectionFieldType.TcpPort).SelectedValue = 30002;
 
-            network = c.Update(network);
-            ports = c.Update(ports);
+            network = settings.Update(network);
+            ports = settings.Update(ports);
             Assert.Equal(1, network.AutoGetIpFlag);
             Assert.Equal(30002, ports.ControlPort);
             var again = network.ConvertTo();
@@ -131,9 +131,9 @@ namespace JALTEVIK.BusinessLogic.Tests
             AssertEdited(again);
         }
 
-        private static ushort[] Range(MarshalDeviceSettingCollection c, ConnectionFieldType field)
+        private static ushort[] Range(MarshalDeviceSettingCollection settings, ConnectionFieldType field)
         {
-            var port = Port(c, field);
+            var port = Port(settings, field);
             return new[] { port.SelectedValue, port.MinAllowedValue, port.MaxAllowedValue };
         }
     }
