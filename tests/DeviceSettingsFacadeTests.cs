@@ -39,14 +39,14 @@ namespace JALTEVIK.BusinessLogic.Tests
             return device;
         }
 
-        private static MarshalDeviceSettingSingle<string> Text(MarshalDeviceSettings s, NetworkFieldType field)
+        private static MarshalDeviceSettingSingle<string> Text(MarshalDeviceSettings settings, NetworkFieldType field)
         {
-            return (MarshalDeviceSettingSingle<string>)s.Settings.Get(DeviceSettingsType.Network, field);
+            return (MarshalDeviceSettingSingle<string>)settings.Settings.Get(DeviceSettingsType.Network, field);
         }
 
-        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettings s, ConnectionFieldType field)
+        private static MarshalDeviceSettingSingleWithAllowedRange<ushort> Port(MarshalDeviceSettings settings, ConnectionFieldType field)
         {
-            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)s.Settings.Get(DeviceSettingsType.Connections, field);
+            return (MarshalDeviceSettingSingleWithAllowedRange<ushort>)settings.Settings.Get(DeviceSettingsType.Connections, field);
         }
 
         [Theory]
