@@ -10,7 +10,6 @@ using JALTEVIK.BusinessLogic.Properties;
 using JALTEVIK.BusinessLogic.Security;
 using JALTEVIK.BusinessLogic.SystemLog;
 using JALTEVIK.Data;
-using AlarmService = JALTEVIK.API.RecordEventType;
 using Channel = Entities.DeviceOriented.Channel;
 
 namespace JALTEVIK.BusinessLogic.RuleService
@@ -217,24 +216,24 @@ namespace JALTEVIK.BusinessLogic.RuleService
         private ReactionWithRecord GetReactionWithRecord(common_alarm_rule commonAlarmRule)
         {
             var reactionWithRecord = new ReactionWithRecord();
-            foreach (var @event in commonAlarmRule.rule_reaction_with_record.Where(@event => @event.channel != null))
+            foreach (var reaction in commonAlarmRule.rule_reaction_with_record.Where(reaction => reaction.channel != null))
             {
                 var device =
                     _systemPerimeter.DeviceCollection.FirstOrDefault(
-                        device1 => device1.Id == @event.channel.device_id);
+                        device1 => device1.Id == reaction.channel.device_id);
                 if (device != null)
                 {
-                    var channel = device.Channels.FirstOrDefault(channel1 => channel1.Id == @event.channel_id);
+                    var channel = device.Channels.FirstOrDefault(channel1 => channel1.Id == reaction.channel_id);
                     if (channel != null)
                         reactionWithRecord.AddRecordedChannel(new ChannelRecordSettings
                                                                   {
-                                                                      Id = @event.id,
+                                                                      Id = reaction.id,
                                                                       Channel = channel,
-                                                                      IsRecording = (@event.is_recording == 1),
-                                                                      Duration = @event.duration,
+                                                                      IsRecording = (reaction.is_recording == 1),
+                                                                      Duration = reaction.duration,
                                                                       IsShowWindow =
-                                                                          (@event.show_in_alarm_window == 1) &&
-                                                                          (@event.show_in_alarm_window.HasValue)
+                                                                          (reaction.show_in_alarm_window == 1) &&
+                                                                          (reaction.show_in_alarm_window.HasValue)
                                                                   });
                 }
             }
@@ -273,7 +272,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                     if (rule is AlarmInputRule)
                     {
                         var alarmInputRule = rule as AlarmInputRule;
-                        _alarmInputRules.Add(rule as AlarmInputRule);
+                        _alarmInputRules.Add(alarmInputRule);
                         _systemLog.AddLogRecord(DateTime.Now,
                                                 SystemLogEventTypes.CreatingAlarmRules,
                                                 string.Empty,
@@ -284,7 +283,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                     if (rule is MotionDetectionRule)
                     {
                         var motionDetectionRule = rule as MotionDetectionRule;
-                        _motionDetectionRules.Add(rule as MotionDetectionRule);
+                        _motionDetectionRules.Add(motionDetectionRule);
                         _systemLog.AddLogRecord(DateTime.Now,
                                                 SystemLogEventTypes.CreatingAlarmRules,
                                                 string.Empty,
@@ -372,7 +371,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             if (rule is MotionDetectionRule)
             {
                 var motionDetectionRule = rule as MotionDetectionRule;
-                _motionDetectionRules.Remove((MotionDetectionRule) rule);
+                _motionDetectionRules.Remove(motionDetectionRule);
                 _systemLog.AddLogRecord(DateTime.Now,
                                         SystemLogEventTypes.DeletingAlarmRules,
                                         string.Empty,
@@ -383,7 +382,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             else if (rule is AlarmInputRule)
             {
                 var alarmInputRule = rule as AlarmInputRule;
-                _alarmInputRules.Remove((AlarmInputRule) rule);
+                _alarmInputRules.Remove(alarmInputRule);
                 _systemLog.AddLogRecord(DateTime.Now,
                                         SystemLogEventTypes.DeletingAlarmRules,
                                         string.Empty,
@@ -428,7 +427,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
             {
                 // The event carries the rule id so the reactions can refer back to it.
                 deviceAlarmInputEventArgs.Id = alarmInputRule.Id;
-                alarmInputRule.CheckAndPerformReactions(deviceAlarmInputEventArgs, AlarmService.AlarmInput,
+                alarmInputRule.CheckAndPerformReactions(deviceAlarmInputEventArgs, RecordEventType.AlarmInput,
                     () => _systemLog.AddLogRecord(deviceAlarmInputEventArgs.DateTime,
                         deviceAlarmInputEventArgs.IsActive ? SystemLogEventTypes.AlarmInputSignal : SystemLogEventTypes.AlarmInputSignalEnd,
                         AccountHelper.CurrentUserIdentityName,
@@ -459,7 +458,7 @@ namespace JALTEVIK.BusinessLogic.RuleService
                 if (motionDetectionRule != null)
                 {
                     channelAlarmEventArgs.Id = motionDetectionRule.Id;
-                    motionDetectionRule.CheckAndPerformReactions(channelAlarmEventArgs, AlarmService.MotionDetection,
+                    motionDetectionRule.CheckAndPerformReactions(channelAlarmEventArgs, RecordEventType.MotionDetection,
                     () => _systemLog.AddLogRecord(channelAlarmEventArgs.DateTime,
                         channelAlarmEventArgs.IsActive ? SystemLogEventTypes.VideoMotionBegin : SystemLogEventTypes.VideoMotionEnd,
                         AccountHelper.CurrentUserIdentityName,
