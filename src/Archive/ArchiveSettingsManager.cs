@@ -115,7 +115,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             // The alarm rules get the same stop schedule that SetStopScheduleForAllChannels
             // assigns to channels, so recording and alarm schedules halt together.
-            ISchedule stopSchedule = archiveSettings.ScheduleSettings.GetScheduleById(2);
+            ISchedule stopSchedule = archiveSettings.ScheduleSettings.GetScheduleById(ArchiveConstants.StopScheduleId);
             foreach (AlarmInputRule alarmInputRule in alarmInputRules)
             {
                 alarmInputRule.Schedule = stopSchedule;
@@ -134,7 +134,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         private static void SetStopScheduleForAllChannels(IScheduleSettings scheduleSettings)
         {
-            ISchedule stopSchedule = scheduleSettings.GetScheduleById(2);
+            ISchedule stopSchedule = scheduleSettings.GetScheduleById(ArchiveConstants.StopScheduleId);
             // Snapshot the non-stop entries first so AddOrUpdate does not change Items while it is
             // being enumerated.
             List<KeyValuePair<long, ISchedule>> notStopSchedulesList = scheduleSettings.Items.Where(kvp => kvp.Value != stopSchedule).ToList();
