@@ -24,7 +24,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         IScheduler _scheduler;
         DateTime _currentDate;
         readonly IArchiveSettings _archiveSettings;
-        readonly IRepositoryManager _rM;
+        readonly IRepositoryManager _repositoryManager;
         readonly IArchiveManager _archiveManager;
         private readonly ISystemPerimeter _systemPerimeter;
         private readonly object _lock = new object();
@@ -36,7 +36,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             IArchiveManager archiveManager,
             ISystemPerimeter systemPerimeter)
         {
-            _rM = repositoryManager;
+            _repositoryManager = repositoryManager;
             _archiveSettings = archiveSettings;
             _archiveManager = archiveManager;
             _systemPerimeter = systemPerimeter;
@@ -155,7 +155,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             //Если интервал записался, то надо его обновить
             if (activeEvent != null)
-                _rM.ArchiveEventRepository.Update(activeEvent);
+                _repositoryManager.ArchiveEventRepository.Update(activeEvent);
         }
 
         void Initialize()
