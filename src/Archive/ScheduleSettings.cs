@@ -33,9 +33,9 @@ namespace JALTEVIK.BusinessLogic.Archive
             get { return _schedules; }
         }
 
-        public ScheduleSettings(IRepositoryManager scheduleRepository)
+        public ScheduleSettings(IRepositoryManager repositoryManager)
         {
-            _rM = scheduleRepository;
+            _rM = repositoryManager;
             // Taken once here, so change checks compare against this query until
             // RefreshCopiedSchedules is called.
             _copiedSchedules = _rM.ScheduleRepository.Entities;
