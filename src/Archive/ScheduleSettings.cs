@@ -13,7 +13,7 @@ namespace JALTEVIK.BusinessLogic.Archive
     /// </summary>
     public class ScheduleSettings : IScheduleSettings
     {
-        private readonly IRepositoryManager _rM;
+        private readonly IRepositoryManager _repositoryManager;
         /// <summary>
         /// Snapshot of stored schedules used as the baseline for change checks; replaced only by
         /// RefreshCopiedSchedules.
@@ -35,10 +35,10 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         public ScheduleSettings(IRepositoryManager repositoryManager)
         {
-            _rM = repositoryManager;
+            _repositoryManager = repositoryManager;
             // Taken once here, so change checks compare against this query until
             // RefreshCopiedSchedules is called.
-            _copiedSchedules = _rM.ScheduleRepository.Entities;
+            _copiedSchedules = _repositoryManager.ScheduleRepository.Entities;
         }
 
         public void AddOrUpdate(long channelId, ISchedule pSchedule)
@@ -52,7 +52,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             // so a newly assigned Id can be matched.
             if (pSchedule.Id == 0)
             {
-                _rM.ScheduleRepository.Create(pSchedule);
+                _repositoryManager.ScheduleRepository.Create(pSchedule);
             }
 
             // When a schedule with the same Id is already listed, the listed instance is bound to
@@ -85,7 +85,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             // Unlike AddOrUpdate, this binds no channel and raises no event.
             if (pSchedule.Id == 0)
             {
-                _rM.ScheduleRepository.Create(pSchedule);
+                _repositoryManager.ScheduleRepository.Create(pSchedule);
             }
 
             var schedule = _schedules.FirstOrDefault(s => s.Id == pSchedule.Id);
@@ -104,11 +104,11 @@ namespace JALTEVIK.BusinessLogic.Archive
 
             if (pSchedule.Id == 0)
             {
-                _rM.ScheduleRepository.Create(pSchedule);
+                _repositoryManager.ScheduleRepository.Create(pSchedule);
             }
             else
             {
-                _rM.ScheduleRepository.Update(pSchedule);
+                _repositoryManager.ScheduleRepository.Update(pSchedule);
             }            
         }
 
@@ -120,7 +120,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 Schedules.Remove(schedule);
                 // Removed from the list and the store, but channels that point at this schedule
                 // keep their entry.
-                _rM.ScheduleRepository.Delete(schedule);
+                _repositoryManager.ScheduleRepository.Delete(schedule);
             }
         }
 
@@ -139,7 +139,7 @@ namespace JALTEVIK.BusinessLogic.Archive
             _channelsSchedules.Remove(channelId);
             // Drops the channel from both the map and the stored settings; unknown channel Ids are
             // ignored without raising the event.
-            _rM.ScheduleSettingsRepository.DeleteChannelById(channelId);
+            _repositoryManager.ScheduleSettingsRepository.DeleteChannelById(channelId);
             OnScheduleSettingsChanged(this, EventArgs.Empty);
         }
 
@@ -254,7 +254,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         public void RefreshCopiedSchedules()
         {
-            _copiedSchedules = _rM.ScheduleRepository.Entities;
+            _copiedSchedules = _repositoryManager.ScheduleRepository.Entities;
         }
 
         public event EventHandler ScheduleSettingsChangedEvent;
