@@ -165,8 +165,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// </summary>
         public bool CheckScheduleChanges(ISchedule schedule)
         {
-            var efSchedules = _copiedSchedules;
-            var efSchedule = efSchedules.FirstOrDefault(x => x.Id == schedule.Id);
+            var efSchedule = _copiedSchedules.FirstOrDefault(x => x.Id == schedule.Id);
             if (efSchedule == null)
             {
                 return false;
