@@ -179,12 +179,12 @@ namespace JALTEVIK.BusinessLogic.Archive
 				archiveEvent.StopTime = DateTime.Now;
 			}
 
-			var idKanaly = archiveEvent.ChannelId;
-			var canal = _systemPerimeter.GetChannelById(idKanaly);
+			var channelId = archiveEvent.ChannelId;
+			var channel = _systemPerimeter.GetChannelById(channelId);
 
 			// The record is stopped per channel, not per event, so every event recording on this
 			// channel loses its stream.
-			_archiveWorker.RecordService.StopRecord(canal);
+			_archiveWorker.RecordService.StopRecord(channel);
 
 			_repositoryManager.ArchiveEventRepository.Update(archiveEvent);
 
@@ -198,9 +198,9 @@ namespace JALTEVIK.BusinessLogic.Archive
 		{
 			foreach (var rec in _recEvents)
 			{
-				var idKanaly = rec.Key.ChannelId;
-				var canal = _systemPerimeter.GetChannelById(idKanaly);
-				_archiveWorker.RecordService.StopRecord(canal);
+				var channelId = rec.Key.ChannelId;
+				var channel = _systemPerimeter.GetChannelById(channelId);
+				_archiveWorker.RecordService.StopRecord(channel);
 				rec.Key.StopTime = DateTime.Now;
 				_repositoryManager.ArchiveEventRepository.Update(rec.Key);
 			}
@@ -366,13 +366,13 @@ namespace JALTEVIK.BusinessLogic.Archive
 
 		private void StopRecChannel(long channelId)
 		{
-			var canal = _systemPerimeter.GetChannelById(channelId);
+			var channel = _systemPerimeter.GetChannelById(channelId);
 			var events =
 				_recEvents.Keys.Where(ev => ev.ChannelId == channelId).ToList();
 			foreach (var archiveEvent in events)
 			{
 				// StopRecord runs once for each matching event on the same channel.
-				_archiveWorker.RecordService.StopRecord(canal);
+				_archiveWorker.RecordService.StopRecord(channel);
 				archiveEvent.StopTime = DateTime.Now;
 				_repositoryManager.ArchiveEventRepository.Update(archiveEvent);
 				byte o;
