@@ -284,16 +284,15 @@ namespace JALTEVIK.BusinessLogic.Archive
 			var interruptedEvents = _repositoryManager.ArchiveEventRepository.GetEntitiesWithNullStopTime();
 			foreach (var targetEvent in interruptedEvents)
 			{
-				var tEvent = targetEvent;
 				// The whole record file table is loaded again for each interrupted event.
 				var recordFiles = _repositoryManager.RecordFileRepository.Entities.ToList();
-				var tEventStart = tEvent.StartTime;
-				var tEventStop = tEvent.StopTime ?? DateTime.Now;
+				var tEventStart = targetEvent.StartTime;
+				var tEventStop = targetEvent.StopTime ?? DateTime.Now;
 
 				// выбираем только записи за нужный промежуток и только с нужного канала
 				var targetRecordFiles = recordFiles
 					.Where(rf => rf.StopRecord != null
-								 && rf.ChannelId == tEvent.ChannelId
+								 && rf.ChannelId == targetEvent.ChannelId
 								 && IsIntersect(rf.StartRecord, rf.StopRecord.Value, tEventStart, tEventStop));
 
 				// из всех записей отбраковываем уже включеные в событие
