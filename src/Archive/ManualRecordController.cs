@@ -176,20 +176,18 @@ namespace JALTEVIK.BusinessLogic.Archive
             {
                 lock (_lockObj)
                 {
-                    IChannel curChannel = channel;
-
                     // An existing controller gains the new watcher; a new one is created only on
                     // first request for the channel.
-                    if (_controllerCollection.ContainsKey(curChannel.Id))
+                    if (_controllerCollection.ContainsKey(channel.Id))
                     {
-                        _controllerCollection[curChannel.Id].StartWatch(watcher);
-                        return _controllerCollection[curChannel.Id];
+                        _controllerCollection[channel.Id].StartWatch(watcher);
+                        return _controllerCollection[channel.Id];
                     }
-                    ManualRecordController controller = new ManualRecordController(curChannel, _archiveManager, _systemPerimeter);
+                    ManualRecordController controller = new ManualRecordController(channel, _archiveManager, _systemPerimeter);
                     controller.StartWatch(watcher);
 
 
-                    _controllerCollection.Add(curChannel.Id, controller);
+                    _controllerCollection.Add(channel.Id, controller);
 
                     return controller;
                 }
