@@ -90,8 +90,7 @@ namespace JALTEVIK.BusinessLogic.Archive
 						AddStart(channel);
 						// An already-running channel returns its current file. This is null if no
 						// file has started yet or the last one has finished.
-						var existendRecordFile = _recordFiles.Where(rf => rf.Key == channel.Id).Select(rf => rf.Value).FirstOrDefault();
-						return existendRecordFile;
+						return _recordFiles.Where(rf => rf.Key == channel.Id).Select(rf => rf.Value).FirstOrDefault();
 					}
 
 					ValidateOutputDirectory(deviceId, channelNumber, ArchiveSettings.GetRecordFolder(channel.Id).Path);
