@@ -132,9 +132,6 @@ namespace JALTEVIK.BusinessLogic.Archive
 				// Unlike StartRecord, a null channel here throws to the caller.
 				ThrowIfArgumentNull(channel, "stream is null");
 
-				var deviceId = channel.CoupledDevice.DeviceId;
-				var channelNumber = channel.ChannelNumber;
-
 				var key = GenerateThreadKey(channel);
 
 				// A stop for a channel with no thread is ignored, and no status event is raised.
