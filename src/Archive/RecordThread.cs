@@ -71,9 +71,6 @@ namespace JALTEVIK.BusinessLogic.Archive
 
         private void Run()
         {
-            var device_id = Channel.CoupledDevice.DeviceId;
-            var channel = Channel.ChannelNumber;
-
             while (!_stop)
             {
                 // A new package starts only after the previous one has finished; while one is
