@@ -112,11 +112,9 @@ namespace JALTEVIK.BusinessLogic.Archive
                         CutFromFile(GetPathToDummyFile(ArchiveSettings.DefaultRecordFolder.Path), size);
                     }
                     
-                    var actualFreeSpace = initialFreeSpace;
-
                     // Returns the free space measured before the dummy was cut, not the bytes
                     // released, unlike the deletion path below.
-                    return actualFreeSpace;
+                    return initialFreeSpace;
                 }
 
                 // The dummy, when present, comes first so the reserve is given up before any
@@ -127,9 +125,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // Deletion stops once the bytes removed reach size. The result is the bytes
                 // actually deleted, dummy included. It falls short when files run out or fail to
                 // delete.
-                var freedSizeBytes = DeleteFiles(files, size);
-
-                return freedSizeBytes;
+                return DeleteFiles(files, size);
             }
         }
 
@@ -161,17 +157,13 @@ namespace JALTEVIK.BusinessLogic.Archive
                         CutFromFile(GetPathToDummyFile(recordFolder.Path), size);
                     }
 
-                    var actualFreeSpace = initialFreeSpace;
-
-                    return actualFreeSpace;
+                    return initialFreeSpace;
                 }
 
                 var files = GetFilesOrderedByLastWriteTime(recordFolder.Path, null).ToArray();
                 var availableFilesSize = files.Any() ? files.Sum(f => f.Length) : 0;
 
-                var freedSizeBytes = DeleteFiles(files, size);
-
-                return freedSizeBytes;
+                return DeleteFiles(files, size);
             }
         }
 
@@ -191,8 +183,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 var freedSpace = files.Any() ? files.Sum(f => f.Length) : 0;
                 // The target equals the total size of the listed files, so every one of them is
                 // deleted. Failures are logged and skipped.
-                var freedSizeBytes = DeleteFiles(files, freedSpace);
-                return freedSizeBytes;
+                return DeleteFiles(files, freedSpace);
             }
         }
 
