@@ -565,9 +565,9 @@ namespace JALTEVIK.BusinessLogic.Archive
                 {
                     // Length is read before Delete, because the size cannot be read once the file
                     // is gone.
-                    var temp = fileInfo.Length;
+                    var fileLength = fileInfo.Length;
                     fileInfo.Delete();
-                    freedSizeBytes += temp;
+                    freedSizeBytes += fileLength;
 
                     // The database record is found by full path and removed only after its file
                     // was deleted.
