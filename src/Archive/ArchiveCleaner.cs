@@ -612,11 +612,11 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <param name="size">Размер резервируемого места</param>
         private static void CreateDummyIfNotExist(string directory, long size)
         {
-            var driveName = Path.GetFullPath(directory);
+            var fullPath = Path.GetFullPath(directory);
             // The existing dummy's bytes count as available because the dummy is resized in place.
             // Example: 20 GB free on the drive and a 10 GB dummy allow a dummy of just under 30
             // GB.
-            long sizeToBeFree = TotalFreeSpaceOnDrive(driveName) + GetDummySize(directory);
+            long sizeToBeFree = TotalFreeSpaceOnDrive(fullPath) + GetDummySize(directory);
             if (sizeToBeFree > size)
             {
                 var pathToDummyFile = Path.Combine(directory, DUMMY_FILE_NAME);
@@ -653,11 +653,11 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <summary>
         /// Получить общий объем свободного места на диске
         /// </summary>
-        /// <param name="driveName">Имя диска</param>
+        /// <param name="path">Путь на диске</param>
         /// <returns>Общее количество свободных байтов на диске</returns>
-        private static long TotalFreeSpaceOnDrive(string driveName)
+        private static long TotalFreeSpaceOnDrive(string path)
         {
-            var drive = DriveHelper.GetDrive(driveName);
+            var drive = DriveHelper.GetDrive(path);
             return drive.TotalFreeSpace;
         }
         #endregion
