@@ -477,8 +477,7 @@ namespace JALTEVIK.BusinessLogic.Archive
         {
             try
             {
-                var st = Thread.VolatileRead(ref _stateFlag);
-                if (st != STARTED_STATE)
+                if (Thread.VolatileRead(ref _stateFlag) != STARTED_STATE)
                 {
                     //прекратили работу
                     return;
