@@ -112,11 +112,9 @@ namespace JALTEVIK.BusinessLogic.Archive
                         CutFromFile(GetPathToDummyFile(ArchiveSettings.DefaultRecordFolder.Path), size);
                     }
                     
-                    var actualFreeSpace = initialFreeSpace;
-
                     // Returns the free space measured before the dummy was cut, not the bytes
                     // released, unlike the deletion path below.
-                    return actualFreeSpace;
+                    return initialFreeSpace;
                 }
 
                 // The dummy, when present, comes first so the reserve is given up before any
@@ -127,9 +125,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 // Deletion stops once the bytes removed reach size. The result is the bytes
                 // actually deleted, dummy included. It falls short when files run out or fail to
                 // delete.
-                var freedSizeBytes = DeleteFiles(files, size);
-
-                return freedSizeBytes;
+                return DeleteFiles(files, size);
             }
         }
 
@@ -161,17 +157,13 @@ namespace JALTEVIK.BusinessLogic.Archive
                         CutFromFile(GetPathToDummyFile(recordFolder.Path), size);
                     }
 
-                    var actualFreeSpace = initialFreeSpace;
-
-                    return actualFreeSpace;
+                    return initialFreeSpace;
                 }
 
                 var files = GetFilesOrderedByLastWriteTime(recordFolder.Path, null).ToArray();
                 var availableFilesSize = files.Any() ? files.Sum(f => f.Length) : 0;
 
-                var freedSizeBytes = DeleteFiles(files, size);
-
-                return freedSizeBytes;
+                return DeleteFiles(files, size);
             }
         }
 
@@ -191,8 +183,7 @@ namespace JALTEVIK.BusinessLogic.Archive
                 var freedSpace = files.Any() ? files.Sum(f => f.Length) : 0;
                 // The target equals the total size of the listed files, so every one of them is
                 // deleted. Failures are logged and skipped.
-                var freedSizeBytes = DeleteFiles(files, freedSpace);
-                return freedSizeBytes;
+                return DeleteFiles(files, freedSpace);
             }
         }
 
@@ -574,9 +565,9 @@ namespace JALTEVIK.BusinessLogic.Archive
                 {
                     // Length is read before Delete, because the size cannot be read once the file
                     // is gone.
-                    var temp = fileInfo.Length;
+                    var fileLength = fileInfo.Length;
                     fileInfo.Delete();
-                    freedSizeBytes += temp;
+                    freedSizeBytes += fileLength;
 
                     // The database record is found by full path and removed only after its file
                     // was deleted.
@@ -621,11 +612,11 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <param name="size">Размер резервируемого места</param>
         private static void CreateDummyIfNotExist(string directory, long size)
         {
-            var driveName = Path.GetFullPath(directory);
+            var fullPath = Path.GetFullPath(directory);
             // The existing dummy's bytes count as available because the dummy is resized in place.
             // Example: 20 GB free on the drive and a 10 GB dummy allow a dummy of just under 30
             // GB.
-            long sizeToBeFree = TotalFreeSpaceOnDrive(driveName) + GetDummySize(directory);
+            long sizeToBeFree = TotalFreeSpaceOnDrive(fullPath) + GetDummySize(directory);
             if (sizeToBeFree > size)
             {
                 var pathToDummyFile = Path.Combine(directory, DUMMY_FILE_NAME);
@@ -662,11 +653,11 @@ namespace JALTEVIK.BusinessLogic.Archive
         /// <summary>
         /// Получить общий объем свободного места на диске
         /// </summary>
-        /// <param name="driveName">Имя диска</param>
+        /// <param name="path">Путь на диске</param>
         /// <returns>Общее количество свободных байтов на диске</returns>
-        private static long TotalFreeSpaceOnDrive(string driveName)
+        private static long TotalFreeSpaceOnDrive(string path)
         {
-            var drive = DriveHelper.GetDrive(driveName);
+            var drive = DriveHelper.GetDrive(path);
             return drive.TotalFreeSpace;
         }
         #endregion
