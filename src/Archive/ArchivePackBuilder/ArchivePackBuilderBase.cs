@@ -29,7 +29,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         public abstract void CheckStart();
 
-        public abstract IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource);
+        public abstract IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource);
 
         public abstract int GetCountFragments();
 

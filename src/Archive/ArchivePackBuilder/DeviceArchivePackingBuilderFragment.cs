@@ -43,7 +43,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
         }
 
-        public override IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
+        public override IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
         {
             var files = new Dictionary<long, List<PlayBackDeviceRecord>>();
             var frags = new Dictionary<long, List<PackFragment>>();
@@ -119,7 +119,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         }
 
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
         {
 
             foreach (var channel in _channels)
@@ -140,7 +140,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                             .ToList();
 
                         var lastPackFile = String.Empty;
-                        var childs = new List<MmpegArgument>();
+                        var childs = new List<FfmpegArgument>();
 
                         // Every record overlapping the fragment is downloaded for its part of the
                         // fragment, and the parts are joined in order.
@@ -151,13 +151,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
                         // If no record overlapped or the download failed, lastPackFile stays empty
                         // and the argument still gets yielded.
-                        yield return new MmpegArgument("", lastPackFile, GetFileName(PackInfo.OutputDirectory, channel, fragment), childs);
+                        yield return new FfmpegArgument("", lastPackFile, GetFileName(PackInfo.OutputDirectory, channel, fragment), childs);
                     }
                 }
             }
         }
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
         {
             foreach (var channel in _channels)
             {
@@ -169,7 +169,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     // Shared across all fragments of the channel, so each fragment's cut is
                     // appended to the running result of the earlier ones.
                     var lastPackFile = String.Empty;
-                    var childs = new List<MmpegArgument>();
+                    var childs = new List<FfmpegArgument>();
 
                     foreach (var fragment in fragments)
                     {
@@ -191,13 +191,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     var end = fragments.Select(fr => fr.Date.Date.Add(fr.End)).Max();
                     var fileName = GetFileName(PackInfo.OutputDirectory, channel, start, end);
                     
-                    yield return new MmpegArgument("", lastPackFile, fileName, childs);
+                    yield return new FfmpegArgument("", lastPackFile, fileName, childs);
                 }
             }
         }
 
 
-        private String GenerateChildArguments(CancellationTokenSource cancellationTokenSource, PlayBackDeviceRecord record, List<MmpegArgument> childs, PackFragment fragment, String lastPackFile)
+        private String GenerateChildArguments(CancellationTokenSource cancellationTokenSource, PlayBackDeviceRecord record, List<FfmpegArgument> childs, PackFragment fragment, String lastPackFile)
         {
             var tempFileName = GetTempFileName();
             // The ".rva" name is tracked for cleanup before the download, so it is listed even if
@@ -233,18 +233,18 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return lastPackFile;
         }
 
-        private MmpegArgument GenerateArgumentsFragmentsFromFile(PlayBackDeviceRecord record, PackFragment fragment, String tempConcateFile)
+        private FfmpegArgument GenerateArgumentsFragmentsFromFile(PlayBackDeviceRecord record, PackFragment fragment, String tempConcateFile)
         {
             var arg = Pack(record.TemporaryFileName, tempConcateFile, (API.Vendor)(long)record.DeviceVendorType, fragment.Start, fragment.End);
             var fileName = GenerateFileName(record);
-            return new MmpegArgument(arg, record.TemporaryFileName, fileName, isDeleteInputFile: false);
+            return new FfmpegArgument(arg, record.TemporaryFileName, fileName, isDeleteInputFile: false);
         }
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(String pathFile1, String pathFile2, String pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(String pathFile1, String pathFile2, String pathResult)
         {
             return GenerateArgumentsConcateFragmentsInOneFile(new List<String> { pathFile1, pathFile2 }, pathResult);
         }
 
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<String> paths, String pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<String> paths, String pathResult)
         {
             var sb = new StringBuilder();
             foreach (var pathfile in paths)
@@ -259,7 +259,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // parameters to join without re-encoding.
             var arg = String.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
 
-            return new MmpegArgument(arg, pathResult);
+            return new FfmpegArgument(arg, pathResult);
         }
 
 

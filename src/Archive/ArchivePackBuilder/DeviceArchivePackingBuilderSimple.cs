@@ -35,7 +35,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 		{
 		}
 
-		public override IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
+		public override IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
 		{
 			// The sequence is lazy: nothing is downloaded until the caller enumerates it, and each
 			// download happens as that fragment's argument is requested.
@@ -66,7 +66,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 				// A download that failed gives the error marker, not a pack of what it left.
 				if (!isDownloaded && !isNeedExport)
 				{
-					yield return new MmpegArgument(true);
+					yield return new FfmpegArgument(true);
 					continue;
 				}
 
@@ -74,7 +74,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 				// never created the file ends enumeration here.
 				var args = Pack(record.TemporaryFileName, record.ExportFileName, (API.Vendor)record.DeviceVendorType);
 				var file = GenerateFileName(record);
-				yield return new MmpegArgument(args, record.ExportFileName, file, isNeedExport);
+				yield return new FfmpegArgument(args, record.ExportFileName, file, isNeedExport);
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
         }
 
-        public override IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
+        public override IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
         {
             var files = new Dictionary<long, List<IRecordFile>>();
             var frags = new Dictionary<long, List<PackFragment>>();
@@ -106,7 +106,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         #region Methods Generate Many files
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<IRecordFile>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<IRecordFile>> files, Dictionary<long, List<PackFragment>> frags)
         {
             foreach (var channel in _channels)
             {
@@ -126,7 +126,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     // Only the records that overlap this fragment take part in its chain.
                     var files1 = recordFiles.Where(rec => !PeriodNotIncludeFile(rec, fragment)).ToList();
                     var lastPackFile = string.Empty;
-                    var childs = new List<MmpegArgument>();
+                    var childs = new List<FfmpegArgument>();
                     foreach (var file in files1)
                     {
                         lastPackFile = GenerateChildArguments(file, childs, fragment, lastPackFile);
@@ -134,7 +134,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
                     var fileName = GetFileName(PackInfo.OutputDirectory, channel, fragment);
                     yield return
-                        new MmpegArgument(
+                        new FfmpegArgument(
                             "",
                             lastPackFile,
                             fileName,
@@ -149,7 +149,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         #region One file
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<IRecordFile>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<IRecordFile>> files, Dictionary<long, List<PackFragment>> frags)
         {
             foreach (var channel in _channels)
             {
@@ -159,7 +159,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     var fragments = frags[channel.Id];
 
                     var lastPackFile = string.Empty;
-                    var childs = new List<MmpegArgument>();
+                    var childs = new List<FfmpegArgument>();
                     foreach (var fragment in fragments)
                     {
                         cancellationTokenSource.Token.ThrowIfCancellationRequested();
@@ -179,7 +179,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
                         var fileName = GetFileName(PackInfo.OutputDirectory, channel, start, end);
                         yield return
-                            new MmpegArgument(
+                            new FfmpegArgument(
                                 "",
                                 lastPackFile,
                                 fileName,
@@ -189,7 +189,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             }
         }
 
-        private string GenerateChildArguments(IRecordFile record, List<MmpegArgument> childs, PackFragment fragment, string lastPackFile)
+        private string GenerateChildArguments(IRecordFile record, List<FfmpegArgument> childs, PackFragment fragment, string lastPackFile)
         {
             var tempConcateFile = GetTempFileName();
             _tempFiles.Add(tempConcateFile);
@@ -218,7 +218,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return lastPackFile;
         }
 
-        private string PackAndCutFragmentInFile(IRecordFile record, List<MmpegArgument> childs, PackFragment fragment)
+        private string PackAndCutFragmentInFile(IRecordFile record, List<FfmpegArgument> childs, PackFragment fragment)
         {
             // Packing
             var tempConcateFile = GetTempFileName();
@@ -235,7 +235,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return outputCutFile;
         }
 
-        private MmpegArgument GenerateArgumentsCutFragmentsFromFile(IRecordFile record, PackFragment fragment, string fileSource, string fileDestionation)
+        private FfmpegArgument GenerateArgumentsCutFragmentsFromFile(IRecordFile record, PackFragment fragment, string fileSource, string fileDestionation)
         {
             TimeSpan start, end;
             GetPeriodForRecord(record, fragment, out start, out end);
@@ -245,24 +245,24 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // re-encoding.
             var generateArgsToFragmenting = "-i \"" + fileSource + "\" -ss " + start + " -t " + end + " -vcodec copy \"" + fileDestionation + "\"";
 
-            return new MmpegArgument(generateArgsToFragmenting, fileSource, fileDestionation, false);
+            return new FfmpegArgument(generateArgsToFragmenting, fileSource, fileDestionation, false);
         }
 
-        private MmpegArgument GenerateArgumentsFragmentsFromFile(IRecordFile record, PackFragment fragment, string tempConcateFile)
+        private FfmpegArgument GenerateArgumentsFragmentsFromFile(IRecordFile record, PackFragment fragment, string tempConcateFile)
         {
             // This is a remux with copied video. The fragment times are passed but not used in the
             // argument, and trimming happens in the later cut step.
             var generateStrArgs = Pack(record.FilePath, tempConcateFile, record.Vendor, fragment.Start, fragment.End);
 
-            return new MmpegArgument(generateStrArgs, "", tempConcateFile, false);
+            return new FfmpegArgument(generateStrArgs, "", tempConcateFile, false);
         }
 
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(string pathFile1, string pathFile2, string pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(string pathFile1, string pathFile2, string pathResult)
         {
             return GenerateArgumentsConcateFragmentsInOneFile(new List<string> { pathFile1, pathFile2 }, pathResult);
         }
 
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<string> paths, string pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<string> paths, string pathResult)
         {
             var sb = new StringBuilder();
             foreach (var pathResult1 in paths)
@@ -275,7 +275,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             sb.Remove(sb.Length - 1, 1);
 
             var generateStrArgs = string.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
-            var result = new MmpegArgument(generateStrArgs, pathResult);
+            var result = new FfmpegArgument(generateStrArgs, pathResult);
             return result;
         }
 

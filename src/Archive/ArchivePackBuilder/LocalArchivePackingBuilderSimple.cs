@@ -33,12 +33,12 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         }
 
-        public override IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
+        public override IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
         {
             // Validates every event before any arguments are built, so a bad event fails the whole
             // pack and no partial argument list is returned.
             CheckRecordFilesAvailability();
-            var mmpegArgumentStrCollection = new List<MmpegArgument>();
+            var ffmpegArgumentStrCollection = new List<FfmpegArgument>();
             foreach (var archiveEvent in PackInfo.ArchiveEvents)
             {
                 // Cancellation is checked between events, not inside one.
@@ -58,9 +58,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                 var result = String.Format("{0} -i {1} {2} -vcodec copy {3} {4} \"{5}\"", formatArguments, inputFileArguments,
                     startPosArguments,
                     durationArguments, fpsArguments, outputFileName);
-                mmpegArgumentStrCollection.Add(new MmpegArgument(result, GetTempFileName(), outputFileName, false));
+                ffmpegArgumentStrCollection.Add(new FfmpegArgument(result, GetTempFileName(), outputFileName, false));
             }
-            return mmpegArgumentStrCollection;
+            return ffmpegArgumentStrCollection;
         }
 
         public override int GetCountFragments()

@@ -7,7 +7,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
     /// One argument set for the conversion tool, with its output file, optional temp file and
     /// nested child sets.
     /// </summary>
-    public class MmpegArgument
+    public class FfmpegArgument
     {
         public string Args { get; private set; }
         public string TempFile { get; private set; }
@@ -15,13 +15,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         public bool HasError { get; private set; }
 
-        private readonly List<MmpegArgument> _child =new List<MmpegArgument>();
-        public List<MmpegArgument> Child
+        private readonly List<FfmpegArgument> _child =new List<FfmpegArgument>();
+        public List<FfmpegArgument> Child
         {
             get { return _child; }
         }
 
-        public MmpegArgument(string args, string tempFile, string file, List<MmpegArgument> child)
+        public FfmpegArgument(string args, string tempFile, string file, List<FfmpegArgument> child)
         {
             Args = args;
             TempFile = tempFile;
@@ -37,7 +37,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         /// isDeleteInputFile is accepted for the callers that name it; the runner deletes the
         /// temporary files at the end in any case.
         /// </summary>
-        public MmpegArgument(string args, string tempFile, string file,bool isNeedExports = false, bool isDeleteInputFile = false)
+        public FfmpegArgument(string args, string tempFile, string file,bool isNeedExports = false, bool isDeleteInputFile = false)
             : this(args, tempFile, file, null)
         {
             IsNeedExports = isNeedExports;
@@ -46,14 +46,14 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         /// <summary>
         /// TempFile is set to an empty string here, not null.
         /// </summary>
-        public MmpegArgument(string args,  string file)
+        public FfmpegArgument(string args,  string file)
             : this(args, "", file, null)
         {
         }
         /// <summary>
         /// Error marker only: Args, TempFile and File stay null and Child is empty.
         /// </summary>
-        public  MmpegArgument(bool hasError)
+        public  FfmpegArgument(bool hasError)
         {
             HasError = hasError;
         }
