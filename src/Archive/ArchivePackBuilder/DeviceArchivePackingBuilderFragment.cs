@@ -235,7 +235,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         private FfmpegArgument GenerateArgumentsFragmentsFromFile(PlayBackDeviceRecord record, PackFragment fragment, String tempConcateFile)
         {
-            var arg = Pack(record.TemporaryFileName, tempConcateFile, (API.Vendor)(long)record.DeviceVendorType, fragment.Start, fragment.End);
+            var arg = Pack(record.TemporaryFileName, tempConcateFile, (API.Vendor)record.DeviceVendorType, fragment.Start, fragment.End);
             var fileName = GenerateFileName(record);
             return new FfmpegArgument(arg, record.TemporaryFileName, fileName, isDeleteInputFile: false);
         }
