@@ -145,12 +145,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         private RecordFileMetadata GenerateRecordFileMetadata(IArchiveEvent archiveEvent)
         { 
-            var recordFileMatadata = new RecordFileMetadata
+            return new RecordFileMetadata
             {
                 StartTime = archiveEvent.StartTime,
                 StopTime = archiveEvent.StopTime.Value,
             };
-            return recordFileMatadata;
         }
 
         private string GenerateDurationArguments(IArchiveEvent archiveEvent)
