@@ -275,8 +275,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             sb.Remove(sb.Length - 1, 1);
 
             var generateStrArgs = string.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
-            var result = new FfmpegArgument(generateStrArgs, pathResult);
-            return result;
+            return new FfmpegArgument(generateStrArgs, pathResult);
         }
 
         private string Pack(string inputFilePath, string outputFilePath, API.Vendor vendor, TimeSpan start, TimeSpan end)
@@ -295,8 +294,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             var forceFormat = vendor == API.Vendor.Dahua
                                   ? "-f h264"
                                   : string.Empty;
-            var arg = string.Format("{0} -i \"{1}\" -vcodec copy \"{2}\"", forceFormat, inputFilePath, outputFilePath);
-            return arg;
+            return string.Format("{0} -i \"{1}\" -vcodec copy \"{2}\"", forceFormat, inputFilePath, outputFilePath);
         }
 
         #endregion
