@@ -100,8 +100,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
             // Records from all channels are pooled, so a fragment is listed once even if several
             // channels cover it.
-            var recordsInventory = GetCountFragmentForRecords(records, PackInfo.PackFragments);
-            return recordsInventory;
+            return GetCountFragmentForRecords(records, PackInfo.PackFragments);
         }
 
         public override List<string> GetTempFiles()
@@ -280,8 +279,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                 var downloading = new DownloadingRecord(fragmentRecord, path, dateStart, dateEnd, cancellationTokenSource);
 
                 downloading.OnDownloadProgress += downloading_OnDownloadProgress;
-                var isCompleted = downloading.Execute();
-                return isCompleted;
+                return downloading.Execute();
             }
             catch (OperationCanceledException ex)
             {
@@ -366,8 +364,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                                             record.CoupledChannel.Name,
                                             record.NetRecordFileInfo.StartTime.ToString(DateTimePattern),
                                             record.NetRecordFileInfo.EndTime.ToString(DateTimePattern));
-            fileName = CreateNewFileIfExist(Path.Combine(OutputDirectory, GetFormatFile(fileName)));
-            return fileName;
+            return CreateNewFileIfExist(Path.Combine(OutputDirectory, GetFormatFile(fileName)));
         }
 
         private String Pack(String inputFilePath, String outputFilePath, API.Vendor vendor, TimeSpan start, TimeSpan end)
