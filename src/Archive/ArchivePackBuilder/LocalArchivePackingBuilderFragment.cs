@@ -124,10 +124,10 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     cancellationTokenSource.Token.ThrowIfCancellationRequested();
 
                     // Only the records that overlap this fragment take part in its chain.
-                    var files1 = recordFiles.Where(rec => !PeriodNotIncludeFile(rec, fragment)).ToList();
+                    var fragmentFiles = recordFiles.Where(rec => !PeriodNotIncludeFile(rec, fragment)).ToList();
                     var lastPackFile = string.Empty;
                     var childs = new List<FfmpegArgument>();
-                    foreach (var file in files1)
+                    foreach (var file in fragmentFiles)
                     {
                         lastPackFile = GenerateChildArguments(file, childs, fragment, lastPackFile);
                     }
@@ -164,9 +164,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     {
                         cancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                        var files1 = recordFiles.Where(rec => !PeriodNotIncludeFile(rec, fragment)).ToList();
+                        var fragmentFiles = recordFiles.Where(rec => !PeriodNotIncludeFile(rec, fragment)).ToList();
                         
-                        foreach (var file in files1)
+                        foreach (var file in fragmentFiles)
                         {
                             lastPackFile = GenerateChildArguments(file, childs, fragment, lastPackFile);
                         }
