@@ -265,9 +265,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<string> paths, string pathResult)
         {
             var sb = new StringBuilder();
-            foreach (var pathResult1 in paths)
+            foreach (var path in paths)
             {
-                sb.AppendFormat("{0}|", pathResult1);
+                sb.AppendFormat("{0}|", path);
             }
 
             // This drops the trailing '|' separator. Both callers pass two paths, so the builder
