@@ -219,10 +219,10 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     _tempFiles.Add(concateTempFile);
                     childs.Add(GenerateArgumentsFragmentsFromFile(record, fragment, concateTempFile));
 
-                    var tempConcateFile3 = GetTempFileName();
-                    _tempFiles.Add(tempConcateFile3);
-                    childs.Add(GenerateArgumentsConcateFragmentsInOneFile(lastPackFile, concateTempFile, tempConcateFile3));
-                    lastPackFile = tempConcateFile3;
+                    var concatResultFile = GetTempFileName();
+                    _tempFiles.Add(concatResultFile);
+                    childs.Add(GenerateArgumentsConcateFragmentsInOneFile(lastPackFile, concateTempFile, concatResultFile));
+                    lastPackFile = concatResultFile;
                 }
             }
 
