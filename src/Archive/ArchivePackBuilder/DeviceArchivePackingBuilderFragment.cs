@@ -338,7 +338,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         private List<PackFragment> GetCountFragmentForRecords(IEnumerable<PlayBackDeviceRecord> recordFiles, List<PackFragment> fragments)
         {
-            var recordsInventory = new List<PackFragment>();
+            var recordedFragments = new List<PackFragment>();
 
             foreach (var record in recordFiles)
             {
@@ -348,14 +348,14 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     {
                         // Fragments are compared by date, start and end rather than by reference,
                         // so equal fragments appear once.
-                        if (recordsInventory.FirstOrDefault(fr => fr.Date == fragment.Date && fr.Start == fragment.Start && fr.End == fragment.End) == null)
+                        if (recordedFragments.FirstOrDefault(fr => fr.Date == fragment.Date && fr.Start == fragment.Start && fr.End == fragment.End) == null)
                         {
-                            recordsInventory.Add(fragment);
+                            recordedFragments.Add(fragment);
                         }
                     }
                 }
             }
-            return recordsInventory;
+            return recordedFragments;
         }
 
         private String GenerateFileName(PlayBackDeviceRecord record)
