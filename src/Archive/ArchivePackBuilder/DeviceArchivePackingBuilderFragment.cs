@@ -43,7 +43,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
         }
 
-        public override IEnumerable<MmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
+        public override IEnumerable<FfmpegArgument> GenerateArguments(CancellationTokenSource cancellationTokenSource)
         {
             var files = new Dictionary<long, List<PlayBackDeviceRecord>>();
             var frags = new Dictionary<long, List<PackFragment>>();
@@ -100,8 +100,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
             // Records from all channels are pooled, so a fragment is listed once even if several
             // channels cover it.
-            var recordsInventory = GetCountFragmentForRecords(records, PackInfo.PackFragments);
-            return recordsInventory;
+            return GetCountFragmentForRecords(records, PackInfo.PackFragments);
         }
 
         public override List<string> GetTempFiles()
@@ -119,7 +118,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         }
 
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInSeveralFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
         {
 
             foreach (var channel in _channels)
@@ -140,7 +139,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                             .ToList();
 
                         var lastPackFile = String.Empty;
-                        var childs = new List<MmpegArgument>();
+                        var childs = new List<FfmpegArgument>();
 
                         // Every record overlapping the fragment is downloaded for its part of the
                         // fragment, and the parts are joined in order.
@@ -151,13 +150,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
                         // If no record overlapped or the download failed, lastPackFile stays empty
                         // and the argument still gets yielded.
-                        yield return new MmpegArgument("", lastPackFile, GetFileName(PackInfo.OutputDirectory, channel, fragment), childs);
+                        yield return new FfmpegArgument("", lastPackFile, GetFileName(PackInfo.OutputDirectory, channel, fragment), childs);
                     }
                 }
             }
         }
 
-        private IEnumerable<MmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
+        private IEnumerable<FfmpegArgument> GenerateArgumentsInOneFile(CancellationTokenSource cancellationTokenSource, Dictionary<long, List<PlayBackDeviceRecord>> files, Dictionary<long, List<PackFragment>> frags)
         {
             foreach (var channel in _channels)
             {
@@ -169,7 +168,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     // Shared across all fragments of the channel, so each fragment's cut is
                     // appended to the running result of the earlier ones.
                     var lastPackFile = String.Empty;
-                    var childs = new List<MmpegArgument>();
+                    var childs = new List<FfmpegArgument>();
 
                     foreach (var fragment in fragments)
                     {
@@ -191,13 +190,13 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     var end = fragments.Select(fr => fr.Date.Date.Add(fr.End)).Max();
                     var fileName = GetFileName(PackInfo.OutputDirectory, channel, start, end);
                     
-                    yield return new MmpegArgument("", lastPackFile, fileName, childs);
+                    yield return new FfmpegArgument("", lastPackFile, fileName, childs);
                 }
             }
         }
 
 
-        private String GenerateChildArguments(CancellationTokenSource cancellationTokenSource, PlayBackDeviceRecord record, List<MmpegArgument> childs, PackFragment fragment, String lastPackFile)
+        private String GenerateChildArguments(CancellationTokenSource cancellationTokenSource, PlayBackDeviceRecord record, List<FfmpegArgument> childs, PackFragment fragment, String lastPackFile)
         {
             var tempFileName = GetTempFileName();
             // The ".rva" name is tracked for cleanup before the download, so it is listed even if
@@ -220,10 +219,10 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     _tempFiles.Add(concateTempFile);
                     childs.Add(GenerateArgumentsFragmentsFromFile(record, fragment, concateTempFile));
 
-                    var tempConcateFile3 = GetTempFileName();
-                    _tempFiles.Add(tempConcateFile3);
-                    childs.Add(GenerateArgumentsConcateFragmentsInOneFile(lastPackFile, concateTempFile, tempConcateFile3));
-                    lastPackFile = tempConcateFile3;
+                    var concatResultFile = GetTempFileName();
+                    _tempFiles.Add(concatResultFile);
+                    childs.Add(GenerateArgumentsConcateFragmentsInOneFile(lastPackFile, concateTempFile, concatResultFile));
+                    lastPackFile = concatResultFile;
                 }
             }
 
@@ -233,18 +232,18 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return lastPackFile;
         }
 
-        private MmpegArgument GenerateArgumentsFragmentsFromFile(PlayBackDeviceRecord record, PackFragment fragment, String tempConcateFile)
+        private FfmpegArgument GenerateArgumentsFragmentsFromFile(PlayBackDeviceRecord record, PackFragment fragment, String tempConcateFile)
         {
-            var arg = Pack(record.TemporaryFileName, tempConcateFile, (API.Vendor)(long)record.DeviceVendorType, fragment.Start, fragment.End);
+            var arg = Pack(record.TemporaryFileName, tempConcateFile, (API.Vendor)record.DeviceVendorType, fragment.Start, fragment.End);
             var fileName = GenerateFileName(record);
-            return new MmpegArgument(arg, record.TemporaryFileName, fileName, isDeleteInputFile: false);
+            return new FfmpegArgument(arg, record.TemporaryFileName, fileName, isDeleteInputFile: false);
         }
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(String pathFile1, String pathFile2, String pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(String pathFile1, String pathFile2, String pathResult)
         {
             return GenerateArgumentsConcateFragmentsInOneFile(new List<String> { pathFile1, pathFile2 }, pathResult);
         }
 
-        private MmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<String> paths, String pathResult)
+        private FfmpegArgument GenerateArgumentsConcateFragmentsInOneFile(List<String> paths, String pathResult)
         {
             var sb = new StringBuilder();
             foreach (var pathfile in paths)
@@ -259,7 +258,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // parameters to join without re-encoding.
             var arg = String.Format("-i \"concat:{0}\" -codec copy \"{1}\"", sb, pathResult);
 
-            return new MmpegArgument(arg, pathResult);
+            return new FfmpegArgument(arg, pathResult);
         }
 
 
@@ -280,8 +279,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                 var downloading = new DownloadingRecord(fragmentRecord, path, dateStart, dateEnd, cancellationTokenSource);
 
                 downloading.OnDownloadProgress += downloading_OnDownloadProgress;
-                var isCompleted = downloading.Execute();
-                return isCompleted;
+                return downloading.Execute();
             }
             catch (OperationCanceledException ex)
             {
@@ -340,7 +338,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
         private List<PackFragment> GetCountFragmentForRecords(IEnumerable<PlayBackDeviceRecord> recordFiles, List<PackFragment> fragments)
         {
-            var recordsInventory = new List<PackFragment>();
+            var recordedFragments = new List<PackFragment>();
 
             foreach (var record in recordFiles)
             {
@@ -350,14 +348,14 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     {
                         // Fragments are compared by date, start and end rather than by reference,
                         // so equal fragments appear once.
-                        if (recordsInventory.FirstOrDefault(fr => fr.Date == fragment.Date && fr.Start == fragment.Start && fr.End == fragment.End) == null)
+                        if (recordedFragments.FirstOrDefault(fr => fr.Date == fragment.Date && fr.Start == fragment.Start && fr.End == fragment.End) == null)
                         {
-                            recordsInventory.Add(fragment);
+                            recordedFragments.Add(fragment);
                         }
                     }
                 }
             }
-            return recordsInventory;
+            return recordedFragments;
         }
 
         private String GenerateFileName(PlayBackDeviceRecord record)
@@ -366,8 +364,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                                             record.CoupledChannel.Name,
                                             record.NetRecordFileInfo.StartTime.ToString(DateTimePattern),
                                             record.NetRecordFileInfo.EndTime.ToString(DateTimePattern));
-            fileName = CreateNewFileIfExist(Path.Combine(OutputDirectory, GetFormatFile(fileName)));
-            return fileName;
+            return CreateNewFileIfExist(Path.Combine(OutputDirectory, GetFormatFile(fileName)));
         }
 
         private String Pack(String inputFilePath, String outputFilePath, API.Vendor vendor, TimeSpan start, TimeSpan end)
