@@ -56,7 +56,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                     files.Add(channel.Id, recordFiles);
                 }
 
-                var fragments = GetCountFragmentForRecords(recordFiles, PackInfo.PackFragments);
+                var fragments = GetFragmentsWithRecords(recordFiles, PackInfo.PackFragments);
                 if (fragments.Count > 0)
                 {
                     frags.Add(channel.Id, fragments);
@@ -81,11 +81,11 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
         {
             if (PackInfo.ExportArchiveMode == ExportArchiveMode.OneFile)
             {
-                return _channels.Count(channel => GetCountFragmentForRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
+                return _channels.Count(channel => GetFragmentsWithRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
             }
             // One expected output for each fragment a channel has records for, as the arguments
             // are generated.
-            return _channels.Sum(channel => GetCountFragmentForRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count);
+            return _channels.Sum(channel => GetFragmentsWithRecords(GetRecordFiles(channel, PackInfo.PackFragments), PackInfo.PackFragments).Count);
         }
 
         public override List<PackFragment> GetFragments()
@@ -100,7 +100,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
 
             // Records from all channels are pooled, so a fragment is listed once even if several
             // channels cover it.
-            return GetCountFragmentForRecords(records, PackInfo.PackFragments);
+            return GetFragmentsWithRecords(records, PackInfo.PackFragments);
         }
 
         public override List<string> GetTempFiles()
@@ -336,7 +336,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return false;
         }
 
-        private List<PackFragment> GetCountFragmentForRecords(IEnumerable<PlayBackDeviceRecord> recordFiles, List<PackFragment> fragments)
+        private List<PackFragment> GetFragmentsWithRecords(IEnumerable<PlayBackDeviceRecord> recordFiles, List<PackFragment> fragments)
         {
             var recordedFragments = new List<PackFragment>();
 

@@ -57,7 +57,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                 var records = GetRecordFiles(channel.Id, PackInfo.PackFragments);
                 if (records.Count > 0)
                     files.Add(channel.Id, records);
-                var fragments = GetCountFragmentForRecords(records, PackInfo.PackFragments);
+                var fragments = GetFragmentsWithRecords(records, PackInfo.PackFragments);
                 if (fragments.Count > 0)
                     frags.Add(channel.Id, fragments);
             }
@@ -79,9 +79,9 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             // In OneFile mode there is one output per channel with recorded fragments. Otherwise,
             // there is one output for every recorded fragment of every channel.
             if (PackInfo.ExportArchiveMode == ExportArchiveMode.OneFile)
-                return _channels.Count(channel => GetCountFragmentForRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
+                return _channels.Count(channel => GetFragmentsWithRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count > 0);
 
-            return _channels.Sum(channel => GetCountFragmentForRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count);
+            return _channels.Sum(channel => GetFragmentsWithRecords(GetRecordFiles(channel.Id, PackInfo.PackFragments), PackInfo.PackFragments).Count);
         }
 
         public override List<PackFragment> GetFragments()
@@ -94,7 +94,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
                 // channels cover it.
                 recordFiles.AddRange(GetRecordFiles(channel.Id, PackInfo.PackFragments));
             }
-            return GetCountFragmentForRecords(recordFiles, PackInfo.PackFragments);
+            return GetFragmentsWithRecords(recordFiles, PackInfo.PackFragments);
         }
 
         public override List<string> GetTempFiles()
@@ -328,7 +328,7 @@ namespace JALTEVIK.BusinessLogic.Archive.ArchivePackBuilder
             return result;
         }
 
-        private List<PackFragment> GetCountFragmentForRecords(IEnumerable<IRecordFile> recordFiles, List<PackFragment> fragments)
+        private List<PackFragment> GetFragmentsWithRecords(IEnumerable<IRecordFile> recordFiles, List<PackFragment> fragments)
         {
             var result = new List<PackFragment>();
             
