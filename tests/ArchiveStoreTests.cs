@@ -113,10 +113,10 @@ namespace JALTEVIK.BusinessLogic.Tests
             AddChannel(5);
             var manager = new RepositoryManager();
             var scheduleSettings = manager.ArchiveSettingsRepository.Entities.First().ScheduleSettings;
-            scheduleSettings.AddOrUpdate(5, scheduleSettings.GetScheduleById(2));
+            scheduleSettings.AddOrUpdate(5, scheduleSettings.GetScheduleById(ArchiveConstants.StopScheduleId));
             manager.ScheduleSettingsRepository.Update(scheduleSettings);
 
-            Assert.Equal(2, manager.ScheduleSettingsRepository.Entities.First()[5].Id);
+            Assert.Equal(ArchiveConstants.StopScheduleId, manager.ScheduleSettingsRepository.Entities.First()[5].Id);
             scheduleSettings.RemoveChannelById(5);
             Assert.False(manager.ScheduleSettingsRepository.Entities.First().ContainsChannelId(5));
         }

@@ -222,7 +222,7 @@ namespace JALTEVIK.BusinessLogic.Tests
         {
             IRecordFolder second;
             var manager = SecondFolderManager(out second);
-            _settings.ScheduleSettings.AddOrUpdate(_channel.Id, _settings.ScheduleSettings.GetScheduleById(1));
+            _settings.ScheduleSettings.AddOrUpdate(_channel.Id, _settings.ScheduleSettings.GetScheduleById(ArchiveConstants.ConstantScheduleId));
             Directory.Delete(second.Path);
             Directory.Delete(Folder, true);
             manager.UpdateRecordFoldersAvailability();

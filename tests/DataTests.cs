@@ -204,10 +204,10 @@ namespace JALTEVIK.BusinessLogic.Tests
                          loaded.GetDailyScheduleByDayOfWeek(DayOfWeek.Monday).Intervals.Select(i => i.StartTime).OrderBy(t => t).ToArray());
             Assert.Equal(TimeSpan.FromHours(12), loaded.HolidaySchedule.Intervals.Single().StopTime);
             Assert.Equal(new DateTime(2024, 1, 1), loaded.HolidayDateCollection.Single());
-            Assert.Empty(schedules.Entities.Single(s => s.Id == 2).HolidaySchedule.Intervals);
+            Assert.Empty(schedules.Entities.Single(s => s.Id == ArchiveConstants.StopScheduleId).HolidaySchedule.Intervals);
 
             schedules.Delete(loaded);
-            Assert.Equal(new long[] { 1, 2 }, schedules.Entities.Select(s => s.Id).OrderBy(id => id).ToArray());
+            Assert.Equal(new long[] { ArchiveConstants.ConstantScheduleId, ArchiveConstants.StopScheduleId }, schedules.Entities.Select(s => s.Id).OrderBy(id => id).ToArray());
         }
     }
 }
